@@ -1,0 +1,36 @@
+using System;
+using System.Windows.Forms;
+using SolviTec;
+
+
+namespace GartaTec.GPView
+{
+    using GPModel;
+    using GartaTec.GPViewController;
+
+    /// <summary>
+    /// Event data naming the colour that changed; the identifier can be replaced after construction
+    /// through the setter.
+    /// </summary>
+    public class ColorChangeArgs : EventArgs
+    {
+        private SolviTec.EColorID colorID;
+
+        public ColorChangeArgs(SolviTec.EColorID colorID)
+        {
+            this.colorID = colorID;
+        }
+
+        public SolviTec.EColorID ColorID
+        {
+            get
+            {
+                return this.colorID;
+            }
+            set
+            {
+                this.colorID = value;
+            }
+        }
+    }
+}
