@@ -11,7 +11,6 @@ using System.Windows.Media.TextFormatting;
 using System.Xml;
 using System.Xml.Xsl;
 using MIREVO;
-using MIREVO.Utility;
 using System.Windows.Annotations;
 
 namespace MIREVO

@@ -11,8 +11,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
 using System.Windows.Media.TextFormatting;
 using MIREVO;
-using MIREVO.SWF;
-using MIREVO.Utility;
 
 namespace MIREVO
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using MIREVO;
-using GPTextRendering = GPPreviewAPI.TextRendering;
 using System.Windows.Media;
 using System.Windows.Markup;
 using System.Windows;

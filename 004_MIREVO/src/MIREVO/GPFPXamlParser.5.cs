@@ -95,7 +95,7 @@ namespace MIREVO
                 XmlDocument xmldocumentObj = new XmlDocument();
                 // Only solid-color brushes produce a node. Other brush types return S_OK with a
                 // null node.
-                if ((int)igpfpbrushObj.GetBrushType() == (int)GPFPBrushType.SOLID_COLOR)
+                if ((int)igpfpbrushObj.GetBrushType() == (int)GPFPBrushType.GPFPSolidColor)
                 {
                     GPFPSolidColorBrush gpfpScbObj = (GPFPSolidColorBrush)igpfpbrushObj;
                     xmldocumentObj.AppendChild(xmldocumentObj.CreateElement("SolidColorBrush",DEF_XMLNS));

@@ -79,11 +79,11 @@ namespace MIREVO
 					iIndex++;
 				}
 
-				// If no element is left, iIndex equals Count and the indexer throws. Only
-				// GPException is caught here, so that exception reaches the caller.
+				// If no element is left, iIndex equals Count and the indexer throws; the catch
+				// turns that into E_EXCEPTION.
 				xmlNode = xmlNodeList[iIndex];
 			}
-			catch (GPException gpe)
+			catch (Exception gpe)
 			{
 				gp.ErrorCode = GPResult.E_EXCEPTION;
 				gp.ErrorMessage = "GPFPXamlParser::GetNextElement(...)" + gpe.ToString();

@@ -189,7 +189,7 @@ namespace TalriVo
                
                 // populate UI Element struct 
                 GPUIElement uiElement = new GPUIElement();
-                uiElement.eUILocation = EUIElementsLocation.eGPPageNavigationbarLoc;
+                uiElement.eUILocation = EUIElementsLocation.eHomeViewAction;
                 // Button and menu item carry the same signature and drop-down name. The button
                 // goes to the page navigation bar and the menu item to the page tasks menu.
                 uiElement.nSignature = 0x1615; //BlackandWhite
@@ -199,7 +199,7 @@ namespace TalriVo
 
                 //MenuItem uiElement
                 GPUIElement uiElementMenuItem = new GPUIElement();
-                uiElementMenuItem.eUILocation = EUIElementsLocation.eGPPagetasksMenuLoc;
+                uiElementMenuItem.eUILocation = EUIElementsLocation.eHomeViewContextMenu;
                 uiElementMenuItem.nPositionIndex = 0;
                 uiElementMenuItem.strDropDownWindowName = "0x1615";
                 uiElementMenuItem.nSignature = 0x1615;
@@ -270,7 +270,7 @@ namespace TalriVo
                         break;
                     }
                     // FDS Part
-                    else if (GPXPSPartType.eGPOpcFDSType == igpXPSData.PartType)
+                    else if (GPXPSPartType.eFDS == igpXPSData.PartType)
                     {
                         // Step 3 : Its a FixedDocumentSequence, hence process it
                         IGPFixedDocumentSequence gpFixedDocumentSequence =
@@ -284,7 +284,7 @@ namespace TalriVo
                         }
                     }
                     // FD Part
-                    else if (GPXPSPartType.eGPOpcFDType == igpXPSData.PartType)
+                    else if (GPXPSPartType.eFD == igpXPSData.PartType)
                     {
                         IGPFixedDocument gpFixedDocument =
                             igpXPSData.XPSPart as IGPFixedDocument;
@@ -296,7 +296,7 @@ namespace TalriVo
                         }
                     }
                     // FP Part
-                    else if (GPXPSPartType.eGPOpcFPType == igpXPSData.PartType)
+                    else if (GPXPSPartType.eFP == igpXPSData.PartType)
                     {
                         IGPFixedPage igpFixedPage = igpXPSData.XPSPart as IGPFixedPage;
 
@@ -348,7 +348,7 @@ namespace TalriVo
                 // records those pages. An exclude adds them to _RemovedPages and an include takes
                 // them out. The comparison is order-sensitive. When the lists match but the last
                 // escape was not 1, the method returns before touching the controls.
-                if (EGPUpdateLocation.eGPPageNavigationbarLoc == eLocation)
+                if (EGPUpdateLocation.EGP_UPDATE_PRINT_PREVIEW == eLocation)
                 {
                     if (GPResult.SUCCEEDED(gpResult = GpListCompare(selectedPagesList, _UpdatedPages)))
                     {
@@ -383,7 +383,7 @@ namespace TalriVo
                 // The controls are disabled when the colour mode is not grayscale or nothing is
                 // selected. The disable is posted to the UI dispatcher like the other control
                 // updates.
-                if (EColorModeState.eGrayScale != _eTPColorModeState || null == selectedPagesList || 0 >= selectedPagesList.Count)
+                if (EColorModeState.eColorModeState_GPBlackAndWhite != _eTPColorModeState || null == selectedPagesList || 0 >= selectedPagesList.Count)
                 {
                     bDecodeSuccess = false;
                     _igpFilterCommunicator.UIDispatcher.BeginInvoke(
@@ -497,7 +497,7 @@ namespace TalriVo
                             }
                             else
                             {
-                                gpResult = UpdatePagesUI(selectedPagesList, EGPUpdateLocation.eGPPageEditingBar);
+                                gpResult = UpdatePagesUI(selectedPagesList, EGPUpdateLocation.EGP_UPDATE_SELECTED_PAGES);
                             }
                         }
                         break;
@@ -917,7 +917,7 @@ namespace TalriVo
         /// Starts at grayscale, so the controls can be enabled before any colour-mode escape
         /// arrives.
         /// </summary>
-        EColorModeState _eTPColorModeState = EColorModeState.eGrayScale;
+        EColorModeState _eTPColorModeState = EColorModeState.eColorModeState_GPBlackAndWhite;
 
         FilterServiceType _filterServiceType = FilterServiceType.ObjectRemovingService; // default service type         
         

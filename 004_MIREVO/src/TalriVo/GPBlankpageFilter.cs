@@ -456,7 +456,7 @@ namespace TalriVo
                         break;
                     }
 
-                    if (GPXPSPartType.GPFIXEDDOCUMENTSEQUENCE_PART == igpXpsData.PartType)
+                    if (GPXPSPartType.eFDS == igpXpsData.PartType)
                     {
                         // A part whose object is not the expected interface becomes null here. For
                         // a page part, ProcessFP then fails on null when the check is on, or sends
@@ -468,7 +468,7 @@ namespace TalriVo
                             break;
                         }
                     }
-                    else if (GPXPSPartType.GPFIXEDDOCUMENT_PART == igpXpsData.PartType)
+                    else if (GPXPSPartType.eFD == igpXpsData.PartType)
                     {
                         IGPFixedDocument igpFD = igpXpsData.XPSPart as IGPFixedDocument;
                         gpResult = ProcessFD(igpFD);
@@ -477,7 +477,7 @@ namespace TalriVo
                             break;
                         }
                     }
-                    else if (GPXPSPartType.GPFIXEDPAGE_PART == igpXpsData.PartType)
+                    else if (GPXPSPartType.eFP == igpXpsData.PartType)
                     {
                         IGPFixedPage igpFP = igpXpsData.XPSPart as IGPFixedPage;
                         gpResult = ProcessFP(igpFP);

@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.IO;
-using GPPreview;
 
 namespace TalriVo
 {
@@ -170,7 +169,7 @@ namespace TalriVo
 
             try
             {
-                if (MIREVO.GPFPBrushType.GPFPSolidColorBrush == igpfpBrush.GetBrushType())
+                if (MIREVO.GPFPBrushType.GPFPSolidColor == igpfpBrush.GetBrushType())
                 {
                     MIREVO.GPFPSolidColorBrush gpFPSolidBrush = igpfpBrush as MIREVO.GPFPSolidColorBrush;
 
@@ -531,7 +530,7 @@ namespace TalriVo
             try
             {
                 //To Check whether the brush contain the Color or Not
-                if (MIREVO.GPFPBrushType.GPFPSolidColorBrush == igpFPBrush.GetBrushType())
+                if (MIREVO.GPFPBrushType.GPFPSolidColor == igpFPBrush.GetBrushType())
                 {
                     MIREVO.GPFPSolidColorBrush gpFPSolidBrush = igpFPBrush as MIREVO.GPFPSolidColorBrush;
                     double dOpacity = 1;

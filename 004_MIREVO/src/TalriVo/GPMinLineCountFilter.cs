@@ -276,19 +276,19 @@ namespace TalriVo
                         break;
                     }
 
-                    if (GPXPSPartType.EGPXPSPartTypeFDS == igpXPSParts.PartType)
+                    if (GPXPSPartType.eFDS == igpXPSParts.PartType)
                     {
                         IGPFixedDocumentSequence igpFDS = igpXPSParts.XPSPart as IGPFixedDocumentSequence;
                         if (GPResult.FAILED(gpFilterResult = ProcessFDS(igpFDS)))
                             break;
                     }
-                    else if (GPXPSPartType.EGPXPSPartTypeFD == igpXPSParts.PartType)
+                    else if (GPXPSPartType.eFD == igpXPSParts.PartType)
                     {
                         IGPFixedDocument igpFD = igpXPSParts.XPSPart as IGPFixedDocument;
                         if (GPResult.FAILED(gpFilterResult = ProcessFD(igpFD)))
                             break;
                     }
-                    else if (GPXPSPartType.EGPXPSPartTypeFP == igpXPSParts.PartType)
+                    else if (GPXPSPartType.eFP == igpXPSParts.PartType)
                     {
                         IGPFixedPage igpFP = igpXPSParts.XPSPart as IGPFixedPage;
                         if (GPResult.FAILED(gpFilterResult = ProcessFP(igpFP)))

@@ -826,21 +826,21 @@ namespace TalriVo
                         break;
                     }
                     //Since this is an ASYNC read, all we need to do is perform the required transformations on the XPS
-                    if (GPXPSPartType.eFixedDocumentSequence == igpXPSData.PartType)
+                    if (GPXPSPartType.eFDS == igpXPSData.PartType)
                     {
                         IGPFixedDocumentSequence igpFDS = igpXPSData.XPSPart as IGPFixedDocumentSequence;
                         gpResult = ProcessFDS(igpFDS);
 					    if (GPResult.FAILED(gpResult))
 						    break;
                     }
-                    else if (igpXPSData.PartType == GPXPSPartType.eFixedDocument)
+                    else if (igpXPSData.PartType == GPXPSPartType.eFD)
                     {
                         IGPFixedDocument igpFD = igpXPSData.XPSPart as IGPFixedDocument;
                         gpResult = ProcessFD(igpFD);
 					    if (GPResult.FAILED(gpResult))
 						    break;
                     }
-                    else if (GPXPSPartType.eFixedPage == igpXPSData.PartType)
+                    else if (GPXPSPartType.eFP == igpXPSData.PartType)
                     {
                         igpFp = igpXPSData.XPSPart as IGPFixedPage;
 						gpResult = ProcessFP(igpFp);

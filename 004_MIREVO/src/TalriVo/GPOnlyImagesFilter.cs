@@ -540,7 +540,7 @@ namespace TalriVo
             break;
           }
 
-          if (GPXPSPartType.GPXPSSequenceType == igpXPSPart.PartType)
+          if (GPXPSPartType.eFDS == igpXPSPart.PartType)
           {
             IGPFixedDocumentSequence igpFDS = igpXPSPart.XPSPart as IGPFixedDocumentSequence;
             if (true == GPResult.FAILED(gpResult = ProcessFDS(igpFDS)))
@@ -548,7 +548,7 @@ namespace TalriVo
               break;
             }
           }
-          else if (GPXPSPartType.GPXPSDocumentType == igpXPSPart.PartType)
+          else if (GPXPSPartType.eFD == igpXPSPart.PartType)
           {
             IGPFixedDocument igpFD = igpXPSPart.XPSPart as IGPFixedDocument;
 
@@ -557,7 +557,7 @@ namespace TalriVo
               break;
             }
           }
-          else if (GPXPSPartType.GPXPSPageType == igpXPSPart.PartType)
+          else if (GPXPSPartType.eFP == igpXPSPart.PartType)
           {
             IGPFixedPage igpFP = igpXPSPart.XPSPart as IGPFixedPage;
 

@@ -869,20 +869,20 @@ namespace TalriVo
 
                     if (igpXPSData == null) { break; }
 
-                    if (igpXPSData.PartType == GPXPSPartType.FIXED_DOCUMENT_SEQUENCE)
+                    if (igpXPSData.PartType == GPXPSPartType.eFDS)
                     {
                         IGPFixedDocumentSequence igpFDS = igpXPSData.XPSPart as IGPFixedDocumentSequence;
                         gpResult = ProcessFDS(igpFDS);
 
                         if (GPResult.FAILED(gpResult)) { break; }
                     }
-                    else if (igpXPSData.PartType == GPXPSPartType.FIXED_DOCUMENT)
+                    else if (igpXPSData.PartType == GPXPSPartType.eFD)
                     {
                         IGPFixedDocument igpFD = igpXPSData.XPSPart as IGPFixedDocument;
                         gpResult = ProcessFD(igpFD);
                         if (GPResult.FAILED(gpResult)) { break; }
                     }
-                    else if (igpXPSData.PartType == GPXPSPartType.FIXED_PAGE)
+                    else if (igpXPSData.PartType == GPXPSPartType.eFP)
                     {
                         IGPFixedPage igpFP = igpXPSData.XPSPart as IGPFixedPage;
                         gpResult = ProcessFP(igpFP);

@@ -645,20 +645,20 @@ namespace TalriVo
                         break;
                     }
 
-                    if (GPXPSPartType.GP_XPSPART_DOCUMENTSEQUENCE == igpXpsData.PartType)
+                    if (GPXPSPartType.eFDS == igpXpsData.PartType)
                     {
                         //fds
                         IGPFixedDocumentSequence igpFDS = igpXpsData.XPSPart as IGPFixedDocumentSequence;
 
                         theResult = ProcessFDS(igpFDS);
                     }
-                    else if (GPXPSPartType.GP_XPSPART_DOCUMENT == igpXpsData.PartType)
+                    else if (GPXPSPartType.eFD == igpXpsData.PartType)
                     {
                         // fd
                         IGPFixedDocument igpFD = igpXpsData.XPSPart as IGPFixedDocument;
                         theResult = ProcessFD(igpFD);
                     }
-                    else if (GPXPSPartType.GP_XPSPART_PAGE == igpXpsData.PartType)
+                    else if (GPXPSPartType.eFP == igpXpsData.PartType)
                     {
                         // fp
                         IGPFixedPage igpFP = igpXpsData.XPSPart as IGPFixedPage;

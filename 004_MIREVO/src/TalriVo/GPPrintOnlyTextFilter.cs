@@ -195,7 +195,7 @@ namespace TalriVo
                                     }
                                     
                                     // Only non GP generated elements & filtered elements
-                                    if ( (EElementState.eGPNewElement != gpElementUidStruct.ElementState))
+                                    if ( (EElementState.eGPRemovedElement != gpElementUidStruct.ElementState))
                                     {
                                         // Only opaque elements
                                         if (gpElementUidStruct.IsNonWhiteElement)
@@ -499,7 +499,7 @@ namespace TalriVo
                             }
 
                             // Only non GP generated elements & filtered elements
-                            if ((EElementState.eGPNewElement != gpElementUidStruct.ElementState))
+                            if ((EElementState.eGPRemovedElement != gpElementUidStruct.ElementState))
                             {
                                 // Only opaque elements
                                 if (gpElementUidStruct.IsNonWhiteElement)
@@ -779,7 +779,7 @@ namespace TalriVo
                         break;
                     }
 
-                    if (GPXPSPartType.GPFixedDocumentSequence == igpXPSData.PartType)
+                    if (GPXPSPartType.eFDS == igpXPSData.PartType)
                     {
                         IGPFixedDocumentSequence igpFDS = igpXPSData.XPSPart as IGPFixedDocumentSequence;
 
@@ -791,7 +791,7 @@ namespace TalriVo
                             break;
                         }
                     }
-                    else if (GPXPSPartType.GPFixedDocument == igpXPSData.PartType)
+                    else if (GPXPSPartType.eFD == igpXPSData.PartType)
                     {
                         IGPFixedDocument igpFD = igpXPSData.XPSPart as IGPFixedDocument;
 
@@ -803,7 +803,7 @@ namespace TalriVo
                             break;
                         }
                     }
-                    else if (GPXPSPartType.GPFixedPage == igpXPSData.PartType)
+                    else if (GPXPSPartType.eFP == igpXPSData.PartType)
                     {
                         IGPFixedPage igpFP = igpXPSData.XPSPart as IGPFixedPage;
 

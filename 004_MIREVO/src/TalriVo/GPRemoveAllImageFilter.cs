@@ -799,7 +799,7 @@ namespace TalriVo
 
                                 if (brush is GPFPImageBrush)
                                 {
-                                    if (EElementState.eGPOriginalElement == uidElement.ElementState)
+                                    if (EElementState.eGPRemovedElement == uidElement.ElementState)
                                     {
                                         if (EElementType.eImage == uidElement.ElementType)
                                         {
@@ -909,7 +909,7 @@ namespace TalriVo
                                 if (GPResult.FAILED(gpOperationResult = GPElementDecoderEncoder.DecodeElementUid(fpElement.Uid, out uidElement)))
                                     break;
 
-                                if (EElementState.eGPOriginalElement == uidElement.ElementState)
+                                if (EElementState.eGPRemovedElement == uidElement.ElementState)
                                 {
                                     if (EElementType.eImage == uidElement.ElementType)
                                     {
@@ -1095,7 +1095,7 @@ namespace TalriVo
                     object[] objData = new object[2];
                     objData[0] = false;
                     objData[1] = arrPages;
-                    if (GPResult.FAILED(gpOperationResult = _igpRemoveTextEsc.Escape((int)EscapeID.TextCheckSumEscape, objData)))
+                    if (GPResult.FAILED(gpOperationResult = _igpRemoveTextEsc.Escape((int)EGPEscape.EGPEscape_SetSelection, objData)))
                         break;
 
                     // The offered action is flipped, not recomputed from the lists.
@@ -1171,7 +1171,7 @@ namespace TalriVo
                     List<uint> arrPages = new List<uint>();
                     arrPages.Add(unPageIndex);
                     objData[1] = arrPages;
-                    if (!GPResult.FAILED(gpOperationResult = _igpRemoveTextEsc.Escape((int)EscapeID.TextCheckSumEscape, objData)))
+                    if (!GPResult.FAILED(gpOperationResult = _igpRemoveTextEsc.Escape((int)EGPEscape.EGPEscape_SetSelection, objData)))
                     {
                         _igpFilterCommunicator.UIDispatcher.BeginInvoke(new UpdateUIDel(UpdatePagesUI), _filterServiceType, arrPages, true);
                         GPResult.FAILED(gpOperationResult = _igpFilterCommunicator.XPSDocument.CommitChanges());
@@ -1247,7 +1247,7 @@ namespace TalriVo
                     object[] objData = new object[2];
                     objData[0] = false;
                     objData[1] = arrPages;
-                    if (GPResult.FAILED(gpOperationResult = _igpRemoveTextEsc.Escape((int)EscapeID.TextCheckSumEscape, objData)))
+                    if (GPResult.FAILED(gpOperationResult = _igpRemoveTextEsc.Escape((int)EGPEscape.EGPEscape_SetSelection, objData)))
                         break;
 
                     if (FilterServiceType.ObjectIncludingService == _filterServiceType)
@@ -1568,14 +1568,14 @@ namespace TalriVo
                 _btnActionableControlImage.Click += OnbuttonRemoveImage_Click;
 
                 MIREVO.GPUIElement actionControlButton = new MIREVO.GPUIElement();
-                actionControlButton.eUILocation = MIREVO.EUIElementsLocation.eActionableControl;
+                actionControlButton.eUILocation = MIREVO.EUIElementsLocation.eHomeViewAction;
                 actionControlButton.nPositionIndex = 0;//at zero position
                 actionControlButton.nSignature = 5653;
                 actionControlButton.strDropDownWindowName = "0x1615";
                 actionControlButton.uiElement = _btnActionableControlImage;
 
                 MIREVO.GPUIElement menuIemElement = new MIREVO.GPUIElement();
-                menuIemElement.eUILocation = MIREVO.EUIElementsLocation.eContextMenu;
+                menuIemElement.eUILocation = MIREVO.EUIElementsLocation.eHomeViewContextMenu;
                 menuIemElement.nPositionIndex = 0;//at zero position
                 menuIemElement.strDropDownWindowName = "0x1615";
                 menuIemElement.nSignature = 5653;
@@ -1630,19 +1630,19 @@ namespace TalriVo
                     if (GPResult.FAILED(gpOperationResult = _igpQueueReader.GetParts(out igpData)) || (null == igpData))
                         break;
 
-                    if (GPXPSPartType.eFixedDocumentSqeuence == igpData.PartType)//part is FDS
+                    if (GPXPSPartType.eFDS == igpData.PartType)//part is FDS
                     {
                         IGPFixedDocumentSequence iDFS = igpData.XPSPart as IGPFixedDocumentSequence;
                         if (GPResult.FAILED(gpOperationResult = ProcessFDS(iDFS)))
                             break;
                     }
-                    else if (GPXPSPartType.eFixedDocument == igpData.PartType)//part is FD
+                    else if (GPXPSPartType.eFD == igpData.PartType)//part is FD
                     {
                         IGPFixedDocument iDF = igpData.XPSPart as IGPFixedDocument;
                         if (GPResult.FAILED(gpOperationResult = ProcessFD(iDF)))
                             break;
                     }
-                    else if (GPXPSPartType.eFixedPage == igpData.PartType)//part is FP
+                    else if (GPXPSPartType.eFP == igpData.PartType)//part is FP
                     {
                         IGPFixedPage iFP = igpData.XPSPart as IGPFixedPage;
                         if (GPResult.FAILED(gpOperationResult = ProcessFP(iFP)))
@@ -1688,7 +1688,7 @@ namespace TalriVo
                     bool bIsInclude = false; //Flag for included pages
                     bool bIsRemovedPage = false;    //Flag for removed pages
                     bool bProceed = true;
-                    if (EGPUpdateLocation.eFromUserInterface == eLocation)//user has initiated the request
+                    if (EGPUpdateLocation.EGP_UPDATE_PRINT_PREVIEW == eLocation)//the preview document was updated
                     {
                         // When the user's selection equals the pages from the last ShowAll or
                         // SelectAll escape, in the same order, that escape's outcome is first
@@ -1797,7 +1797,7 @@ namespace TalriVo
                 _nEscapeId = nEscapeID; //Save the escapeID
                 switch (nEscapeID)
                 {
-                    case (int)EscapeID.ShowAllEscape:
+                    case (int)EGPEscape.EGPEscape_GPFilteredList:
                     {
                         _UpdatedPages = (List<uint>)objParameters[1];
 
@@ -1805,7 +1805,7 @@ namespace TalriVo
 
                         break;
                     }
-                    case (int)EscapeID.ShowAllEscape_Complete://Include image is performed
+                    case (int)EGPEscape.EGPEscape_ResetTextActionableControl://Include image is performed
                     {
                         if (_btnActionableControlImage.CheckAccess())
                         {
@@ -1819,14 +1819,14 @@ namespace TalriVo
                         }
                         break;
                     }
-                    case (int)EscapeID.SelectAllEscape:
+                    case (int)EGPEscape.EGPEscape_RestorePageThumbnailImage:
                     {
                         _UpdatedPages = (List<uint>)objParameters[1];
 
                         _IsIncludeOperation = (bool)objParameters[0];
                         break;
                     }
-                    case (int)EscapeID.RemovePageEscape:
+                    case (int)EGPEscape.EGPEscape_RemoveFilterIncludeRequest:
                     {
                         uint unPageIndex = (uint)objParameters[0];
                         bool bIsRemove = (bool)objParameters[1];

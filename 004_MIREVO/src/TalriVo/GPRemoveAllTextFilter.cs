@@ -1207,7 +1207,7 @@ namespace TalriVo
                 // and differ only in location.
                 GPUIElement uiButton = new GPUIElement
                 {
-                    eUILocation = EUIElementsLocation.ePageThumbnailActionableControl,
+                    eUILocation = EUIElementsLocation.eHomeViewAction,
                     nPositionIndex = 0,
                     strDropDownWindowName = "0x1615",
                     nSignature = 5653,
@@ -1216,7 +1216,7 @@ namespace TalriVo
 
                 GPUIElement uiCMMenu = new GPUIElement
                 {
-                    eUILocation = EUIElementsLocation.eContextMenu,
+                    eUILocation = EUIElementsLocation.eHomeViewContextMenu,
                     nPositionIndex = 0,
                     strDropDownWindowName = "0x1615",
                     nSignature = 5653,
@@ -1843,7 +1843,7 @@ namespace TalriVo
                         break;
                     }
 
-                    if (GPXPSPartType.GP_XPSPART_FIXEDDOCUMENTSEQUENCE == igpProcessPartData.PartType)
+                    if (GPXPSPartType.eFDS == igpProcessPartData.PartType)
                     {
                         IGPFixedDocumentSequence igpFDS =
                             igpProcessPartData.XPSPart as IGPFixedDocumentSequence;
@@ -1854,7 +1854,7 @@ namespace TalriVo
                             break;
                         }
                     }
-                    else if (GPXPSPartType.GP_XPSPART_FIXEDDOCUMENT == igpProcessPartData.PartType)
+                    else if (GPXPSPartType.eFD == igpProcessPartData.PartType)
                     {
                         IGPFixedDocument igpFD =
                             igpProcessPartData.XPSPart as IGPFixedDocument;
@@ -1865,7 +1865,7 @@ namespace TalriVo
                             break;
                         }
                     }
-                    else if (GPXPSPartType.GP_XPSPART_FIXEDPAGE == igpProcessPartData.PartType)
+                    else if (GPXPSPartType.eFP == igpProcessPartData.PartType)
                     {
                         IGPFixedPage igpFP =
                             igpProcessPartData.XPSPart as IGPFixedPage;
@@ -1928,7 +1928,7 @@ namespace TalriVo
                     //Enable or Disable
                     bool bRemovedPage = false;
                     bool bSkipUpdate = false;
-                    if (EGPUpdateLocation.EGPUpdateLocation_XPSDOCUMENT == eLocation)
+                    if (EGPUpdateLocation.EGP_UPDATE_PRINT_PREVIEW == eLocation)
                     {
                         // Applies only to updates from the XPS document whose selection matches,
                         // element by element, the list given by the last GPFilteredList or

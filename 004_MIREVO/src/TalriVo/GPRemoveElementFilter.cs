@@ -72,7 +72,7 @@ namespace TalriVo
                 _miTextFilter.Header = Properties.Resources.IDS_REMTEXTFILTER_REMOVETEXT_TEXT;
 
                 GPUIElement miTextFilter = new GPUIElement();
-                miTextFilter.eUILocation = EUIElementsLocation.RightClickMenu;
+                miTextFilter.eUILocation = EUIElementsLocation.eSelectionContextMenu;
                 miTextFilter.nPositionIndex = 0;
                 miTextFilter.strDropDownWindowName = "0x1615";
                 miTextFilter.nSignature = 5653;
@@ -86,7 +86,7 @@ namespace TalriVo
                 _miGraphicsFilter.Header = Properties.Resources.IDS_REMTEXTFILTER_REMOVEGRAPHICS_TEXT;
 
                 GPUIElement miGraphicsFilter = new GPUIElement();
-                miGraphicsFilter.eUILocation = EUIElementsLocation.RightClickMenu;
+                miGraphicsFilter.eUILocation = EUIElementsLocation.eSelectionContextMenu;
                 miGraphicsFilter.nPositionIndex = 1;
                 miGraphicsFilter.strDropDownWindowName = "0x1615";
                 miGraphicsFilter.nSignature = 5653;
@@ -100,7 +100,7 @@ namespace TalriVo
                 _miAllFilter.Header = Properties.Resources.IDS_REMTEXTFILTER_REMOVEALL_TEXT;
 
                 GPUIElement miAllFilter = new GPUIElement();
-                miAllFilter.eUILocation = EUIElementsLocation.RightClickMenu;
+                miAllFilter.eUILocation = EUIElementsLocation.eSelectionContextMenu;
                 miAllFilter.nPositionIndex = 2;
                 miAllFilter.strDropDownWindowName = "0x1615";
                 miAllFilter.nSignature = 5653;
@@ -147,21 +147,21 @@ namespace TalriVo
                     if (GPResult.FAILED(gpResult = (_igpQueueReader.GetParts(out iXpsData))) || iXpsData == null)
                         break;
 
-                    if (GPXPSPartType.FDS == iXpsData.PartType)
+                    if (GPXPSPartType.eFDS == iXpsData.PartType)
                     {
                         IGPFixedDocumentSequence igpfds = iXpsData.XPSPart as IGPFixedDocumentSequence;
 
                         if (GPResult.FAILED(gpResult = ProcessFDS(igpfds)))
                             break;
                     }
-                    else if (iXpsData.PartType == GPXPSPartType.FD)
+                    else if (iXpsData.PartType == GPXPSPartType.eFD)
                     {
                         IGPFixedDocument igpfd = iXpsData.XPSPart as IGPFixedDocument;
 
                         if (GPResult.FAILED(gpResult = ProcessFD(igpfd)))
                             break;
                     }
-                    else if (GPXPSPartType.FP == iXpsData.PartType)
+                    else if (GPXPSPartType.eFP == iXpsData.PartType)
                     {
                         IGPFixedPage igpfp = iXpsData.XPSPart as IGPFixedPage;
 
@@ -620,7 +620,7 @@ namespace TalriVo
                                         }
                                         // The last parameter, true, reports that the page now has
                                         // removed text; IncludeElement sends false.
-                                        if (GPResult.FAILED(gpResult = _igpTextFilter.Escape((int)EGPFilterMessage.eGPRemoveAllText, new object[] { gpPageSelectedElements.PageIndex, true })))
+                                        if (GPResult.FAILED(gpResult = _igpTextFilter.Escape((int)EGPEscape.EGPEscape_RemoveFilterIncludeRequest, new object[] { gpPageSelectedElements.PageIndex, true })))
                                             return gpResult;
                                     }
 
@@ -631,7 +631,7 @@ namespace TalriVo
                                             if (GPResult.FAILED(gpResult = _igpFilterCommunicator.GetEscape("TalriVo.GPRemoveAllImageFilter", out _igpImageFilter)))
                                                 return gpResult;
                                         }
-                                        if (GPResult.FAILED(gpResult = _igpImageFilter.Escape((int)EGPFilterMessage.eGPRemoveAllText, new object[] { gpPageSelectedElements.PageIndex, true })))
+                                        if (GPResult.FAILED(gpResult = _igpImageFilter.Escape((int)EGPEscape.EGPEscape_RemoveFilterIncludeRequest, new object[] { gpPageSelectedElements.PageIndex, true })))
                                             return gpResult;
                                     }
 
@@ -722,7 +722,7 @@ namespace TalriVo
                                                 return gpResult;
                                         }
 
-                                        if (GPResult.FAILED(gpResult = _igpTextFilter.Escape((int)EGPFilterMessage.eGPRemoveAllText, new object[] { gpPageSelectedElements.PageIndex, false })))
+                                        if (GPResult.FAILED(gpResult = _igpTextFilter.Escape((int)EGPEscape.EGPEscape_RemoveFilterIncludeRequest, new object[] { gpPageSelectedElements.PageIndex, false })))
                                             return gpResult;
                                     }
 
@@ -733,7 +733,7 @@ namespace TalriVo
                                             if (GPResult.FAILED(gpResult = _igpFilterCommunicator.GetEscape("TalriVo.GPRemoveAllImageFilter", out _igpImageFilter)))
                                                 return gpResult;
                                         }
-                                        if (GPResult.FAILED(gpResult = _igpImageFilter.Escape((int)EGPFilterMessage.eGPRemoveAllText, new object[] { gpPageSelectedElements.PageIndex, false })))
+                                        if (GPResult.FAILED(gpResult = _igpImageFilter.Escape((int)EGPEscape.EGPEscape_RemoveFilterIncludeRequest, new object[] { gpPageSelectedElements.PageIndex, false })))
                                             return gpResult;
                                     }
 

@@ -1211,7 +1211,7 @@ namespace TalriVo
 
                 // Create and populate the GPUIElement structure
                 GPUIElement gpUIElement = new GPUIElement();
-                gpUIElement.eUILocation = EUIElementsLocation.eActionableControlButton;
+                gpUIElement.eUILocation = EUIElementsLocation.eHomeViewAction;
                 // 5653 is 0x1615 in decimal, the same value written in strDropDownWindowName; all
                 // three elements use this pair.
                 gpUIElement.nSignature = 5653;
@@ -1220,7 +1220,7 @@ namespace TalriVo
                 gpUIElement.uiElement = _btnActionableControlPage;
 
                 GPUIElement gpUIMenuElement = new GPUIElement();
-                gpUIMenuElement.eUILocation = EUIElementsLocation.eFilterMenuPageFilterSubMenu;
+                gpUIMenuElement.eUILocation = EUIElementsLocation.eHomeViewContextMenu;
                 gpUIMenuElement.nPositionIndex = 0;
                 gpUIMenuElement.strDropDownWindowName = "0x1615";
                 gpUIMenuElement.nSignature = 5653;                
@@ -1231,7 +1231,7 @@ namespace TalriVo
                 gpUIViewMenuElement.strDropDownWindowName = "0x1615";
                 gpUIViewMenuElement.nSignature = 5653;
                 gpUIViewMenuElement.uiElement = _miPageViewFilter;
-                gpUIViewMenuElement.eUILocation = EUIElementsLocation.eViewRibbonPageFilterSubMenu;
+                gpUIViewMenuElement.eUILocation = EUIElementsLocation.ePageViewContextMenu;
 
 
                 // Add the Page Actionable Control UIElement to the list
@@ -1355,7 +1355,7 @@ namespace TalriVo
             {
                 // Only thumbnail-list selections change this filter's controls; other locations
                 // return S_OK with no change.
-                if (eLocation == EGPUpdateLocation.eDocumentThumbnailsList)
+                if (eLocation == EGPUpdateLocation.EGP_UPDATE_SELECTED_PAGES)
                 {
                     bool bReqService = true;
                     // An empty or null selection disables the control and keeps the current

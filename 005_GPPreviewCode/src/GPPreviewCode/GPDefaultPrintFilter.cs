@@ -129,21 +129,21 @@ namespace GPPreviewCode
                                     break;
                                 }
                             }
-                            else if (GPXPSPartType.FixedDocumentSequence == igpXPSData.PartType)
+                            else if (GPXPSPartType.eFDS == igpXPSData.PartType)
                             {
                                 IGPFixedDocumentSequence igpFDS = igpXPSData.XPSPart as IGPFixedDocumentSequence;
 
                                 if (GPResult.FAILED(gpResult = ProcessFDS(igpFDS)))
                                 { break; }
                             }
-                            else if (GPXPSPartType.FixedDocument == igpXPSData.PartType)
+                            else if (GPXPSPartType.eFD == igpXPSData.PartType)
                             {
                                 IGPFixedDocument igpFD = igpXPSData.XPSPart as IGPFixedDocument;
 
                                 if (GPResult.FAILED(gpResult = ProcessFD(igpFD)))
                                 { break; }
                             }
-                            else if (GPXPSPartType.FixedPage == igpXPSData.PartType)
+                            else if (GPXPSPartType.eFP == igpXPSData.PartType)
                             {
                                 IGPFixedPage igpFP = igpXPSData.XPSPart as IGPFixedPage;
 

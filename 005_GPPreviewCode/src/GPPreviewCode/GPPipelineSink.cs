@@ -157,7 +157,7 @@ namespace GPPreviewCode
                     if (GPResult.FAILED(gpResult = _igpQueueReader.GetParts(out _gpXPSData)) ||
                         (_gpXPSData == null))
                         break;
-                    if (GPXPSPartType.GPXPSPartType_FixedDocumentSequence == _gpXPSData.PartType)
+                    if (GPXPSPartType.eFDS == _gpXPSData.PartType)
                     {
                         //Initialize the XPSData adding
                         if (GPResult.FAILED(gpResult = _igpXPSDocumentData.Create()))
@@ -168,13 +168,13 @@ namespace GPPreviewCode
                         if (GPResult.FAILED(gpResult = _igpXPSDocumentData.Add(igpFDSeq)))
                             break;
                     }
-                    else if (_gpXPSData.PartType == GPXPSPartType.GPXPSPartType_FixedDocument)
+                    else if (_gpXPSData.PartType == GPXPSPartType.eFD)
                     {
                         IGPFixedDocument igpFD = (_gpXPSData.XPSPart as IGPFixedDocument);
                         if (GPResult.FAILED(gpResult = _igpXPSDocumentData.Add(igpFD)))
                             break;
                     }
-                    else if (GPXPSPartType.GPXPSPartType_FixedPage == _gpXPSData.PartType)
+                    else if (GPXPSPartType.eFP == _gpXPSData.PartType)
                     {
                         IGPFixedPage igpFP = (_gpXPSData.XPSPart as IGPFixedPage);
                         if (GPResult.FAILED(gpResult = _igpXPSDocumentData.Add(igpFP)))

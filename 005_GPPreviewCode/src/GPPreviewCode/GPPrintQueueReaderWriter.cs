@@ -154,7 +154,7 @@ namespace GPPreviewCode
                         if (!GPResult.FAILED(gpResult = _igpPrintHelper.ResolvePrintTicket(((IGPXPSCommon)igpFDS).PartPrintTicket, PrintTicketScope.JobScope, out igpFDSPT)))
 						{
 							((IGPXPSCommon)igpFDS).PartPrintTicket = igpFDSPT;
-							xpsPart = new GPXPSData(GPXPSPartType.eBeginFDS, igpFDS);
+							xpsPart = new GPXPSData(GPXPSPartType.eFDS, igpFDS);
 							// Index 0 marks the sequence start as sent; the next call begins on
 							// the first document.
 							_nDocRefIndex = 0;
@@ -183,7 +183,7 @@ namespace GPPreviewCode
                                 if (GPResult.FAILED(gpResult = _igpPrintHelper.ResolvePrintTicket(((IGPXPSCommon)igpFD).PartPrintTicket, PrintTicketScope.DocumentScope, out igpFDPT)))
 									break;
 								((IGPXPSCommon)igpFD).PartPrintTicket = igpFDPT;
-								xpsPart = new GPXPSData(GPXPSPartType.eBeginFD, igpFD);
+								xpsPart = new GPXPSData(GPXPSPartType.eFD, igpFD);
 								_nOldDocRefIndex = _nDocRefIndex;
 								gpResult.ErrorCode = GPResult.S_OK;
 								break;

@@ -194,7 +194,7 @@ namespace GPPreviewCode
                 }
                 else
                 {
-                    GPXPSData gpXPSData = new GPXPSData(GPXPSPartType.eBeginFDS, igpFDS);
+                    GPXPSData gpXPSData = new GPXPSData(GPXPSPartType.eFDS, igpFDS);
                     gpResult = SendData(gpXPSData);
                 }
             }
@@ -217,7 +217,7 @@ namespace GPPreviewCode
                 }
                 else
                 {
-                    GPXPSData gpXPSData = new GPXPSData(GPXPSPartType.eBeginFD, igpFD);
+                    GPXPSData gpXPSData = new GPXPSData(GPXPSPartType.eFD, igpFD);
                     gpResult = SendData(gpXPSData);
                 }
             }

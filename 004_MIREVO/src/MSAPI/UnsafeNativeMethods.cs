@@ -1,0 +1,23 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace MSAPI
+{
+    /// <summary>
+    /// Windows GDI and user32 functions called without a permission demand.
+    /// </summary>
+    public static class UnsafeNativeMethods
+    {
+        public const int LOGPIXELSX = 88;
+        public const int LOGPIXELSY = 90;
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetDC(HandleRef hWnd);
+
+        [DllImport("user32.dll")]
+        public static extern int ReleaseDC(HandleRef hWnd, HandleRef hDC);
+
+        [DllImport("gdi32.dll")]
+        public static extern int GetDeviceCaps(HandleRef hDC, int nIndex);
+    }
+}

@@ -1,0 +1,92 @@
+using System.Xml;
+using GPUTIL;
+using MIREVO;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// M1: the page model parses a FixedPage, iterates and edits its elements, and the Uid codec
+    /// reads back what was written.
+    /// </summary>
+    public class PageModelTests
+    {
+        const string FixedPageXml =
+            "<FixedPage xmlns=\"http://schemas.microsoft.com/xps/2005/06\" Width=\"816\" Height=\"1056\">" +
+            "<Path Data=\"M 10,10 L 110,10 L 110,60 Z\" Fill=\"#FF000000\" />" +
+            "<!-- a comment between elements -->" +
+            "<Canvas><Path Data=\"M 0,0 L 5,5\" Stroke=\"#FFFF0000\" /></Canvas>" +
+            "</FixedPage>";
+
+        static GPFPFixedPage Parse(out XmlDocument xmlDocument)
+        {
+            xmlDocument = new XmlDocument() { XmlResolver = null };
+            xmlDocument.LoadXml(FixedPageXml);
+            return new GPFPFixedPage(xmlDocument.FirstChild, new GPFPXamlParser());
+        }
+
+        [Fact]
+        public void ParsesIteratesAndWritesElementUids()
+        {
+            XmlDocument xmlDocument;
+            GPFPFixedPage page = Parse(out xmlDocument);
+            Assert.Equal(816, page.FixedPageWidth);
+            Assert.Equal(1056, page.FixedPageHeight);
+
+            IGPFPIterator iterator;
+            Assert.False(GPResult.FAILED(page.GetIterartor(out iterator)));
+            GPFPElement first, second, end;
+            Assert.Equal(GPResult.S_OK, iterator.GetNextElement(out first).ErrorCode);
+            Assert.Equal(GPResult.S_OK, iterator.GetNextElement(out second).ErrorCode);
+            Assert.Equal(GPResult.S_FALSE, iterator.GetNextElement(out end).ErrorCode);
+            Assert.Equal(GPFPElementType.GPFPPath, first.GetElementType());
+            Assert.Equal(GPFPElementType.GPFPCanvas, second.GetElementType());
+            Assert.Null(end);
+
+            GPFPProperties properties;
+            Assert.False(GPResult.FAILED(first.GetProperties(out properties)));
+            Assert.IsType<GPFPPathProperties>(properties);
+
+            GPElementUidStruct removed = new GPElementUidStruct();
+            removed.ElementState = EElementState.eGPRemovedElement;
+            removed.ElementType = EElementType.eImage;
+            removed.RequestType = EElementRequestType.eUserRequest;
+            removed.IsNonWhiteElement = true;
+            removed.ElementOpacity = 0.8;
+            string strUid;
+            Assert.False(GPResult.FAILED(GPElementDecoderEncoder.EncodeElementUid(removed, out strUid)));
+            first.Uid = strUid;
+
+            Assert.Equal(strUid, first.Uid);
+            Assert.Contains(strUid, xmlDocument.OuterXml);
+            GPElementUidStruct decoded;
+            Assert.False(GPResult.FAILED(GPElementDecoderEncoder.DecodeElementUid(first.Uid, out decoded)));
+            Assert.Equal(EElementState.eGPRemovedElement, decoded.ElementState);
+            Assert.Equal(EElementType.eImage, decoded.ElementType);
+            Assert.Equal(EElementRequestType.eUserRequest, decoded.RequestType);
+            Assert.Equal(0.8, decoded.ElementOpacity, 3);
+
+            // An element without a Uid decodes as an enabled, original element.
+            Assert.False(GPResult.FAILED(GPElementDecoderEncoder.DecodeElementUid(second.Uid, out decoded)));
+            Assert.Equal(EElementState.eGPEnabledElement, decoded.ElementState);
+        }
+
+        [Fact]
+        public void PageUidCarriesRemovedStateAndCounts()
+        {
+            GPPageUIDStruct pageUid = new GPPageUIDStruct();
+            pageUid.PageState = EPageState.eGPRemovedPage;
+            pageUid.PageAppearance = EPageAppearance.eGPGrayScale;
+            pageUid.RemovedImages = 3;
+            pageUid.RemovedText = 2;
+            string strUid;
+            Assert.False(GPResult.FAILED(GPPageDecoderEncoder.EncodePageUid(pageUid, out strUid)));
+            GPPageUIDStruct decoded;
+            Assert.False(GPResult.FAILED(GPPageDecoderEncoder.DecodePageUid(strUid, out decoded)));
+            Assert.Equal(EPageState.eGPRemovedPage, decoded.PageState);
+            Assert.Equal(EPageAppearance.eGPGrayScale, decoded.PageAppearance);
+            Assert.Equal(3, decoded.RemovedImages);
+            Assert.Equal(2, decoded.RemovedText);
+        }
+    }
+}
