@@ -10,7 +10,7 @@ namespace SolviTec
     /// Static helpers that open, or optionally create, the product keys under HKLM. On failure they
     /// return null after logging. The caller owns and must dispose any key returned.
     /// </summary>
-    class GPRegHelper
+    public class GPRegHelper
     {
 
         private GPRegHelper()

@@ -1,0 +1,38 @@
+using System.IO;
+using MIREVO;
+using SolviTec;
+
+namespace Tests
+{
+    /// <summary>
+    /// Makes what the installer would have made (stubs/GPSetup) once per test run, and points
+    /// the log at the data folder's Logs, as the programs do at their start.
+    /// </summary>
+    static class Machine
+    {
+        static readonly object _lock = new object();
+        static string _strGPFolder;
+
+        public static string GPFolder
+        {
+            get
+            {
+                lock (_lock)
+                {
+                    if (null == _strGPFolder)
+                    {
+                        GPSetup.Installer.Main(new string[0]);
+                        GPInfo.GetGPFolder(out _strGPFolder);
+                        GPLogger.LogFileName = LogFile;
+                    }
+                    return _strGPFolder;
+                }
+            }
+        }
+
+        public static string LogFile
+        {
+            get { return Path.Combine(GPFolder, "Logs", "Tests.elr"); }
+        }
+    }
+}
