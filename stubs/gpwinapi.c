@@ -16,3 +16,28 @@ uint32_t GetCurrentThreadId(void)
 {
     return (uint32_t)syscall(SYS_gettid);
 }
+
+/* winspool: no printer driver is installed here, so every printer name is unknown (-1). */
+int DocumentPropertiesW(void *hWnd, void *hPrinter, const uint16_t *pDeviceName,
+                        void *pDevModeOutput, void *pDevModeInput, int fMode)
+{
+    return -1;
+}
+
+int DeviceCapabilitiesW(const uint16_t *pDevice, const uint16_t *pPort, short fwCapability,
+                        void *pOutput, void *pDevMode)
+{
+    return -1;
+}
+
+/* gdi32/user32 device contexts: there is no display or printer device, so none is opened. */
+void *CreateDCW(const uint16_t *pDriver, const uint16_t *pDevice, const uint16_t *pOutput,
+                const void *pDevMode)
+{
+    return 0;
+}
+
+int DeleteDC(void *hDC) { return 0; }
+void *GetDC(void *hWnd) { return 0; }
+int ReleaseDC(void *hWnd, void *hDC) { return 0; }
+int GetDeviceCaps(void *hDC, int nIndex) { return 0; }

@@ -46,7 +46,8 @@ namespace MIREVO
         eColorModeState_None,
         eColorModeState_ReadOnly,
         eColorModeState_GPBlackAndWhite,
-        eColorModeState_GPColor
+        eColorModeState_GPColor,
+        eColorModeState_BlackAndWhite
     }
 
     /// <summary>

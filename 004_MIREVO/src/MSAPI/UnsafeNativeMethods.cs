@@ -19,5 +19,14 @@ namespace MSAPI
 
         [DllImport("gdi32.dll")]
         public static extern int GetDeviceCaps(HandleRef hDC, int nIndex);
+
+        [DllImport("gdi32.dll")]
+        public static extern int GetDeviceCaps(IntPtr hDC, int nIndex);
+
+        [DllImport("gdi32.dll", CharSet = CharSet.Unicode, EntryPoint = "CreateDCW")]
+        public static extern IntPtr CreateDC(string strDriver, string strDevice, string strOutput, IntPtr pDevMode);
+
+        [DllImport("gdi32.dll")]
+        public static extern bool DeleteDC(IntPtr hDC);
     }
 }

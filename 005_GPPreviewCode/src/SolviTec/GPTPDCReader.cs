@@ -860,7 +860,7 @@ namespace SolviTec
         private static GPResult GetPrinterColorMode(XmlNode xmlPCNode, out EColorModeState eColorModeState)
         {
             GPResult gpRes = new GPResult();
-            eColorModeState = EColorModeState.Unknown;
+            eColorModeState = EColorModeState.eColorModeState_None;
 
             try
             {
@@ -877,11 +877,11 @@ namespace SolviTec
                         // Monochrome; eDefaultBlackAndWhite gives ColorByDefault; anything else
                         // gives Pigmented.
                         if ((false == bIsColorSupported) || (GPPreviewCode.EPreviewColorState.eNoColorSupport == tpConfig.PreviewColorState))
-                            eColorModeState = EColorModeState.Monochrome;
+                            eColorModeState = EColorModeState.eColorModeState_ReadOnly;
                         else if (GPPreviewCode.EPreviewColorState.eDefaultBlackAndWhite == tpConfig.PreviewColorState)
-                            eColorModeState = EColorModeState.ColorByDefault;
+                            eColorModeState = EColorModeState.eColorModeState_GPBlackAndWhite;
                         else
-                            eColorModeState = EColorModeState.Pigmented;
+                            eColorModeState = EColorModeState.eColorModeState_GPColor;
                            
                         gpRes.ErrorCode = GPResult.S_OK;
                     }
@@ -931,9 +931,9 @@ namespace SolviTec
 
                 // DS equal to 1 maps to CPAuto. Every other number maps to NotSupported.
                 if (false == bIsDuplexSupported)
-                    gpPrinterInfo.eDuplexMode = EDuplexMode.NotSupported;
+                    gpPrinterInfo.eDuplexMode = EDuplexMode.eDuplexMode_None;
                 else
-                    gpPrinterInfo.eDuplexMode = EDuplexMode.CPAuto;
+                    gpPrinterInfo.eDuplexMode = EDuplexMode.eDuplexMode_LongEdge;
 
                 // The colour state is written straight into the caller's object, so on failure the
                 // duplex mode set above is already filled in.
