@@ -1,5 +1,5 @@
 using System;
-using GartaTec.MIREVO;
+using MIREVO;
 using System.Threading;
 
 namespace GartaTec.GPData

@@ -8,6 +8,7 @@ using System.Security.AccessControl;
 using System.Printing;
 
 using MIREVO;
+using GPPreviewCode;
 using SolviTec;
 
 namespace GartaTec.GPData
@@ -301,17 +302,17 @@ namespace GartaTec.GPData
                     if (!string.IsNullOrEmpty(bwJobVal))
                     {
                         nBWJobVal = Convert.ToInt32(bwJobVal, System.Globalization.CultureInfo.InvariantCulture);
-                        if (!Enum.IsDefined(typeof(DefaultBWJob), nBWJobVal))
+                        if (!Enum.IsDefined(typeof(EPreviewColorState), nBWJobVal))
                         {
                             r.ErrorCode = GPResult.E_FAIL;
                             r.ErrorMessage = "/GPCONFIG/WEBCONFIGINPUT/GENERAL/PREVIEWCOLORSTATE" + bwJobVal + " value is invalid.";
                             return r;
                         }
-                        configData.GPSettings.DefaultBlackWhiteJob = (DefaultBWJob)nBWJobVal;
+                        configData.GPSettings.DefaultBlackWhiteJob = (EPreviewColorState)nBWJobVal;
                     }
                     else
                     {
-                        configData.GPSettings.DefaultBlackWhiteJob = DefaultBWJob.DefColorJob;
+                        configData.GPSettings.DefaultBlackWhiteJob = EPreviewColorState.eDefault;
                     }
                     r.ErrorCode = GPResult.S_OK;
                 }

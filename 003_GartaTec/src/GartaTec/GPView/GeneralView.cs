@@ -8,7 +8,6 @@ using System;
 using System.Windows.Forms;
 using MIREVO;
 using GartaTec.GPViewController;
-using GartaTec.GPController;
 using GartaTec.GPViewData;
 using GartaTec.Properties;
 using GartaTec.GPData;

@@ -10,7 +10,6 @@ using GartaTec.GPData;
 using GartaTec.GPView;
 using GartaTec.GPViewData;
 using GartaTec.Properties;
-using ZalviDorUtils;
 
 namespace GartaTec.GPViewController
 {

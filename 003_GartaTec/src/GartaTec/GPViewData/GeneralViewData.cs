@@ -4,6 +4,7 @@ using System.Linq;
 using GartaTec.Properties;
 using GartaTec.GPData;
 using MIREVO;
+using GPPreviewCode;
 
 namespace GartaTec.GPViewData
 {
@@ -98,7 +99,7 @@ namespace GartaTec.GPViewData
                 m_GPSettingsData = (GPSETTINGSDATA)gpConfigData.GPSettings.Clone();
                 // False only when the stored job is ForcedBWJob; DefColorJob and DefBWJob both
                 // give true.
-                bDefaultBWPrintingState = (DefaultBWJob.ForcedBWJob != m_GPSettingsData.DefaultBlackWhiteJob);
+                bDefaultBWPrintingState = (EPreviewColorState.eNoColorSupport != m_GPSettingsData.DefaultBlackWhiteJob);
                 m_bIsInitialized = true;
                 gpResult.ErrorCode = GPResult.S_OK;
             }
@@ -177,8 +178,8 @@ namespace GartaTec.GPViewData
                     DisplayWelcomeScreen = gpConfigData.GPSettings.DisplayWCScreenOption;
                     // For DefaultBWPrinting and DefaultBWPrintingState: DefColorJob gives false
                     // and true, DefBWJob gives true and true, ForcedBWJob gives true and false.
-                    DefaultBWPrinting = ((DefaultBWJob.DefColorJob == gpConfigData.GPSettings.DefaultBlackWhiteJob) ? false : true);
-                    DefaultBWPrintingState = ((DefaultBWJob.ForcedBWJob == gpConfigData.GPSettings.DefaultBlackWhiteJob) ? false : true);
+                    DefaultBWPrinting = ((EPreviewColorState.eDefault == gpConfigData.GPSettings.DefaultBlackWhiteJob) ? false : true);
+                    DefaultBWPrintingState = ((EPreviewColorState.eNoColorSupport == gpConfigData.GPSettings.DefaultBlackWhiteJob) ? false : true);
                     HardwareAcceleration = gpConfigData.GPSettings.HardwareAcceleration;
                     WaitOnPrintJob = gpConfigData.GPSettings.WaitOnPrintJob;
                     OptionalSaving = gpConfigData.GPSettings.OptionalSaving;
@@ -195,10 +196,10 @@ namespace GartaTec.GPViewData
                         DisplayWelcomeScreen = gpConfigData.GPSettings.DisplayWCScreenOption;
                     }
                     // A ForcedBWJob in config is applied even over a dirty edit.
-                    if ((false == m_GPSettingsData.DefaultBWPrintingDirtyFlag) || (DefaultBWJob.ForcedBWJob == gpConfigData.GPSettings.DefaultBlackWhiteJob))
+                    if ((false == m_GPSettingsData.DefaultBWPrintingDirtyFlag) || (EPreviewColorState.eNoColorSupport == gpConfigData.GPSettings.DefaultBlackWhiteJob))
                     {
-                        DefaultBWPrinting = ((DefaultBWJob.DefColorJob == gpConfigData.GPSettings.DefaultBlackWhiteJob) ? false : true);
-                        DefaultBWPrintingState = ((DefaultBWJob.ForcedBWJob == gpConfigData.GPSettings.DefaultBlackWhiteJob) ? false : true);
+                        DefaultBWPrinting = ((EPreviewColorState.eDefault == gpConfigData.GPSettings.DefaultBlackWhiteJob) ? false : true);
+                        DefaultBWPrintingState = ((EPreviewColorState.eNoColorSupport == gpConfigData.GPSettings.DefaultBlackWhiteJob) ? false : true);
                     }
                     if (false == m_GPSettingsData.HardwareAccelerationDirtyFlag)
                     {
@@ -378,17 +379,17 @@ namespace GartaTec.GPViewData
         {
             get
             {
-                return ((DefaultBWJob.DefColorJob == m_GPSettingsData.DefaultBlackWhiteJob) ? false : true);
+                return ((EPreviewColorState.eDefault == m_GPSettingsData.DefaultBlackWhiteJob) ? false : true);
             }
             set
             {
                 if (true == value)
                 {
-                    m_GPSettingsData.DefaultBlackWhiteJob = DefaultBWJob.DefBWJob;
+                    m_GPSettingsData.DefaultBlackWhiteJob = EPreviewColorState.eDefaultBlackAndWhite;
                 }
                 else
                 {
-                    m_GPSettingsData.DefaultBlackWhiteJob = DefaultBWJob.DefColorJob;
+                    m_GPSettingsData.DefaultBlackWhiteJob = EPreviewColorState.eDefault;
                 }
                 OnPropertyChanged("DefaultBWPrinting");
             }
