@@ -8,6 +8,7 @@
  */
 #define _GNU_SOURCE
 #include <stdint.h>
+#include <wctype.h>
 #include <unistd.h>
 #include <sys/syscall.h>
 
@@ -41,3 +42,38 @@ int DeleteDC(void *hDC) { return 0; }
 void *GetDC(void *hWnd) { return 0; }
 int ReleaseDC(void *hWnd, void *hDC) { return 0; }
 int GetDeviceCaps(void *hDC, int nIndex) { return 0; }
+
+/* winspool GetPrinterDriverDirectoryW: there is no driver directory here. */
+int GetPrinterDriverDirectoryW(const uint16_t *pName, const uint16_t *pEnvironment, int Level,
+                               uint16_t *pDriverDirectory, int cbBuf, int *pcbNeeded)
+{
+    return 0;
+}
+
+/* user32 windows of other programs: none exists here, so none is found or reached. */
+void *FindWindowW(const uint16_t *lpClassName, const uint16_t *lpWindowName) { return 0; }
+int PostMessageW(void *hWnd, uint32_t Msg, uintptr_t wParam, uintptr_t lParam) { return 0; }
+void *GetForegroundWindow(void) { return 0; }
+uint32_t GetWindowThreadProcessId(void *hWnd, uint32_t *lpdwProcessId)
+{
+    if (lpdwProcessId)
+        *lpdwProcessId = 0;
+    return 0;
+}
+int AttachThreadInput(uint32_t idAttach, uint32_t idAttachTo, int fAttach) { return 0; }
+int SetForegroundWindow(void *hWnd) { return 0; }
+void *SetFocus(void *hWnd) { return 0; }
+
+/* kernel32 lstrcmpiW: case-insensitive comparison of two UTF-16 strings. */
+int lstrcmpiW(const uint16_t *lpString1, const uint16_t *lpString2)
+{
+    if (!lpString1 || !lpString2)
+        return lpString1 ? 1 : (lpString2 ? -1 : 0);
+    for (;; lpString1++, lpString2++) {
+        wint_t c1 = towlower(*lpString1), c2 = towlower(*lpString2);
+        if (c1 != c2)
+            return c1 < c2 ? -1 : 1;
+        if (!c1)
+            return 0;
+    }
+}

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace MIREVO
 {
@@ -25,5 +26,36 @@ namespace MIREVO
         [DllImport("winspool.drv", CharSet = CharSet.Unicode, EntryPoint = "DeviceCapabilitiesW", SetLastError = true)]
         public static extern int DeviceCapabilities(string strDevice, string strPort, DeviceCapabilitiesFlags fwCapability,
                                                     IntPtr pOutput, IntPtr pDevMode);
+
+        [DllImport("winspool.drv", CharSet = CharSet.Unicode, EntryPoint = "GetPrinterDriverDirectoryW", SetLastError = true)]
+        public static extern bool GetPrinterDriverDirectory(string strServerName, string strEnvironment, int nLevel,
+                                                            StringBuilder sbDriverDirectory, int cbBuf, ref int pcbNeeded);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode, EntryPoint = "FindWindowW", SetLastError = true)]
+        public static extern IntPtr FindWindow(string strClassName, string strWindowName);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode, EntryPoint = "PostMessageW", SetLastError = true)]
+        public static extern bool PostMessage(IntPtr hWnd, uint unMsg, UIntPtr wParam, UIntPtr lParam);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetForegroundWindow();
+
+        [DllImport("user32.dll")]
+        public static extern int GetWindowThreadProcessId(HandleRef hWnd, out int nProcessId);
+
+        [DllImport("kernel32.dll")]
+        public static extern uint GetCurrentThreadId();
+
+        [DllImport("user32.dll")]
+        public static extern bool AttachThreadInput(uint idAttach, uint idAttachTo, bool fAttach);
+
+        [DllImport("user32.dll")]
+        public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr SetFocus(IntPtr hWnd);
+
+        [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
+        public static extern int lstrcmpiW(string strString1, string strString2);
     }
 }
