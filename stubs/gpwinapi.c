@@ -50,9 +50,13 @@ int GetPrinterDriverDirectoryW(const uint16_t *pName, const uint16_t *pEnvironme
     return 0;
 }
 
+/* winspool SetDefaultPrinterW: there is no such printer here. */
+int SetDefaultPrinterW(const uint16_t *pszPrinter) { return 0; }
+
 /* user32 windows of other programs: none exists here, so none is found or reached. */
 void *FindWindowW(const uint16_t *lpClassName, const uint16_t *lpWindowName) { return 0; }
 int PostMessageW(void *hWnd, uint32_t Msg, uintptr_t wParam, uintptr_t lParam) { return 0; }
+intptr_t SendMessageW(void *hWnd, uint32_t Msg, uintptr_t wParam, intptr_t lParam) { return 0; }
 void *GetForegroundWindow(void) { return 0; }
 uint32_t GetWindowThreadProcessId(void *hWnd, uint32_t *lpdwProcessId)
 {

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using MIREVO;
 using SolviTec;
@@ -21,9 +22,13 @@ namespace Tests
                 {
                     if (null == _strGPFolder)
                     {
+                        // The log is named before anything logs: the logger takes its file at its
+                        // first write. Its folder is the one the setup makes.
+                        string strLogFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ZalviDor", "Logs");
+                        Directory.CreateDirectory(strLogFolder);
+                        GPLogger.LogFileName = Path.Combine(strLogFolder, "Tests.elr");
                         GPSetup.Installer.Main(new string[0]);
                         GPInfo.GetGPFolder(out _strGPFolder);
-                        GPLogger.LogFileName = LogFile;
                     }
                     return _strGPFolder;
                 }

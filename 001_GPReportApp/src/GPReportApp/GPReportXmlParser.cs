@@ -628,7 +628,7 @@ namespace GPReportApp
             return gpResResult;
         }
 
-        private GPResult FormatPrinterName(ref string strPrinterName)
+        public static GPResult FormatPrinterName(ref string strPrinterName)
         {
             GPResult gpResResult = new GPResult();
 

@@ -127,5 +127,13 @@ namespace GartaTec
             }
             return gpResult;
         }
+
+        /// <summary>
+        /// Shows a network printer "\\srv\lp" as lp, the network-printer text, then srv.
+        /// </summary>
+        public static GPResult FormatPrinterName(ref string strPrinterName)
+        {
+            return GPReportApp.GPReportXmlParser.FormatPrinterName(ref strPrinterName);
+        }
     }
 }

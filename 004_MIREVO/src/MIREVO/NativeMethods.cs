@@ -37,6 +37,12 @@ namespace MIREVO
         [DllImport("user32.dll", CharSet = CharSet.Unicode, EntryPoint = "PostMessageW", SetLastError = true)]
         public static extern bool PostMessage(IntPtr hWnd, uint unMsg, UIntPtr wParam, UIntPtr lParam);
 
+        [DllImport("user32.dll", CharSet = CharSet.Unicode, EntryPoint = "SendMessageW")]
+        public static extern IntPtr SendMessage(IntPtr hWnd, uint unMsg, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("winspool.drv", CharSet = CharSet.Unicode, EntryPoint = "SetDefaultPrinterW", SetLastError = true)]
+        public static extern bool SetDefaultPrinter(string strPrinterName);
+
         [DllImport("user32.dll")]
         public static extern IntPtr GetForegroundWindow();
 

@@ -12,7 +12,7 @@ namespace SolviTec
     /// Static helpers that wrap printer-capability lookups; each returns a GPResult and turns any
     /// exception into E_EXCEPTION instead of throwing.
     /// </summary>
-    class GPPrinterCapReader
+    public class GPPrinterCapReader
     {
         /// <summary>
         /// Private constructor keeps the class from being instantiated, since every member is

@@ -437,16 +437,13 @@ namespace GartaTec.GPData
                 // return false, and the method fails instead of growing the buffer.
                 StringBuilder sbXPSdrvPath = new StringBuilder(200);
                 int sizeNeeded = 0;
-                if (!NativeMethods.GetPrinterDriverDirectory(string.Empty, string.Empty, 1, sbXPSdrvPath, sbXPSdrvPath.Capacity, ref sizeNeeded))
-                {
-                    r.ErrorCode = GPResult.E_FAIL;
-                    r.ErrorMessage = "NativeMethods_GetPrinterDriverDirectory(...) failed.";
-                    return r;
-                }
+                // Without a printer driver directory (no spooler) the driver versions stay empty,
+                // as for an absent file; the preview version is still shown.
+                bool bDriverDirectory = NativeMethods.GetPrinterDriverDirectory(string.Empty, string.Empty, 1, sbXPSdrvPath, sbXPSdrvPath.Capacity, ref sizeNeeded);
                 // Driver files are searched in the "3" subfolder of the printer driver directory.
                 // A file that is absent there leaves that version empty but still returns S_OK.
                 sbXPSdrvPath.Append("\\3\\");
-                if (string.IsNullOrEmpty(AboutData.XPSDRVVersion))
+                if (bDriverDirectory && string.IsNullOrEmpty(AboutData.XPSDRVVersion))
                 {
                     // Only the first match is used; with a plain file name as the pattern there is
                     // at most one in a single directory.
@@ -458,7 +455,7 @@ namespace GartaTec.GPData
                         AboutData.XPSDRVVersion = PSDRVInfo.ProductVersion;
                     }
                 }
-                if (string.IsNullOrEmpty(AboutData.DriverVersion))
+                if (bDriverDirectory && string.IsNullOrEmpty(AboutData.DriverVersion))
                 {
                     string[] DriverFilePath = Directory.GetFiles(sbXPSdrvPath.ToString(), "GPDRUI01.dll");
                     if (0 < DriverFilePath.Length)

@@ -19,6 +19,7 @@ namespace GartaTec.GPView
 	{
 		private const string GP_HOME_URL_TEXT = "http://www.vendor-home.example/partner";
 		private static AboutView aboutView;
+        public const ushort ViewID = 101;
 
         /// <summary>
         ///  For Singleton implementation we need to have Access to Singleton class.

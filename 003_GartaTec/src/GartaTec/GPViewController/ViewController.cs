@@ -1314,15 +1314,17 @@ namespace GartaTec.GPViewController
                 rr.Width -= 4;
                 rr.X += 2;
 
-                // The selected row and the hovered row both get the accent text colour.
-                if (m_npreviousIndex == e.Item.Index || m_nHoverItem == e.Item.Index)
+                // The selected row and the hovered row both get the accent text colour. A colour
+                // is set only when it changes: each set redraws the item, which calls this again.
+                Color foreColor = (m_npreviousIndex == e.Item.Index || m_nHoverItem == e.Item.Index)
+                                  ? Color.FromArgb(0, 157, 219) : System.Drawing.SystemColors.WindowText;
+                if (e.Item.ForeColor != foreColor)
                 {
-                    e.Item.ForeColor = Color.FromArgb(0, 157, 219);
-                    e.Item.BackColor = System.Drawing.SystemColors.Window;
+                    e.Item.ForeColor = foreColor;
                 }
-                else
+                if (foreColor != System.Drawing.SystemColors.WindowText && e.Item.BackColor != System.Drawing.SystemColors.Window)
                 {
-                    e.Item.ForeColor = System.Drawing.SystemColors.WindowText;
+                    e.Item.BackColor = System.Drawing.SystemColors.Window;
                 }
 
                 e.DrawText(TextFormatFlags.VerticalCenter | TextFormatFlags.LeftAndRightPadding);
@@ -1412,6 +1414,13 @@ namespace GartaTec.GPViewController
                     // WM_CLOSE is not passed to the base procedure, so the close button hides the
                     // form and asks for shutdown instead of destroying it.
                     case (uint)WindowsMessage.WM_CLOSE:
+                        // Once hidden, the form is shutting down: a WM_CLOSE sent by
+                        // Application.Exit itself (Mono's does) closes it.
+                        if (!this.Visible)
+                        {
+                            base.WndProc(ref msg);
+                            break;
+                        }
                         hr = OnCloseUI();
                         if (GPResult.FAILED(hr))
                         {
@@ -1888,9 +1897,9 @@ namespace GartaTec.GPViewController
                 // found by class name and a title suffixed with the user SID.
                 if (m_ReqListenerWND == null)
                 {
-                    // look for GP_CONFIGAPP_CLASS
+                    // look for the listener window by its title (ReqListnerWND has WinForms' class)
                     string szWindowTitle = "GP_CONFIGAPP_TITLE_" + ConfigApp.UserSID;
-                    IntPtr pWnd = NativeMethods.FindWindow("GP_CONFIGAPP_CLASS", szWindowTitle);
+                    IntPtr pWnd = NativeMethods.FindWindow(null, szWindowTitle);
                     // No resident instance is running, which is a normal case, so the result stays
                     // S_OK.
                     if (IntPtr.Zero == pWnd)
