@@ -1,4 +1,6 @@
 using System.Linq;
+using GPPreviewCode;
+using Microsoft.Win32;
 using GartaTec;
 using GartaTec.GPData;
 using MIREVO;
@@ -36,6 +38,61 @@ namespace Tests
             Assert.False(mono.ColorCapable || mono.DuplexCapable);
             Assert.Contains(printers, p => p.strPUN == configData.PrinterData.strDefaultPUN);
             Assert.False(string.IsNullOrEmpty(configData.AboutData.PreviewVersion));
+        }
+
+        [Fact]
+        public void SavedSettingsAreReadBackWhenTheWindowReopens()
+        {
+            ConfigDataRW configDataRW;
+            GPConfigData configData = LoadSettings(out configDataRW);
+
+            // C2, C3: another target printer; the colour printer overridden to black and white.
+            PrinterInfoExt colour = configData.PrinterData.PrinterInfoList.Single(p => "Office Colour" == p.FormattedPrinterName);
+            PrinterInfoExt mono = configData.PrinterData.PrinterInfoList.Single(p => p != colour);
+            configData.PrinterData.strDefaultPUN = mono.strPUN;
+            configData.PrinterData.DefaultPrnDirtyFlag = true;
+            colour.ColorCapable = false;
+            colour.SetColorMaskBit(true);
+            colour.bDirtyFlag = true;
+            // C4, C5, C6
+            configData.GPSettings.DefaultBlackWhiteJob = EPreviewColorState.eDefaultBlackAndWhite;
+            configData.GPSettings.DefaultBWPrintingDirtyFlag = true;
+            configData.GPSettings.DisplayWCScreenOption = EDisplayWelcomeScreenOption.Always;
+            configData.GPSettings.DisplayWelcomeScreenDirtyFlag = true;
+            configData.GPSettings.HardwareAcceleration = true;
+            configData.GPSettings.HardwareAccelerationDirtyFlag = true;
+            Assert.False(GPResult.FAILED(configDataRW.Set()));
+
+            GPConfigData reopened = LoadSettings(out configDataRW);
+            Assert.Equal(mono.strPUN, reopened.PrinterData.strDefaultPUN);
+            PrinterInfoExt colourAgain = reopened.PrinterData.PrinterInfoList.Single(p => p.strPUN == colour.strPUN);
+            Assert.False(colourAgain.ColorCapable);
+            Assert.Equal(PrinterInfoExt.USE_COLORINFO, colourAgain.byMask & PrinterInfoExt.USE_COLORINFO);
+            Assert.Equal(EPreviewColorState.eDefaultBlackAndWhite, reopened.GPSettings.DefaultBlackWhiteJob);
+            Assert.Equal(EDisplayWelcomeScreenOption.Always, reopened.GPSettings.DisplayWCScreenOption);
+            Assert.True(reopened.GPSettings.HardwareAcceleration);
+
+            // The preview reads the same file.
+            GPConfigXMLReader previewReader;
+            Assert.False(GPResult.FAILED(GPConfigXMLReader.CreateInstance(out previewReader)));
+            Assert.Equal(EPreviewColorState.eDefaultBlackAndWhite, previewReader.PreviewColorState);
+            Assert.True(previewReader.IsHWAccelerationDisabled);
+
+            // C7: the hidden warnings come back.
+            using (RegistryKey userKey = Registry.CurrentUser.CreateSubKey(@"Software\ZalviDor"))
+            {
+                userKey.SetValue("SuppressClosePreview", 1, RegistryValueKind.DWord);
+            }
+            Assert.False(GPResult.FAILED(configDataRW.ResetErrorAndWarnings()));
+            using (RegistryKey userKey = Registry.CurrentUser.OpenSubKey(@"Software\ZalviDor"))
+            {
+                Assert.Equal(0, userKey.GetValue("SuppressClosePreview"));
+            }
+
+            colourAgain.ColorCapable = true;
+            colourAgain.SetColorMaskBit(false);
+            colourAgain.bDirtyFlag = true;
+            Assert.False(GPResult.FAILED(configDataRW.Set()));
         }
 
         [Fact]
