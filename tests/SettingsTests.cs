@@ -1,4 +1,8 @@
+using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using GPPreviewCode;
 using Microsoft.Win32;
 using GartaTec;
@@ -93,6 +97,29 @@ namespace Tests
             colourAgain.SetColorMaskBit(false);
             colourAgain.bDirtyFlag = true;
             Assert.False(GPResult.FAILED(configDataRW.Set()));
+        }
+
+        [Fact]
+        public void InstallModeRecreatesABrokenConfigFileAndEnds()
+        {
+            string strUserSID;
+            SysInfo.GetProcessUserSID(out strUserSID);
+            string strConfigFile = Path.Combine(Machine.GPFolder, "Users", strUserSID, "Config", "XGPConfig.XML");
+            Directory.CreateDirectory(Path.GetDirectoryName(strConfigFile));
+            File.WriteAllText(strConfigFile, "<GPCONFIG>broken");
+
+            // gpcnfg01.exe /install, as the installer starts it (here under Mono).
+            ProcessStartInfo startInfo = new ProcessStartInfo("mono", "\"" + SysInfo.ResolvePath("gpcnfg01.exe") + "\" /install");
+            startInfo.UseShellExecute = false;
+            using (Process configApp = Process.Start(startInfo))
+            {
+                Assert.True(configApp.WaitForExit(60000));
+                Assert.Equal(0, configApp.ExitCode);
+            }
+
+            XmlDocument config = new XmlDocument();
+            config.Load(strConfigFile);
+            Assert.Equal("0", config.SelectSingleNode("/GPCONFIG/WEBCONFIGINPUT/GENERAL/PREVIEWCOLORSTATE").InnerText);
         }
 
         [Fact]

@@ -80,7 +80,12 @@ namespace GartaTec
             {
                 return 1;
             }
-            Application.Run();
+            // Only the window and the printer-change listener wait for messages; the other modes
+            // are done when Process returns.
+            if (0 != ((ApplicationMode.eUI | ApplicationMode.eConfig) & AppMode))
+            {
+                Application.Run();
+            }
             return 0;
         }
 
