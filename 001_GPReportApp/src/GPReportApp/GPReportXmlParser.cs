@@ -1510,7 +1510,7 @@ namespace GPReportApp
                                 // C node: sheet cost; colour ink cost per side; black-and-white
                                 // ink cost per side. Each is a decimal read with the invariant
                                 // culture, so the separator is always '.'.
-                                strPath = "s*(?<sheetCost>\\d+(\\.\\d+)?)\\s*;\\s*(?<colorInkCost>\\d+(\\.\\d+)?)\\s*;\\s*(?<bwInkCost>\\d+(\\.\\d+)?)\\s*";
+                                strPath = "\\s*(?<sheetCost>\\d+(\\.\\d+)?)\\s*;\\s*(?<colorInkCost>\\d+(\\.\\d+)?)\\s*;\\s*(?<bwInkCost>\\d+(\\.\\d+)?)\\s*";
                                 gpGroupingMatch = Regex.Match(gpXPathNodeIterator.Current.Value, strPath);
                                 if (!gpGroupingMatch.Success)
                                 {
@@ -1651,7 +1651,7 @@ namespace GPReportApp
                         if(!GPResult.FAILED(GetIterator(iterator, "Y", out gpXPathNodeIterator)))
                         {
                             gpXPathNodeIterator.MoveNext();
-                            strPath = "s*(?<sheetCost>\\d+(\\.\\d+)?)\\s*;\\s*(?<colorInkCost>\\d+(\\.\\d+)?)\\s*;\\s*(?<bwInkCost>\\d+(\\.\\d+)?)\\s*";
+                            strPath = "\\s*(?<sheetCost>\\d+(\\.\\d+)?)\\s*;\\s*(?<colorInkCost>\\d+(\\.\\d+)?)\\s*;\\s*(?<bwInkCost>\\d+(\\.\\d+)?)\\s*";
                             gpGroupingMatch = Regex.Match(gpXPathNodeIterator.Current.Value, strPath);
                             if (!gpGroupingMatch.Success)
                             {

@@ -67,8 +67,8 @@ namespace GPReportApp
                 this.datePicker.txtStartDate.Text = DateTime.Today.ToShortDateString();
                 this.datePicker.txtEndDate.Text = DateTime.Today.ToShortDateString();
 
-                // Index 6 is the All Dates entry, the same index ShowReport checks for.
-                this.datePicker.quickSelectionCombo.SelectedIndex = 6;
+                // The All Dates entry, the same index ShowReport checks for.
+                this.datePicker.quickSelectionCombo.SelectedIndex = (int)GPUserControls.EDatePickerQuickPick.All_Dates;
                 this.datePicker.txtStartDate.IsEnabled = false;
                 this.datePicker.txtEndDate.IsEnabled = false;
                 this.datePicker.goButton.IsEnabled = false;
@@ -434,7 +434,7 @@ namespace GPReportApp
             try
             {
                 // 'All Dates' option selected
-                if (6 == this.datePicker.quickSelectionCombo.SelectedIndex)
+                if ((int)GPUserControls.EDatePickerQuickPick.All_Dates == this.datePicker.quickSelectionCombo.SelectedIndex)
                 {
                     // For All Dates the range is recomputed from the full data set and written
                     // into the boxes before fetching.

@@ -562,7 +562,7 @@ namespace GPUserControls
             this.m_calendar.Focus();
         }
         #endregion
-        void GPDatePicker_Loaded(object sender, RoutedEventArgs e)
+        public void GPDatePicker_Loaded(object sender, RoutedEventArgs e)
         {
             UpdateAllTextBoxes();
             // Go starts disabled until an edit or quick pick enables it, even though the initial
@@ -573,25 +573,25 @@ namespace GPUserControls
         //get date from calendar and update textboxes with dates
         void m_calendar_SelectedDatesChanged(object sender, SelectionChangedEventArgs e)
         {
-            Microsoft.Windows.Controls.Calendar cal = (Microsoft.Windows.Controls.Calendar)sender;
+            System.Windows.Controls.Calendar cal = (System.Windows.Controls.Calendar)sender;
             if (cal.SelectedDates.Count > 0)
             {
                 // get the start/end dates regardless of the direction the calendar was swiped
                 DateTime start = cal.SelectedDates[0];
                 // A drag can run in either direction, so the first and last selected items are not
-                // ordered. MinimumDate and MaximumDate give the real bounds.
+                // ordered. The smallest and largest dates give the real bounds.
                 DateTime end = cal.SelectedDates[cal.SelectedDates.Count - 1];
-                if (cal.SelectedDates.MinimumDate != null)
+                if (cal.SelectedDates.Cast<DateTime?>().Min() != null)
                 {
-                    start = (DateTime)cal.SelectedDates.MinimumDate;
+                    start = (DateTime)cal.SelectedDates.Cast<DateTime?>().Min();
                 }
                 else
                 {
                     return;
                 }
-                if (cal.SelectedDates.MaximumDate != null)
+                if (cal.SelectedDates.Cast<DateTime?>().Max() != null)
                 {
-                    end = (DateTime)cal.SelectedDates.MaximumDate;
+                    end = (DateTime)cal.SelectedDates.Cast<DateTime?>().Max();
                 }
                 else
                 {

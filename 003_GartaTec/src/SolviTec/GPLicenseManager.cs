@@ -278,7 +278,7 @@ namespace SolviTec
                             else
                             {
                                 int nSize = (int)gpLicenseInfo.PrevUIDCount * sizeof(uint);
-                                ptrLicenseInfo = (IntPtr)(ptrLicenseInfo.ToInt32() + Marshal.SizeOf(gpLicenseInfo));
+                                ptrLicenseInfo = (IntPtr)(ptrLicenseInfo.ToInt64() + Marshal.SizeOf(gpLicenseInfo));
                                 unPrevUniqueArray = new uint[gpLicenseInfo.PrevUIDCount];
                                 unmanagedPrevUnique = GCHandle.Alloc(unPrevUniqueArray, GCHandleType.Pinned);
 
@@ -388,7 +388,7 @@ namespace SolviTec
                         }
                         else
                         {
-                            ptrLicenseInfo = (IntPtr)(ptrLicenseInfo.ToInt32() + nLicenseStructSize);
+                            ptrLicenseInfo = (IntPtr)(ptrLicenseInfo.ToInt64() + nLicenseStructSize);
                             unmanagedPrevUnique = GCHandle.Alloc(unPrevUniqueArray, GCHandleType.Pinned);
                             if (!unmanagedPrevUnique.IsAllocated)
                             {
