@@ -123,6 +123,21 @@ namespace Tests
         }
 
         [Fact]
+        public void LicenceCheckRefusesWithoutLicenceData()
+        {
+            // As the licence view (C9) reads it: GPLicenseRW.Get, through the settings' load.
+            ConfigDataRW configDataRW;
+            GPConfigData configData = LoadSettings(out configDataRW);
+            Assert.True(GPLicenseRW.LicenseKeyAbsent);
+            Assert.False(configData.GPLicenseInfo.LicenseExist);
+
+            // As the report and preview programs check at their start.
+            GPLicenseManager.DeleteInstance();
+            GPLicenseManager licenseManager;
+            Assert.True(GPResult.FAILED(GPLicenseManager.CreateInstance(out licenseManager)));
+        }
+
+        [Fact]
         public void CommandLineSetsTheViewOrTheMode()
         {
             Assert.NotNull(Machine.GPFolder);

@@ -22,6 +22,16 @@ namespace SolviTec
     }
 
     /// <summary>
+    /// A printer's colour label (PrinterInfo.ColorId), as the report's top-printers list shows it.
+    /// </summary>
+    public enum EColorID : uint
+    {
+        Red = 0,
+        Yellow = 1,
+        Green = 2
+    }
+
+    /// <summary>
     /// Colour label and print costs given to a newly added printer.
     /// </summary>
     public class DefaultPrinterInfo

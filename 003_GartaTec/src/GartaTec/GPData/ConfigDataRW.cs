@@ -208,6 +208,13 @@ namespace GartaTec.GPData
                             }
                             else
                             {
+                                // The licence key entered in the licence view, checked by
+                                // GPLicenseManager (nothing is done unless it changed).
+                                bool bSetAsAdmin;
+                                if (GPResult.FAILED(_ErrorCode = new GPLicenseRW().Set(m_ConfigData, out bSetAsAdmin)))
+                                {
+                                    _ErrorCode.ErrorMessage = "GPLicenseRW::Set(...) failed.";
+                                }
                                 //Everything went off well. Release the Mutex.
                                 if (DataMutexOwner == true)
                                 {
@@ -435,6 +442,8 @@ namespace GartaTec.GPData
                         }
                         else
                         {
+                            // The licence state for the licence view; no licence data is S_FALSE.
+                            GPLicenseRW.Get(m_ConfigData);
                             _ErrorCode.ErrorCode = GPResult.S_OK;
                         }
                     }
@@ -508,6 +517,20 @@ namespace GartaTec.GPData
             }
 
             return _ErrorCode;
+        }
+
+        /// <summary>
+        /// Checks a licence key as the licence view's Validate asks (GPLicenseRW).
+        /// </summary>
+        public GPResult ValidateLicense(string strLicense, out bool bIsLicenseValid, out string strLicenseType,
+                                        out string strLicenseExpiry, out bool bIsLicenseAcceptable)
+        {
+            return GPLicenseRW.ValidateLicense(strLicense, out bIsLicenseValid, out strLicenseType, out strLicenseExpiry, out bIsLicenseAcceptable);
+        }
+
+        public GPResult RemoveLicense()
+        {
+            return GPLicenseRW.RemoveExistingLicense(m_ConfigData);
         }
 
         /// <summary>

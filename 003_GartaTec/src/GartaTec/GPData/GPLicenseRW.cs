@@ -77,7 +77,7 @@ namespace GartaTec.GPData
                         // that wraps when cast to uint.
                         configData.GPLicenseInfo.RemainingDays = (uint)(dtExpiredTime.Subtract(DateTime.Today)).Days;
 
-                        if (configData.GPLicenseInfo.LicenseState == GPLicenseManager.RegistrationState.STATE_OK)
+                        if (configData.GPLicenseInfo.LicenseState == SolviTec.ELicenseState.Trial)
                             configData.GPLicenseInfo.Expiry = dtExpiredTime.ToLongDateString();
                         else
                         {

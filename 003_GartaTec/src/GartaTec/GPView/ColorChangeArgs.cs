@@ -5,13 +5,14 @@ using SolviTec;
 
 namespace GartaTec.GPView
 {
-    using GPModel;
     using GartaTec.GPViewController;
 
     /// <summary>
     /// Event data naming the colour that changed; the identifier can be replaced after construction
     /// through the setter.
     /// </summary>
+    public delegate void ColorChangedHandler(object sender, ColorChangeArgs e);
+
     public class ColorChangeArgs : EventArgs
     {
         private SolviTec.EColorID colorID;

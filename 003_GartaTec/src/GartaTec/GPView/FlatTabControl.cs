@@ -99,7 +99,7 @@ namespace GartaTec.GPView
             Rectangle r = this.ClientRectangle;
             Rectangle r2 = this.DisplayRectangle;
 
-            Brush brush = new SolidBrush(System.Windows.Forms.SystemColors.Window);
+            Brush brush = new SolidBrush(System.Drawing.SystemColors.Window);
 
             g.FillRectangle(brush, r);
             g.FillRectangle(brush, r2);

@@ -55,6 +55,8 @@ namespace GartaTec.GPView
         /// Created on first access and then shared. ReleaseInstance drops the reference so the next
         /// access builds a new view with new controls.
         /// </summary>
+        public const ushort ViewID = 103;
+
         public static LicenseView GetInstance
         {
             get
@@ -2802,14 +2804,14 @@ namespace GartaTec.GPView
                     }
 
 
-                    // Only Expired and Evaluation set the validity text. Other states leave the
+                    // Only Expired and Trial set the validity text. Other states leave the
                     // label as it was.
                     if (SolviTec.ELicenseState.Expired == m_LicenseViewData.LicenseState)
                     {
                         m_lblValidity.Text = Properties.GPStringResource.IDS_LICENSEDIALOG_TEXT_EXPIRY_MSG;
 
                     }
-                    else if (SolviTec.ELicenseState.Evaluation == m_LicenseViewData.LicenseState)
+                    else if (SolviTec.ELicenseState.Trial == m_LicenseViewData.LicenseState)
                     {
                         // For example, 12 remaining days gives "12 " followed by the buy-now text.
                         m_lblValidity.Text = string.Format("{0} {1}", m_LicenseViewData.RemainingDays, Properties.GPStringResource.IDS_BUYNOW_TEXT);

@@ -80,6 +80,11 @@ namespace GartaTec.GPView
         public virtual GPResult OnRefresh(bool bRefreshFromCore) { return new GPResult("", GPResult.S_FALSE); }
 
         /// <summary>
+        /// Refresh asked for the parts named by the unView bits.
+        /// </summary>
+        public virtual GPResult OnRefresh(bool bRefreshFromCore, ushort unView) { return new GPResult("", GPResult.S_FALSE); }
+
+        /// <summary>
         /// Called with the GartaTec main window gets focused. so that
         /// the tab can refresh data from the core.
         /// </summary>

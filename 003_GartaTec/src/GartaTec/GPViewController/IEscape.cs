@@ -31,7 +31,8 @@ namespace GartaTec.GPViewController
     public enum EGPViews
     {
         eGeneralView,
-        eAboutView
+        eAboutView,
+        eLicenseView
     }
 
     public struct TabsData

@@ -26,6 +26,18 @@ namespace GartaTec.GPViewController
         public const UInt16 ViewControllerID = 1001;
 
         /// <summary>
+        /// Escape handler ids a view reports a result to.
+        /// </summary>
+        public static class EscapeResult
+        {
+            /// <summary>
+            /// The licence view itself: GPLicenseManager has already told the service dialog,
+            /// so nothing else acts on a removed licence.
+            /// </summary>
+            public const int RemoveLicense = LicenseView.ViewID;
+        }
+
+        /// <summary>
         /// Design size that ScaleX and ScaleY scale against.
         /// </summary>
         private const Int32 WindowWidth = 800;
@@ -234,11 +246,12 @@ namespace GartaTec.GPViewController
                 if (GPResult.FAILED(hr))
                     return hr;
 
-                // PreviousViewName was just set by TabSelection, so the item with that name is
-                // expected to exist; selecting it raises ItemSelectionChanged, which finds the
-                // name unchanged and returns.
+                // PreviousViewName was just set by TabSelection; selecting its item raises
+                // ItemSelectionChanged, which finds the name unchanged and returns. The licence
+                // view has no item.
                 ListViewItem li = m_lvOptions.FindItemWithText(PreviousViewName);
-                li.Selected = true;
+                if (null != li)
+                    li.Selected = true;
 
                 hr = SetForegroundConfigAppWindow();
                 if (GPResult.FAILED(hr))
@@ -290,6 +303,19 @@ namespace GartaTec.GPViewController
                             SettingsTabs[(int)EGPViews.eAboutView].m_SettingsView.Activate();
                             pn_Container.Controls.Add((Control)SettingsTabs[(int)EGPViews.eAboutView].m_SettingsView);
                             PreviousViewName = SettingsTabs[(int)EGPViews.eAboutView].m_SettingsView.ViewName;
+                        }
+                        break;
+                    // The licence view, opened as "@103" (the report program does so when the
+                    // licence has expired); it has no entry in the list.
+                    case LicenseView.ViewID:
+                        {
+                            hr = CreateLicenseView();
+
+                            if (GPResult.FAILED(hr))
+                                return hr;
+                            SettingsTabs[(int)EGPViews.eLicenseView].m_SettingsView.Activate();
+                            pn_Container.Controls.Add((Control)SettingsTabs[(int)EGPViews.eLicenseView].m_SettingsView);
+                            PreviousViewName = SettingsTabs[(int)EGPViews.eLicenseView].m_SettingsView.ViewName;
                         }
                         break;
                     default:
@@ -2300,6 +2326,26 @@ namespace GartaTec.GPViewController
             {
                 hr.ErrorCode = GPResult.E_FAIL;
                 hr.ErrorMessage = "CreateGeneralView() - " + ex.ToString();
+            }
+            return hr;
+        }
+
+        private GPResult CreateLicenseView()
+        {
+            GPResult hr = new GPResult();
+            try
+            {
+                pn_Container.Controls.Clear();
+                SettingsTabs[(int)EGPViews.eLicenseView].m_SettingsView = LicenseView.GetInstance;
+                SettingsTabs[(int)EGPViews.eLicenseView].m_ViewData = LicenseViewData.GetInstance;
+                SettingsTabs[(int)EGPViews.eLicenseView].m_ViewData.Init(this.m_ConfigDataRW);
+                SettingsTabs[(int)EGPViews.eLicenseView].m_SettingsView.Init(SettingsTabs[(int)EGPViews.eLicenseView].m_ViewData, this);
+                hr.ErrorCode = GPResult.S_OK;
+            }
+            catch (Exception ex)
+            {
+                hr.ErrorCode = GPResult.E_FAIL;
+                hr.ErrorMessage = "CreateLicenseView() - " + ex.ToString();
             }
             return hr;
         }

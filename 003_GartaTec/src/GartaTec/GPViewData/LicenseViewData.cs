@@ -80,7 +80,7 @@ namespace GartaTec.GPViewData
         }
         public override int GetID()
         {
-            return 105;
+            return 103;
         }
         public override GPResult OnOk()
         {

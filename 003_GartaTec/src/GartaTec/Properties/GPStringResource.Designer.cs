@@ -107,6 +107,24 @@ namespace GartaTec.Properties {
             }
         }
         
+        internal static string IDS_BUYNOW_BUTTON_TEXT {
+            get {
+                return ResourceManager.GetString("IDS_BUYNOW_BUTTON_TEXT", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_BUYNOW_TEXT {
+            get {
+                return ResourceManager.GetString("IDS_BUYNOW_TEXT", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_URL_BUYNOW {
+            get {
+                return ResourceManager.GetString("IDS_URL_BUYNOW", resourceCulture);
+            }
+        }
+        
         internal static string IDS_BWCOST_HEADER_TEXT {
             get {
                 return ResourceManager.GetString("IDS_BWCOST_HEADER_TEXT", resourceCulture);
