@@ -74,6 +74,10 @@ namespace GartaTec.GPData
         public List<PrinterInfoExt> PrinterInfoList = new List<PrinterInfoExt>();
         public string strDefaultPUN = string.Empty;
         public bool DefaultPrnDirtyFlag;
+        /// <summary>
+        /// Costs given to a newly added printer (the old printers tab edits them).
+        /// </summary>
+        public DEFAULTFORNEWPRINTER DefaultForNewPrinter = new DEFAULTFORNEWPRINTER();
 
         public object Clone()
         {
@@ -81,6 +85,16 @@ namespace GartaTec.GPData
             printerData.PrinterInfoList = new List<PrinterInfoExt>(PrinterInfoList);
             return printerData;
         }
+    }
+
+    public class DEFAULTFORNEWPRINTER
+    {
+        public double SheetCost { get; set; }
+        public double ColorInkCost { get; set; }
+        public double BWInkCost { get; set; }
+        public bool SheetCostDirtyFlag;
+        public bool ColorInkCostDirtyFlag;
+        public bool BWInkCostDirtyFlag;
     }
 
     /// <summary>
@@ -120,6 +134,15 @@ namespace GartaTec.GPData
         public string PrinterName
         {
             get { return strPrinterName; }
+        }
+
+        /// <summary>
+        /// Not a grid column (the old printers tab reads it).
+        /// </summary>
+        [System.ComponentModel.Browsable(false)]
+        public bool FilePrinter
+        {
+            get { return bFilePrinter; }
         }
 
         /// <summary>

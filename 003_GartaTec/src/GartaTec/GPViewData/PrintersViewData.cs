@@ -91,6 +91,14 @@ namespace GartaTec.GPViewData
                 }
             }
         }
+        /// <summary>
+        /// The caption of the page-cost column on the old printers tab.
+        /// </summary>
+        public string PageCostText
+        {
+            get { return GPStringResource.IDS_PRINTERPAGECOST; }
+        }
+
         public string DefaultPrinterName
         {
             // Empty string when no entry matches the default unique name. With duplicate unique
