@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Documents;
+using System.Windows.Media;
+using MIREVO;
+
+namespace TalriVo
+{
+    /// <summary>
+    /// Draws, over the page view, the rubber band the user drags (the tracker) and the outlines
+    /// of the page elements it selected. Element outlines come in fixed-page units and are
+    /// scaled to the page view's size; when the view is resized they are scaled along.
+    /// </summary>
+    public class RubberbandAdorner : Adorner
+    {
+        private static readonly Brush TrackerBrush = Freeze(new SolidColorBrush(Color.FromArgb(0x30, 0x00, 0x9D, 0xDB)));
+        private static readonly Pen OutlinePen = Freeze(new Pen(new SolidColorBrush(Color.FromRgb(0x00, 0x9D, 0xDB)), 1));
+
+        private Rect m_Tracker = Rect.Empty;
+        public List<StructPathFigureRect> lstRect = new List<StructPathFigureRect>();
+
+        public RubberbandAdorner(UIElement adornedElement)
+            : base(adornedElement)
+        {
+        }
+
+        public bool IsTracker
+        {
+            get { return !m_Tracker.IsEmpty; }
+        }
+
+        public Rect Tracker
+        {
+            get { return m_Tracker; }
+        }
+
+        public Rect AddTrackerRect
+        {
+            set { m_Tracker = value; InvalidateVisual(); }
+        }
+
+        public Point FixedpageWidthHeight { get; set; }
+        public Point DocumentViewWidthHeight { get; set; }
+        public Point PrevDocumentViewWidthHeight { get; set; }
+
+        /// <summary>
+        /// The page view's new size: the outlines drawn for the previous size are scaled to it.
+        /// </summary>
+        public Point DocumentViewWidthHeightChange
+        {
+            set
+            {
+                if (0 < PrevDocumentViewWidthHeight.X && 0 < PrevDocumentViewWidthHeight.Y)
+                {
+                    double dScaleX = value.X / PrevDocumentViewWidthHeight.X;
+                    double dScaleY = value.Y / PrevDocumentViewWidthHeight.Y;
+                    for (int i = 0; i < lstRect.Count; i++)
+                    {
+                        lstRect[i] = Scale(lstRect[i], dScaleX, dScaleY);
+                    }
+                }
+                DocumentViewWidthHeight = value;
+                InvalidateVisual();
+            }
+        }
+
+        /// <summary>
+        /// A selected element's outline, in fixed-page units.
+        /// </summary>
+        public StructPathFigureRect AddRect
+        {
+            set
+            {
+                if (0 < FixedpageWidthHeight.X && 0 < FixedpageWidthHeight.Y)
+                {
+                    lstRect.Add(Scale(value, DocumentViewWidthHeight.X / FixedpageWidthHeight.X,
+                                      DocumentViewWidthHeight.Y / FixedpageWidthHeight.Y));
+                    InvalidateVisual();
+                }
+            }
+        }
+
+        public void UpdateTrackerRect(Point pTopLeft, double dWidth, double dHeight)
+        {
+            m_Tracker = new Rect(pTopLeft.X, pTopLeft.Y, dWidth, dHeight);
+            InvalidateVisual();
+        }
+
+        public void RemoveTrackerRect()
+        {
+            m_Tracker = Rect.Empty;
+            InvalidateVisual();
+        }
+
+        public void RemoveSelectionRects()
+        {
+            lstRect.Clear();
+            InvalidateVisual();
+        }
+
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            if (IsTracker)
+            {
+                drawingContext.DrawRectangle(TrackerBrush, OutlinePen, m_Tracker);
+            }
+            foreach (StructPathFigureRect figureRect in lstRect)
+            {
+                StreamGeometry outline = new StreamGeometry();
+                using (StreamGeometryContext context = outline.Open())
+                {
+                    context.BeginFigure(figureRect.pTopLeft, false, true);
+                    context.PolyLineTo(new[] { figureRect.pTopRight, figureRect.pBottomRight, figureRect.pBottomLeft }, true, false);
+                }
+                drawingContext.DrawGeometry(null, OutlinePen, outline);
+            }
+        }
+
+        private static StructPathFigureRect Scale(StructPathFigureRect figureRect, double dScaleX, double dScaleY)
+        {
+            figureRect.pTopLeft = new Point(figureRect.pTopLeft.X * dScaleX, figureRect.pTopLeft.Y * dScaleY);
+            figureRect.pTopRight = new Point(figureRect.pTopRight.X * dScaleX, figureRect.pTopRight.Y * dScaleY);
+            figureRect.pBottomRight = new Point(figureRect.pBottomRight.X * dScaleX, figureRect.pBottomRight.Y * dScaleY);
+            figureRect.pBottomLeft = new Point(figureRect.pBottomLeft.X * dScaleX, figureRect.pBottomLeft.Y * dScaleY);
+            return figureRect;
+        }
+
+        private static T Freeze<T>(T freezable) where T : Freezable
+        {
+            freezable.Freeze();
+            return freezable;
+        }
+    }
+}
