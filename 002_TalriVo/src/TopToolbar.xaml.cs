@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using System.Windows.Controls;
+using MIREVO;
+
+namespace TalriVo
+{
+    /// <summary>
+    /// The preview's toolbar: print, copies, collate, colour mode, target printer and duplex,
+    /// PDF, views, zoom, report, settings and help.
+    /// </summary>
+    public partial class TopToolbar : UserControl
+    {
+        public TopToolbar()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The PDF tools' save button.
+        /// </summary>
+        public object SavedPDFButton
+        {
+            get { return ucPdf.buttonSavepdf; }
+        }
+
+        /// <summary>
+        /// The printer chosen in the list; null while none is.
+        /// </summary>
+        public GPPrinterInfo SelectedTargetPrinterInfo
+        {
+            get
+            {
+                PrinterInfoCol printerInfoCol = ucCombocontrol.combo_Items.SelectedItem as PrinterInfoCol;
+                return (null != printerInfoCol) ? printerInfoCol.PrinterInfo : null;
+            }
+        }
+
+        /// <summary>
+        /// The black-and-white filter's escape parameters: the colour mode the user chose.
+        /// </summary>
+        public object[] ColorControlState
+        {
+            get
+            {
+                return new object[] { (true == ucColorMode.rbBW.IsChecked) ? EColorModeState.eColorModeState_GPBlackAndWhite
+                                                                           : EColorModeState.eColorModeState_GPColor };
+            }
+        }
+
+        /// <summary>
+        /// Lists the target printers (by printer name) and selects the default one.
+        /// </summary>
+        public GPResult SetTargetPrinterList(Dictionary<string, GPPrinterInfo> printersList, GPPrinterInfo gpDefTargetPrinter)
+        {
+            GPResult gpResult = new GPResult(string.Empty, GPResult.S_OK);
+            ucCombocontrol.combo_Items.Items.Clear();
+            foreach (KeyValuePair<string, GPPrinterInfo> printer in printersList)
+            {
+                PrinterInfoCol printerInfoCol = new PrinterInfoCol();
+                printerInfoCol.PrinterName = printer.Key;
+                printerInfoCol.PrinterInfo = printer.Value;
+                ucCombocontrol.combo_Items.Items.Add(printerInfoCol);
+                if (null != gpDefTargetPrinter && printer.Value.strPrinterUniqueName == gpDefTargetPrinter.strPrinterUniqueName)
+                {
+                    ucCombocontrol.combo_Items.SelectedItem = printerInfoCol;
+                }
+            }
+            return gpResult;
+        }
+    }
+}
