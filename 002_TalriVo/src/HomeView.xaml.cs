@@ -424,7 +424,7 @@ namespace TalriVo
                 {
                     return;
                 }
-                this._igpUICommunicator.ListOfFixedPageData[i].PageLoadState = MIREVO.PageState.ePageNeedsReloading;
+                this._igpUICommunicator.ListOfFixedPageData[i].PageLoadState = MIREVO.PageState.eForceLoad;
 
             }
         }
@@ -444,7 +444,7 @@ namespace TalriVo
             }
             for (int i = nStartIndex - 1; i < this._igpUICommunicator.ListOfFixedPageData.Count && i < nEndIndex; i++)
             {
-                this._igpUICommunicator.ListOfFixedPageData[i].PageLoadState = MIREVO.PageState.ePageUnloaded;
+                this._igpUICommunicator.ListOfFixedPageData[i].PageLoadState = MIREVO.PageState.eUnLoaded;
                 // With StopChangeRef set only the first page of the range is marked unloaded.
                 if (bChangeRef)
                 {
@@ -465,7 +465,7 @@ namespace TalriVo
             }
             for (int i = nStartIndex - 1; i < this._igpUICommunicator.ListOfFixedPageData.Count && i < nEndIndex; i++)
             {
-                this._igpUICommunicator.ListOfFixedPageData[i].PageLoadState = MIREVO.PageState.ePageNeedsLoading;
+                this._igpUICommunicator.ListOfFixedPageData[i].PageLoadState = MIREVO.PageState.eNone;
                 // On a stop request the page just marked is kept, and the old range is recorded as
                 // ending there (1-based i + 1), so a later pass can resume from it.
                 if (e.IsThreadStop)

@@ -460,7 +460,7 @@ namespace TalriVo
             {
                 switch (pageState)
                 {
-                    case PageState.Loading:
+                    case PageState.eLoading:
                         _gpPageViewListboxViewExt.ZoomPercentage = Convert.ToDouble(this.tbItemsize.Text, CultureInfo.InvariantCulture);
 
                         if (GPResult.FAILED(gpResult = _gpPageViewListboxViewExt.PageViewLoading()))
@@ -468,7 +468,7 @@ namespace TalriVo
                             break;
                         }
                         break;
-                    case PageState.Unloading:
+                    case PageState.eUnloading:
                         GPResult.FAILED(gpResult = _gpPageViewListboxViewExt.PageViewUnloading());
                         break;
                 }
@@ -509,7 +509,7 @@ namespace TalriVo
                     return;
                 }
 
-                list[index].PageLoadState = MIREVO.PageState.Unloading;
+                list[index].PageLoadState = MIREVO.PageState.eUnloading;
             }
         }
 
@@ -526,7 +526,7 @@ namespace TalriVo
 
             for (index = startIndex - 1; index < list.Count && index < endIndex; index++)
             {
-                list[index].PageLoadState = MIREVO.PageState.Loaded;
+                list[index].PageLoadState = MIREVO.PageState.eLoaded;
 
                 // The stop is checked after marking the current item, so that item stays Loaded.
                 // The saved end is its 1-based number. Example: start 3, stopping at entry 3 saves

@@ -502,8 +502,8 @@ namespace TalriVo
 
 		private void ComboDuplex_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			if (EDuplexMode.TwoSided180 == this.SelectedTargetPrinterInfo.eDuplexMode
-						|| EDuplexMode.TwoSided90 == this.SelectedTargetPrinterInfo.eDuplexMode)
+			if (EDuplexMode.eDuplexMode_ShortEdge == this.SelectedTargetPrinterInfo.eDuplexMode
+						|| EDuplexMode.eDuplexMode_LongEdge == this.SelectedTargetPrinterInfo.eDuplexMode)
 			{
 				_bIsDuplex = true;
 			}
@@ -2423,7 +2423,7 @@ namespace TalriVo
 				b.Path = new PropertyPath(FrameworkElement.ActualWidthProperty);
 				pageViewGrid.ColumnDefinitions[0].SetBinding(ColumnDefinition.WidthProperty, b);
 				MakeZoomSliderSettings(docPageViewer.ActualWidth, docPageViewer.ActualHeight, 0);
-				pagesdockWindow.MakeLoadingUnloading(PageState.eCompressPage);
+				pagesdockWindow.MakeLoadingUnloading(PageState.eUnloading);
 			}
 			catch (Exception ex)
 			{
@@ -3391,7 +3391,7 @@ namespace TalriVo
 					{
 						homeViewControl.lstOfImages.Items.Refresh();
 					}
-					pagesdockWindow.MakeLoadingUnloading(PageState.eExpandlistboxItem);
+					pagesdockWindow.MakeLoadingUnloading(PageState.eLoading);
 					if (pagesdockWindow.IsSizeChanged)
 					{
 						pagesdockWindow.IsSizeChanged = false;
@@ -3498,7 +3498,7 @@ namespace TalriVo
 					pagesdockWindow.HomeLastIndex = _homeEndIndex;
 					// Deferred to Input priority so the dock list has laid out before pages are
 					// loaded or compressed.
-					pagesdockWindow.Dispatcher.BeginInvoke(new DelegateLoadUnload(pagesdockWindow.MakeLoadingUnloading), DispatcherPriority.Input, PageState.eCompressPage);
+					pagesdockWindow.Dispatcher.BeginInvoke(new DelegateLoadUnload(pagesdockWindow.MakeLoadingUnloading), DispatcherPriority.Input, PageState.eUnloading);
 					if (!this._bIsDispatchPipeLineFinished)
 					{
 						pagesdockWindow.listboxPagesdock.Items.Refresh();
@@ -3578,7 +3578,7 @@ namespace TalriVo
 				PrinterInfoCol selectedItem = (PrinterInfoCol)this.toolBar.ucCombocontrol.combo_Items.SelectionBoxItem;
 				// The B/W hint appears only when the selected printer defaults to B/W and the
 				// stored suppress value is 0 or less.
-				if (EColorModeState.eBW == selectedItem.PrinterInfo.eColorModeState && nReadKeyValue <= 0)
+				if (EColorModeState.eColorModeState_GPBlackAndWhite == selectedItem.PrinterInfo.eColorModeState && nReadKeyValue <= 0)
 				{
 					_popup = new GPColorModePopup();
 					_popup.btnClose.Click += btnClose_Click;

@@ -64,6 +64,8 @@ namespace MIREVO
         double FixedPageHeight { get; }
         double VisibleWidth { get; set; }
         double VisibleHeight { get; set; }
+        double BitmapWidth { get; set; }
+        double BitmapHeight { get; set; }
         ContentControl ContentControl { get; set; }
         object BindingObject { get; }
     }

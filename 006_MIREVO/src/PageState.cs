@@ -26,7 +26,15 @@ namespace MIREVO
         /// <summary>
         /// This  page  has been updated/changed.
         /// </summary>
-        eUpdated
+        eUpdated,
+        /// <summary>
+        /// This page is being loaded (for the page list: load the pages in view).
+        /// </summary>
+        eLoading,
+        /// <summary>
+        /// This page is being unloaded (for the page list: drop the pages out of view).
+        /// </summary>
+        eUnloading
     };
     #endregion
 

@@ -13,6 +13,17 @@ namespace MIREVO
     /// <summary>
     /// A target printer as the preview shows and prints to it.
     /// </summary>
+    /// <summary>
+    /// The values of GPPrinterInfo.eColorId, a printer's colour label (red, yellow, green), as the
+    /// printer list colours it.
+    /// </summary>
+    public static class QualityStamp
+    {
+        public const uint FORMAL_BW_INCORRECT = 0;
+        public const uint INFORMAL_BW_INCORRECT = 1;
+        public const uint INFORMAL_GRAY_CORRECT = 2;
+    }
+
     public class GPPrinterInfo
     {
         public string strPrinterUniqueName;
