@@ -152,6 +152,11 @@ namespace TalriVo
 
             try
             {
+                // The page template's converters, registered before the XAML that uses them.
+                this.Resources.Add("ConvertBoolToString", new GPValueConverter(ConvertBoolToString));
+                this.Resources.Add("ConvertUidToNull", new GPValueConverter(ConvertUidToNull));
+                this.Resources.Add("ConvertBoolToVisiblity", new GPValueConverter(ConvertBoolToVisiblity));
+                this.Resources.Add("ConvertFPtoBitmap", new GPValueConverter(ConvertFPtoBitmap));
                 this.InitializeComponent();
                 this.Loaded += new System.Windows.RoutedEventHandler(HomeView_Loaded);
                 this.LostKeyboardFocus += new System.Windows.Input.KeyboardFocusChangedEventHandler(HomeView_LostKeyboardFocus);

@@ -226,6 +226,10 @@ namespace TalriVo
         ///<remarks>Constructor</remarks>
         public PagesDock()
         {
+            // The page template's converters, registered before the XAML that uses them.
+            this.Resources.Add("ConvertBoolToString", new GPValueConverter(ConvertBoolToString));
+            this.Resources.Add("ConvertIndexToWidth", new GPValueConverter(ConvertIndexToWidth));
+            this.Resources.Add("ConvertFPtoBitmap", new GPValueConverter(ConvertFPtoBitmap));
             InitializeComponent();
 
             //Initialize
