@@ -9,7 +9,7 @@ namespace MIREVO
     /// Owns a block of unmanaged HGlobal memory together with its size. The finalizer frees the
     /// block, so two instances must never hold the same pointer.
     /// </summary>
-    internal class GPIntPtr
+    public class GPIntPtr
     {
         private IntPtr _nPtr = IntPtr.Zero;
 
