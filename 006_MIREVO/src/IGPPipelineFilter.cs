@@ -199,4 +199,33 @@ namespace MIREVO
         }
     }
     #endregion
+
+    #region Printing
+    /// <summary>
+    /// The filter that sends the finished pages to the target printer (GPDefaultPrintFilter,
+    /// or the one TalriVo.cfg names).
+    /// </summary>
+    public interface IGPPrintFilter
+    {
+        GPResult StartPrinting(IGPPrintCommunicator igpPrintCommunicator);
+        int TotalColorPageCount { get; }
+        int TotalBWPageCount { get; }
+    }
+
+    /// <summary>
+    /// What the print filter asks of the preview: its queues, new parts, the property bag and
+    /// the target printer's queue.
+    /// </summary>
+    public interface IGPPrintCommunicator
+    {
+        IGPFixedDocumentSequence GetNewIGPFixedDocumentSequence();
+        IGPFixedDocument GetNewIGPFixedDocument();
+        IGPFixedPage GetNewIGPFixedPage();
+        IGPFixedPage GetNewIGPFixedPage(double dWidth, double dHeight);
+        Dictionary<string, object> PropertyBag { get; }
+        GPResult RequestReader(out IGPQueueReader iPrintReader);
+        GPResult RequestWriter(out IGPQueueWriter iPrintWriter);
+        System.Printing.PrintQueue TargetPrintQueue { get; }
+    }
+    #endregion
 }
