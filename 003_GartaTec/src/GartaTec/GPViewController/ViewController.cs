@@ -1342,15 +1342,16 @@ namespace GartaTec.GPViewController
 
                 // The selected row and the hovered row both get the accent text colour. A colour
                 // is set only when it changes: each set redraws the item, which calls this again.
-                Color foreColor = (m_npreviousIndex == e.Item.Index || m_nHoverItem == e.Item.Index)
-                                  ? Color.FromArgb(0, 157, 219) : System.Drawing.SystemColors.WindowText;
-                if (e.Item.ForeColor != foreColor)
+                if (m_npreviousIndex == e.Item.Index || m_nHoverItem == e.Item.Index)
                 {
-                    e.Item.ForeColor = foreColor;
+                    if (e.Item.ForeColor != Color.FromArgb(0, 157, 219))
+                        e.Item.ForeColor = Color.FromArgb(0, 157, 219);
+                    if (e.Item.BackColor != System.Drawing.SystemColors.Window)
+                        e.Item.BackColor = System.Drawing.SystemColors.Window;
                 }
-                if (foreColor != System.Drawing.SystemColors.WindowText && e.Item.BackColor != System.Drawing.SystemColors.Window)
+                else if (e.Item.ForeColor != System.Drawing.SystemColors.WindowText)
                 {
-                    e.Item.BackColor = System.Drawing.SystemColors.Window;
+                    e.Item.ForeColor = System.Drawing.SystemColors.WindowText;
                 }
 
                 e.DrawText(TextFormatFlags.VerticalCenter | TextFormatFlags.LeftAndRightPadding);
