@@ -52,6 +52,12 @@ int GetPrinterDriverDirectoryW(const uint16_t *pName, const uint16_t *pEnvironme
 
 /* winspool SetDefaultPrinterW: there is no such printer here. */
 int SetDefaultPrinterW(const uint16_t *pszPrinter) { return 0; }
+/* No spooler here: no printer opens. */
+int OpenPrinterW(const uint16_t *pPrinterName, void **phPrinter, void *pDefault) { if (phPrinter) *phPrinter = 0; return 0; }
+int StartDocPrinterW(void *hPrinter, int Level, void *pDocInfo) { return 0; }
+int WritePrinter(void *hPrinter, const void *pBuf, int cbBuf, int *pcWritten) { if (pcWritten) *pcWritten = 0; return 0; }
+int EndDocPrinter(void *hPrinter) { return 0; }
+int ClosePrinter(void *hPrinter) { return 0; }
 
 /* user32 windows of other programs: none exists here, so none is found or reached. */
 void *FindWindowW(const uint16_t *lpClassName, const uint16_t *lpWindowName) { return 0; }
@@ -67,6 +73,10 @@ uint32_t GetWindowThreadProcessId(void *hWnd, uint32_t *lpdwProcessId)
 int AttachThreadInput(uint32_t idAttach, uint32_t idAttachTo, int fAttach) { return 0; }
 int SetForegroundWindow(void *hWnd) { return 0; }
 void *SetFocus(void *hWnd) { return 0; }
+int AllowSetForegroundWindow(uint32_t dwProcessId) { return 1; }
+/* No window here, so no system menu to add to. */
+void *GetSystemMenu(void *hWnd, int bRevert) { return 0; }
+int InsertMenuW(void *hMenu, uint32_t uPosition, uint32_t uFlags, uintptr_t uIDNewItem, const uint16_t *lpNewItem) { return 0; }
 
 /* kernel32 lstrcmpiW: case-insensitive comparison of two UTF-16 strings. */
 int lstrcmpiW(const uint16_t *lpString1, const uint16_t *lpString2)

@@ -118,9 +118,19 @@ namespace MIREVO
     {
     }
 
-    public interface IGPFixedPage : IGPXPSCommon
+    public interface IGPFixedPage : IGPXPSCommon, System.IDisposable
     {
         string PageRemovedDescription { get; set; }
+        bool IsPageRemoved { get; }
+        bool IsPageGrayScale { get; }
+        bool IsPhysicalPage { get; set; }
+        bool IsTextRemoved { get; }
+        bool IsImagesRemoved { get; }
+        bool IsGraphicsRemoved { get; }
+        double Width { get; }
+        double Height { get; }
+        GPResult Refresh();
+        GPResult CopyFrom(IGPFixedPage igpFixedPage);
         GPResult Freeze();
         GPResult GetFixedPage(out FixedPage fixedPage);
         GPResult GetFixedPageXAML(out string strFixedPageXAML);

@@ -22,7 +22,7 @@ namespace MIREVO
         GPResult PrintPipelineStarted();
         GPResult PrintPipelineFinished();
         GPResult GetPDFProgressDialog(out IGPPDFProgressDialog igpPDFDialog);
-        DocumentPaginator DocumentPagePaginator { get; }
+        DocumentPaginator DocumentPagePaginator { get; set; }
         Button PrintButton { get; }
         Button PrintAll { get; }
         Button PrinterProperties { get; }

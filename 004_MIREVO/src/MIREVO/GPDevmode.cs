@@ -10,6 +10,12 @@ namespace MIREVO
 	/// </summary>
 	public class GPDevmode
 	{
+		/// <summary>
+		/// Pages per printed sheet group: two sides with duplex on, one with it off.
+		/// </summary>
+		public const uint c_unDUPLEX_STATE_ENABLED = 2;
+		public const uint c_unDUPLEX_STATE_DISABLED = 1;
+
 		public GPDevmode.GPDEVMODE Devmode
 		{
 			get

@@ -5,6 +5,10 @@ namespace MIREVO
     /// </summary>
     public enum EDuplexMode
     {
+        /// <summary>
+        /// No duplex choice stored for the printer yet (never saved: only values from 0 are).
+        /// </summary>
+        eDuplexMode_NotDefined = -1,
         eDuplexMode_None,
         eDuplexMode_LongEdge,
         eDuplexMode_ShortEdge

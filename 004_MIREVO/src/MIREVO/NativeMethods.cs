@@ -61,7 +61,51 @@ namespace MIREVO
         [DllImport("user32.dll")]
         public static extern IntPtr SetFocus(IntPtr hWnd);
 
+        [DllImport("user32.dll")]
+        public static extern bool AllowSetForegroundWindow(int nProcessId);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetSystemMenu(IntPtr hWnd, bool bRevert);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode, EntryPoint = "InsertMenuW")]
+        public static extern bool InsertMenu(IntPtr hMenu, int nPosition, uint unFlags, uint unIDNewItem, string strNewItem);
+
+        /// <summary>
+        /// DOC_INFO_1 of StartDocPrinter: a null output file prints, a path prints to that file.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        public struct DOC_INFO_1
+        {
+            public string pDocName;
+            public string pOutputFile;
+            public string pDatatype;
+        }
+
+        [DllImport("winspool.drv", CharSet = CharSet.Unicode, EntryPoint = "OpenPrinterW", SetLastError = true)]
+        public static extern bool OpenPrinter(string strPrinterName, out IntPtr hPrinter, IntPtr pDefault);
+
+        [DllImport("winspool.drv", CharSet = CharSet.Unicode, EntryPoint = "StartDocPrinterW", SetLastError = true)]
+        public static extern int StartDocPrinter(IntPtr hPrinter, int nLevel, ref DOC_INFO_1 docInfo);
+
+        [DllImport("winspool.drv", SetLastError = true)]
+        public static extern bool WritePrinter(IntPtr hPrinter, byte[] byBuffer, int nCount, out int nWritten);
+
+        [DllImport("winspool.drv", SetLastError = true)]
+        public static extern bool EndDocPrinter(IntPtr hPrinter);
+
+        [DllImport("winspool.drv", SetLastError = true)]
+        public static extern bool ClosePrinter(IntPtr hPrinter);
+
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
         public static extern int lstrcmpiW(string strString1, string strString2);
+    }
+
+    /// <summary>
+    /// InsertMenu flags.
+    /// </summary>
+    public enum MenuFlags : uint
+    {
+        MF_STRING = 0x00000000,
+        MF_BYPOSITION = 0x00000400
     }
 }

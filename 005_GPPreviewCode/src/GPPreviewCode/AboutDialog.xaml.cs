@@ -50,7 +50,7 @@ namespace GPPreviewCode
                 int unNeeded = 0;
                 // If this fails, no version text is set and neither the link nor the Loaded
                 // handler is hooked, so every label in the dialog stays blank.
-                bool bSuccess = MIREVO.GPUtilityHelper.GetPrinterDriverDirectory(String.Empty, String.Empty, 1, strBuffer, strBuffer.Capacity, ref unNeeded);
+                bool bSuccess = MIREVO.NativeMethods.GetPrinterDriverDirectory(String.Empty, String.Empty, 1, strBuffer, strBuffer.Capacity, ref unNeeded);
                 if (!bSuccess)
                 {
                     gpReport.ErrorCode = MIREVO.GPResult.E_FAIL;

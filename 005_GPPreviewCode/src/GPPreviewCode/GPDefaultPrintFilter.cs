@@ -47,7 +47,7 @@ namespace GPPreviewCode
         /// Collated and UnCollated mean the driver makes the copies; TwoCopy and SoftUnCollated
         /// mean this filter replays pages to make them.
         /// </summary>
-        MIREVO.GPDevmode.ECollate _eCollate = GPDevmode.ECollate.Collated;
+        MIREVO.GPDevmode.ECollate _eCollate = GPDevmode.ECollate.eCollated;
         int _nTotalColorPageCount = 0;
         int _nTotalBWPageCount = 0;
 
@@ -116,7 +116,7 @@ namespace GPPreviewCode
                                 IGPPrintQueueRWExt igpPrintQueueRWExt = igpQueueReader as IGPPrintQueueRWExt;
                                 if (null == igpPrintQueueRWExt)
                                 { break; }
-                                else if (((GPDevmode.ECollate.SoftUnCollated == _eCollate) || (GPDevmode.ECollate.TwoCopy == _eCollate)))
+                                else if (((GPDevmode.ECollate.eForceUnCollated == _eCollate) || (GPDevmode.ECollate.eForceCollated == _eCollate)))
                                 {
                                     _nTotalColorPageCount = igpPrintQueueRWExt.TotalColorPageCount * _nCopies;
                                     _nTotalBWPageCount = igpPrintQueueRWExt.TotalBWPageCount * _nCopies;
@@ -253,8 +253,8 @@ namespace GPPreviewCode
                                 EDuplexMode eDuplexMode = (EDuplexMode)Convert.ToInt32(_igpPrintCommunicator.PropertyBag["GPPBDUPLEX"],
                                                                                              CultureInfo.InvariantCulture);
 
-                                if ((EDuplexMode.DM_TWOSIDED_LONG_EDGE != eDuplexMode) &&
-                                     (EDuplexMode.DM_TWOSIDED_SHORT_EDGE != eDuplexMode))
+                                if ((EDuplexMode.eDuplexMode_LongEdge != eDuplexMode) &&
+                                     (EDuplexMode.eDuplexMode_ShortEdge != eDuplexMode))
                                 {
                                     // Considering the Duplex Mode from PropertyBag
                                     _unDuplexState = GPDevmode.c_unDUPLEX_STATE_DISABLED;
@@ -277,7 +277,7 @@ namespace GPPreviewCode
                                 #endregion Get Printer Duplex Caps
 
                                 if ((false == bIsDuplexSupported) ||
-                                    (GPDevmode.EDuplexState.DISABLED == eDuplexState))
+                                    (GPDevmode.EDuplexState.eDuplexOff == eDuplexState))
                                 {
                                     _unDuplexState = GPDevmode.c_unDUPLEX_STATE_DISABLED;
                                 }
@@ -298,11 +298,11 @@ namespace GPPreviewCode
                                                                                           CultureInfo.InvariantCulture);
                                 if (true == bSoftCollation)
                                 {
-                                    eCollateMode = GPDevmode.ECollate.Collated;
+                                    eCollateMode = GPDevmode.ECollate.eCollated;
                                 }
                                 else
                                 {
-                                    eCollateMode = GPDevmode.ECollate.UnCollated;
+                                    eCollateMode = GPDevmode.ECollate.eUnCollated;
                                 }
                             }
 
@@ -322,14 +322,14 @@ namespace GPPreviewCode
                             {
                                 #region Collation Control for Driver
 
-                                if ((GPDevmode.ECollate.Collated == eCollateMode) ||
-                                     (GPDevmode.ECollate.TwoCopy == eCollateMode))
+                                if ((GPDevmode.ECollate.eCollated == eCollateMode) ||
+                                     (GPDevmode.ECollate.eForceCollated == eCollateMode))
                                 {
-                                    _eCollate = GPDevmode.ECollate.Collated;
+                                    _eCollate = GPDevmode.ECollate.eCollated;
                                 } 
                                 else
                                 {
-                                    _eCollate = GPDevmode.ECollate.UnCollated;
+                                    _eCollate = GPDevmode.ECollate.eUnCollated;
                                 }
 
                                 #endregion Collation Control for Driver
@@ -360,14 +360,14 @@ namespace GPPreviewCode
                             {
                                 #region Collation Control for ELMERIA
 
-                                if ((GPDevmode.ECollate.Collated == eCollateMode) ||
-                                     (GPDevmode.ECollate.TwoCopy == eCollateMode))
+                                if ((GPDevmode.ECollate.eCollated == eCollateMode) ||
+                                     (GPDevmode.ECollate.eForceCollated == eCollateMode))
                                 {
-                                    _eCollate = GPDevmode.ECollate.TwoCopy;
+                                    _eCollate = GPDevmode.ECollate.eForceCollated;
                                 }
                                 else
                                 {
-                                    _eCollate = GPDevmode.ECollate.SoftUnCollated;
+                                    _eCollate = GPDevmode.ECollate.eForceUnCollated;
                                 }
 
                                 #endregion Collation Control for ELMERIA
@@ -411,13 +411,13 @@ namespace GPPreviewCode
 
                                 if (_nCopies > nPrinterMaxCopies)
                                 {
-                                    if(_eCollate == GPDevmode.ECollate.Collated)
+                                    if(_eCollate == GPDevmode.ECollate.eCollated)
                                     {
-                                        _eCollate = GPDevmode.ECollate.TwoCopy;
+                                        _eCollate = GPDevmode.ECollate.eForceCollated;
                                     }
-                                    else if (_eCollate == GPDevmode.ECollate.UnCollated)
+                                    else if (_eCollate == GPDevmode.ECollate.eUnCollated)
                                     {
-                                        _eCollate = GPDevmode.ECollate.SoftUnCollated;
+                                        _eCollate = GPDevmode.ECollate.eForceUnCollated;
                                     }
                                 }
 
@@ -429,17 +429,17 @@ namespace GPPreviewCode
                                     // single uncollated copy so the driver does not multiply them
                                     // again. Example: the ticket says 1 copy while _nCopies stays
                                     // 3.
-                                    if ((GPDevmode.ECollate.TwoCopy == _eCollate) ||
-                                         (_eCollate == GPDevmode.ECollate.SoftUnCollated))
+                                    if ((GPDevmode.ECollate.eForceCollated == _eCollate) ||
+                                         (_eCollate == GPDevmode.ECollate.eForceUnCollated))
                                     {
                                         igpFDS.PartPrintTicket.Collation = Collation.Uncollated;
                                         igpFDS.PartPrintTicket.CopyCount = 1;
                                     }
-                                    else if (_eCollate == GPDevmode.ECollate.Collated)
+                                    else if (_eCollate == GPDevmode.ECollate.eCollated)
                                     {
                                         igpFDS.PartPrintTicket.Collation = Collation.Collated;
                                     }
-                                    else if (_eCollate == GPDevmode.ECollate.UnCollated)
+                                    else if (_eCollate == GPDevmode.ECollate.eUnCollated)
                                     {
                                         igpFDS.PartPrintTicket.Collation = Collation.Uncollated;
                                     }
@@ -487,16 +487,16 @@ namespace GPPreviewCode
                     if (null != igpFD.PartPrintTicket)
                     {
                         // Reset the collation control for ELMERIA or Driver?
-                        if ((GPDevmode.ECollate.TwoCopy == _eCollate) ||
-                             (_eCollate == GPDevmode.ECollate.SoftUnCollated))
+                        if ((GPDevmode.ECollate.eForceCollated == _eCollate) ||
+                             (_eCollate == GPDevmode.ECollate.eForceUnCollated))
                         {
                             igpFD.PartPrintTicket.Collation = Collation.Uncollated;
                         }
-                        else if (_eCollate == GPDevmode.ECollate.Collated)
+                        else if (_eCollate == GPDevmode.ECollate.eCollated)
                         {
                             igpFD.PartPrintTicket.Collation = Collation.Collated;
                         }
-                        else if (_eCollate == GPDevmode.ECollate.UnCollated)
+                        else if (_eCollate == GPDevmode.ECollate.eUnCollated)
                         {
                             igpFD.PartPrintTicket.Collation = Collation.Uncollated;
                         }
@@ -551,7 +551,7 @@ namespace GPPreviewCode
                         #endregion Check Page Removal Status
                     }
                     else if ((1 == _nCopies) ||
-                             (false == ((GPDevmode.ECollate.TwoCopy == _eCollate) || (_eCollate == GPDevmode.ECollate.SoftUnCollated))))
+                             (false == ((GPDevmode.ECollate.eForceCollated == _eCollate) || (_eCollate == GPDevmode.ECollate.eForceUnCollated))))
                     {
                         #region Send Each Page with .GDI Copies
 
@@ -595,7 +595,7 @@ namespace GPPreviewCode
                                 // SoftUnCollated repeats each group immediately, giving 1 1 2 2.
                                 // TwoCopy keeps the whole list so FilterFinished can repeat the
                                 // entire set, giving 1 2 1 2.
-                                if (GPDevmode.ECollate.SoftUnCollated == _eCollate)
+                                if (GPDevmode.ECollate.eForceUnCollated == _eCollate)
                                 {
                                     // Start from 1, as one copy is already sent.
                                     for (int i = 1; i < _nCopies; ++i)

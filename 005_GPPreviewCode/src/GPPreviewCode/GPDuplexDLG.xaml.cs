@@ -24,7 +24,7 @@ namespace GPPreviewCode
         /// With the single-argument constructor, this default makes the dialog open with Long Edge
         /// selected.
         /// </summary>
-        private MIREVO.EDuplexMode _eDuplexEdge = MIREVO.EDuplexMode.EP8x11DM_BOOKLET_EDGE;
+        private MIREVO.EDuplexMode _eDuplexEdge = MIREVO.EDuplexMode.eDuplexMode_LongEdge;
 
         /// <summary>
         /// Stays false when the dialog is closed with Cancel or the window's close button. In that
@@ -45,7 +45,7 @@ namespace GPPreviewCode
 
             // Any mode other than BOOKLET_EDGE_SHORT selects Long Edge, so exactly one radio
             // button always starts checked.
-            if (MIREVO.EDuplexMode.EP8x11DM_BOOKLET_EDGE_SHORT == _eDuplexEdge)
+            if (MIREVO.EDuplexMode.eDuplexMode_ShortEdge == _eDuplexEdge)
                 btnShortEdge.IsChecked = true;
             else
                 btnLongEdge.IsChecked = true;
@@ -75,7 +75,7 @@ namespace GPPreviewCode
                         Properties.GPStringResource.IDS_GPMESSAGEBOX_CHECKBOX_INCOMPLETE_TEXT,
                         _strPrinterName);
 
-            if (MIREVO.EDuplexMode.EP8x11DM_BOOKLET_EDGE_SHORT == _eDuplexEdge)
+            if (MIREVO.EDuplexMode.eDuplexMode_ShortEdge == _eDuplexEdge)
                 btnShortEdge.IsChecked = true;
             else
                 btnLongEdge.IsChecked = true;
@@ -118,13 +118,13 @@ namespace GPPreviewCode
             if (btnShortEdge.IsChecked.HasValue)
             {
                 if (btnShortEdge.IsChecked.Value)
-                    _eDuplexEdge = MIREVO.EDuplexMode.EP8x11DM_BOOKLET_EDGE_SHORT;
+                    _eDuplexEdge = MIREVO.EDuplexMode.eDuplexMode_ShortEdge;
                 else
-                    _eDuplexEdge = MIREVO.EDuplexMode.EP8x11DM_BOOKLET_EDGE;
+                    _eDuplexEdge = MIREVO.EDuplexMode.eDuplexMode_LongEdge;
             }
             else
             {
-                _eDuplexEdge = MIREVO.EDuplexMode.EP8x11DM_BOOKLET_EDGE;
+                _eDuplexEdge = MIREVO.EDuplexMode.eDuplexMode_LongEdge;
 
             }
         

@@ -18,6 +18,7 @@ namespace GPPreviewCode
         public GPExtendedSaveDailog()
         {
             InitializeComponent();
+            m_chkbOpen.Content = Properties.GPStringResource.IDS_OPENPDFAFTERSAVING;
         }
 
 

@@ -285,8 +285,8 @@ namespace GPPreviewCode
                             goto FinishUp;
                         }
 
-                        _bIsPageRemoved = (EPageState.Removed == gpPageUidStruct.PageState);
-                        _bIsPageGrayScale = (EPageAppearance.GrayScale == gpPageUidStruct.PageAppearance);
+                        _bIsPageRemoved = (EPageState.eGPRemovedPage == gpPageUidStruct.PageState);
+                        _bIsPageGrayScale = (EPageAppearance.eGPGrayScale == gpPageUidStruct.PageAppearance);
                         // Any count above zero marks that kind of content as removed; a count of 0
                         // does not.
                         _bIsTextRemoved = (0 < gpPageUidStruct.RemovedText);
@@ -323,8 +323,8 @@ namespace GPPreviewCode
                         goto FinishUp;
                     }
 
-                    _bIsPageRemoved = (EPageState.Removed == gpPageUidStruct2.PageState);
-                    _bIsPageGrayScale = (EPageAppearance.GrayScale == gpPageUidStruct2.PageAppearance);
+                    _bIsPageRemoved = (EPageState.eGPRemovedPage == gpPageUidStruct2.PageState);
+                    _bIsPageGrayScale = (EPageAppearance.eGPGrayScale == gpPageUidStruct2.PageAppearance);
                     _bIsTextRemoved = (0 < gpPageUidStruct2.RemovedText);
                     _bIsImagesRemoved = (0 < gpPageUidStruct2.RemovedImages);
                     _bIsGraphicsRemoved = (0 < gpPageUidStruct2.RemovedGraphics);
@@ -667,8 +667,8 @@ namespace GPPreviewCode
                                 goto FinishUp;
                             }
 
-                            _bIsPageRemoved = (EPageState.Removed == gpPageUidStruct.PageState);
-                            _bIsPageGrayScale = (EPageAppearance.GrayScale == gpPageUidStruct.PageAppearance);
+                            _bIsPageRemoved = (EPageState.eGPRemovedPage == gpPageUidStruct.PageState);
+                            _bIsPageGrayScale = (EPageAppearance.eGPGrayScale == gpPageUidStruct.PageAppearance);
                             _bIsTextRemoved = (0 < gpPageUidStruct.RemovedText);
                             _bIsImagesRemoved = (0 < gpPageUidStruct.RemovedImages);
                             _bIsGraphicsRemoved = (0 < gpPageUidStruct.RemovedGraphics);
@@ -746,8 +746,8 @@ namespace GPPreviewCode
                         goto FinishUp;
                     }
 
-                    _bIsPageRemoved = (EPageState.Removed == gpPageUidStruct.PageState);
-                    _bIsPageGrayScale = (EPageAppearance.GrayScale == gpPageUidStruct.PageAppearance);
+                    _bIsPageRemoved = (EPageState.eGPRemovedPage == gpPageUidStruct.PageState);
+                    _bIsPageGrayScale = (EPageAppearance.eGPGrayScale == gpPageUidStruct.PageAppearance);
                     _bIsTextRemoved = (0 < gpPageUidStruct.RemovedText);
                     _bIsImagesRemoved = (0 < gpPageUidStruct.RemovedImages);
                     _bIsGraphicsRemoved = (0 < gpPageUidStruct.RemovedGraphics);
@@ -1093,8 +1093,8 @@ namespace GPPreviewCode
                         goto FinishUp;
                     }
 
-                    _bIsPageRemoved = (EPageState.Removed == gpPageUidStruct.PageState);
-                    _bIsPageGrayScale = (EPageAppearance.GrayScale == gpPageUidStruct.PageAppearance);
+                    _bIsPageRemoved = (EPageState.eGPRemovedPage == gpPageUidStruct.PageState);
+                    _bIsPageGrayScale = (EPageAppearance.eGPGrayScale == gpPageUidStruct.PageAppearance);
                     _bIsTextRemoved = (0 < gpPageUidStruct.RemovedText);
                     _bIsImagesRemoved = (0 < gpPageUidStruct.RemovedImages);
                     _bIsGraphicsRemoved = (0 < gpPageUidStruct.RemovedGraphics);

@@ -24,7 +24,7 @@ namespace GPPreviewCode
         #region Public Method(s)
 
         /// <summary>
-        /// Converts one fixed-page child element to grayscale in place. Text elements are passed
+        /// Converts one fixed-page child element to grayscale in place. Canvas elements are passed
         /// whole to ConvertToGrayScale; path elements have their fill and stroke brushes converted;
         /// glyph elements have only their fill brush converted. Any other element type returns the
         /// result of GetProperties unchanged.
@@ -43,7 +43,7 @@ namespace GPPreviewCode
                 // branches cast this one object to their own property type.
                 if (!GPResult.FAILED(gpResult = gpFPChildElement.GetProperties(out _gpFPProperties)))
                 {
-                    if (GPFPElementType.FTC_FIXED_TEXT_ELEMENT == gpFPChildElement.GetElementType())
+                    if (GPFPElementType.GPFPCanvas == gpFPChildElement.GetElementType())
                     {
                         if (GPResult.FAILED(gpResult = ConvertToGrayScale(gpFPChildElement)))
                         {
@@ -51,7 +51,7 @@ namespace GPPreviewCode
                         }
 
                     }
-                    else if (GPFPElementType.FTC_FIXED_PATH_ELEMENT == gpFPChildElement.GetElementType())
+                    else if (GPFPElementType.GPFPPath == gpFPChildElement.GetElementType())
                     {
                         // The cast relies on a path element always yielding path properties; a
                         // mismatch throws and is reported through the catch block as E_EXCEPTION.
@@ -133,7 +133,7 @@ namespace GPPreviewCode
                             }
                         }
                     }
-                    else if (GPFPElementType.FTC_FIXED_GLYPHS_ELEMENT == gpFPChildElement.GetElementType())
+                    else if (GPFPElementType.GPFPGlyph == gpFPChildElement.GetElementType())
                     {
                         // The cast relies on a glyph element always yielding glyph properties; a
                         // mismatch throws and ends up in the catch block.

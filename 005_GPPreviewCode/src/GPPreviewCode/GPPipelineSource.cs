@@ -700,10 +700,10 @@ namespace GPPreviewCode
 
                         foreach (KeyValuePair<string, GPPrinterInfo> kvp in printersList)
                         {
-                            if ((int)EDuplexMode.InCompatible != (int)kvp.Value.eDuplexMode)
+                            if ((int)EDuplexMode.eDuplexMode_None != (int)kvp.Value.eDuplexMode)
                             {
                                 GPPrinterInfo gpPrinterInfo = kvp.Value;
-                                gpPrinterInfo.eDuplexMode = (EDuplexMode)keyRead.GetValue(gpPrinterInfo.strPrinterUniqueName, EDuplexMode.NotDefined);
+                                gpPrinterInfo.eDuplexMode = (EDuplexMode)keyRead.GetValue(gpPrinterInfo.strPrinterUniqueName, EDuplexMode.eDuplexMode_NotDefined);
                             }
                         }
                     }
@@ -758,15 +758,15 @@ namespace GPPreviewCode
                             goto CleanupandExit;
                         }
 
-                        if ((int)EDuplexMode.InCompatible != (int)gpTargetPrinter.eDuplexMode)
+                        if ((int)EDuplexMode.eDuplexMode_None != (int)gpTargetPrinter.eDuplexMode)
                         {
-                            if (MIREVO.GPDevmode.EDuplexState.Off == DuplexDevPT.eDuplexState)
+                            if (MIREVO.GPDevmode.EDuplexState.eDuplexOff == DuplexDevPT.eDuplexState)
                             {
-                                gpTargetPrinter.eDuplexMode = EDuplexMode.Off;
+                                gpTargetPrinter.eDuplexMode = EDuplexMode.eDuplexMode_None;
                             }
                             else
                             {
-                                gpTargetPrinter.eDuplexMode = (EDuplexMode)keyRead.GetValue(strDefaultPrinterUniqueName, EDuplexMode.NotDefined);
+                                gpTargetPrinter.eDuplexMode = (EDuplexMode)keyRead.GetValue(strDefaultPrinterUniqueName, EDuplexMode.eDuplexMode_NotDefined);
                             }
                         }
                     }
@@ -834,8 +834,8 @@ namespace GPPreviewCode
                             {
                                 // Set Collate in Property bag for future use
                                 bool bCollate = false;
-                                if ((MIREVO.GPDevmode.ECollate.On == gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate)
-                                    || (MIREVO.GPDevmode.ECollate.On_Reverse == gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate))
+                                if ((MIREVO.GPDevmode.ECollate.eCollated == gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate)
+                                    || (MIREVO.GPDevmode.ECollate.eForceCollated == gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate))
                                 {
                                     bCollate = true;
                                 }
@@ -844,8 +844,8 @@ namespace GPPreviewCode
                                 {
                                     // Use this collation letter for the duration of print job
                                     bool bCollation = false;
-                                    if ((MIREVO.GPDevmode.ECollate.On == gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate)
-                                        || (MIREVO.GPDevmode.ECollate.On_Reverse == gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate))
+                                    if ((MIREVO.GPDevmode.ECollate.eCollated == gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate)
+                                        || (MIREVO.GPDevmode.ECollate.eForceCollated == gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate))
                                     {
                                         bCollation = true;
                                     }
@@ -865,10 +865,10 @@ namespace GPPreviewCode
 
                                     if (false == GPResult.FAILED(gpResult = GetPrinterDuplexInfoCache(gpDevmode.Devmode.Features.Duplex, gpDevmode.Devmode.PrintSettings.strPrnUniqueName, new SolviTec.GPPrinterCapReader.GetPrinterInfoDel(SolviTec.GPPrinterCapReader.GetPrinterInfo), out _gpOriginalPrinterInfo)))
                                     {
-                                        if ((MIREVO.EColorModeState.CMSupported == _gpOriginalPrinterInfo.eColorModeState) &&
-                                            (MIREVO.GPDevmode.EColorMode.Monochrome == gpDevmode.Devmode.PrintSettings.BasicSettings.eColorMode))
+                                        if ((MIREVO.EColorModeState.eColorModeState_GPColor == _gpOriginalPrinterInfo.eColorModeState) &&
+                                            (MIREVO.GPDevmode.EColorMode.eGrayScale == gpDevmode.Devmode.PrintSettings.BasicSettings.eColorMode))
                                         {
-                                            _gpOriginalPrinterInfo.eColorModeState = MIREVO.EColorModeState.CMALLRGB;
+                                            _gpOriginalPrinterInfo.eColorModeState = MIREVO.EColorModeState.eColorModeState_GPBlackAndWhite;
                                         }
 
                                         if (false == GPResult.FAILED(gpResult = _igpPresentation.SetTargetPrinter(_gpOriginalPrinterInfo)))

@@ -255,8 +255,8 @@ namespace GPPreviewCode
 
                 bool bCollate = false;
                 // Either collate-on value counts as collated; any other value means no collation.
-                if ((GPDevmode.ECollate.ecCollateOn == gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate) ||
-                    (GPDevmode.ECollate.ecCollateOn_X3949 == gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate))
+                if ((GPDevmode.ECollate.eCollated == gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate) ||
+                    (GPDevmode.ECollate.eForceCollated == gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate))
                     bCollate = true;
                 else
                     bCollate = false;
@@ -565,7 +565,7 @@ namespace GPPreviewCode
                     return gpResult;
                 }
 
-                gpResult = igpEscape.Escape((int)EGPESCAPES.eSETSYNCEVENT, null);
+                gpResult = igpEscape.Escape((int)GPEscapeID.PP_STARTPRINT, null);
             }
             catch (Exception ex)
             {

@@ -305,8 +305,8 @@ namespace GPPreviewCode
 															nTargetPrinterCopies = 1;
 														jobInfo.PrinterJobInfo.unCopies = nTargetPrinterCopies;
 														//
-														if(gpDevmodeData.Devmode.PrintSettings.BasicSettings.eCollate == GPDevmode.ECollate.PRINTERCOLLATE_TRUE ||
-															gpDevmodeData.Devmode.PrintSettings.BasicSettings.eCollate == GPDevmode.ECollate.PRINTERCOLLATE_FALSE)
+														if(gpDevmodeData.Devmode.PrintSettings.BasicSettings.eCollate == GPDevmode.ECollate.eCollated ||
+															gpDevmodeData.Devmode.PrintSettings.BasicSettings.eCollate == GPDevmode.ECollate.eForceCollated)
 															jobInfo.PrinterJobInfo.bCollate = true;
 														//
 														if(GPResult.FAILED(gpr = GPPrinterCapReader.IsPrinterColorSupported(gpDevmodeData.Devmode.PrintSettings.strPrnUniqueName, out bColorJob)))
@@ -328,7 +328,7 @@ namespace GPPreviewCode
 															{
 																GPResult.LogError("Failed to Read target printer's Capability.");
 															}
-														if(gpDevmodeData.Devmode.Features.Duplex.eDuplexState == GPDevmode.EDuplexState.eDuplexStateOn && gpDevmodeData.Devmode.Features.Duplex.bIfPrnSupports == true)
+														if(gpDevmodeData.Devmode.Features.Duplex.eDuplexState == GPDevmode.EDuplexState.eDuplexAuto && gpDevmodeData.Devmode.Features.Duplex.bIfPrnSupports == true)
 															{
 																if(bTargetPrinterSupportsDuplex == true)
 																	jobInfo.PrinterJobInfo.bDuplex = true;
@@ -987,9 +987,9 @@ namespace GPPreviewCode
 															strGPPdfFolderPath,
 															strFileName);
 						string strPDFFilePath = System.IO.Path.Combine(strGPPdfFolderPath, strDocumentName);
-						if(Constants.nMAX_PATHLENGTH < _strTempPDFFilePath.Length)
+						if(GPConstants.MAX_PATH < _strTempPDFFilePath.Length)
 							{
-								_strTempPDFFilePath = _strTempPDFFilePath.Remove(Constants.nMAX_PATHLENGTH - 4);//Adding a ".PDF" for it to be probably a valid path.
+								_strTempPDFFilePath = _strTempPDFFilePath.Remove(GPConstants.MAX_PATH - 4);//Adding a ".PDF" for it to be probably a valid path.
 								_strTempPDFFilePath += ".pdf";
 							}
 						_bPDFCreationCancelled = false; //For multiple XXX.pdf file creation.

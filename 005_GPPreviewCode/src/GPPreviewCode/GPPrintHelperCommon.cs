@@ -1,4 +1,5 @@
 using System;
+using SafeNativeMethods = MSAPI.SafeNativeMethods;
 using System.Text;
 using System.IO;
 using System.Printing.Interop;
@@ -325,7 +326,7 @@ namespace GPPreviewCode
                     if (!MIREVO.GPResult.FAILED(gpResult = CleanFixedPage(gpFPfixedPage, bIsPrintAll)))
                     {
                         //Hadle Grayscale Printing in 2 cases 1) Device Non-Color (2) Printer in Gray Mode Printing
-                        if (MIREVO.GPDevmode.EColorMode.Monochrome == gpPrinterProperties.PrinterColorMode ||
+                        if (MIREVO.GPDevmode.EColorMode.eGrayScale == gpPrinterProperties.PrinterColorMode ||
                             bIsImagePage) //Image Pages are not emitted in Xps when Printer in GrayScale Mode! (already)
                         {
                             // The ticket is changed through ref, so the caller's ticket stays

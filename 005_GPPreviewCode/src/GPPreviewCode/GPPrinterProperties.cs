@@ -1,4 +1,5 @@
 using System;
+using SafeNativeMethods = MSAPI.SafeNativeMethods;
 using System.Collections.Generic;
 
 using MIREVO;
@@ -20,7 +21,7 @@ namespace GPPreviewCode
         bool _bInitFlag = false;
 
         string _strPrinterUniqueName = string.Empty;
-        MIREVO.GPDevmode.EColorMode _eColorMode = GPDevmode.EColorMode.eColorMode_Color;
+        MIREVO.GPDevmode.EColorMode _eColorMode = GPDevmode.EColorMode.eColor;
 
         MIREVO.GPIntPtr _gpPtrUserDEVMODE = null;
 
@@ -104,7 +105,7 @@ namespace GPPreviewCode
                 // driver.
                 devMode.dmFields = 0;
                 //UPD update orientation
-                if (GPDevmode.EOrientation.eOrientation_Portrait == _gpDevmode.Devmode.PrintSettings.BasicSettings.eOrientation)
+                if (GPDevmode.EOrientation.ePortrait == _gpDevmode.Devmode.PrintSettings.BasicSettings.eOrientation)
                 {
                     devMode.dmOrientation = (short)SafeNativeMethods.DEVMODE.DMORIENT.DMORIENT_PORTRAIT;
                 }
@@ -138,8 +139,8 @@ namespace GPPreviewCode
                 }
 
                 //UPD collate
-                if ((MIREVO.GPDevmode.ECollate.eCollate_On == _gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate) ||
-                    (MIREVO.GPDevmode.ECollate.eCollate_Reverse == _gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate))
+                if ((MIREVO.GPDevmode.ECollate.eCollated == _gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate) ||
+                    (MIREVO.GPDevmode.ECollate.eForceCollated == _gpDevmode.Devmode.PrintSettings.BasicSettings.eCollate))
                 {
                     devMode.dmCollate = (short)SafeNativeMethods.DEVMODE.DMCOLLATE.DMCOLLATE_TRUE;
                 }
@@ -188,7 +189,7 @@ namespace GPPreviewCode
                 devMode.dmDefaultSource = (short)_gpDevmode.Devmode.PrintSettings.BasicSettings.usInputBin;
                 devMode.dmFields |= (uint)SafeNativeMethods.DEVMODE.DM.DM_DEFAULTSOURCE;
 
-                if (GPDevmode.EColorMode.eColorMode_Color == this._eColorMode)
+                if (GPDevmode.EColorMode.eColor == this._eColorMode)
                 {
                     devMode.dmColor = (short)SafeNativeMethods.DEVMODE.DMCOLOR.DMCOLOR_COLOR;
                 }
@@ -406,11 +407,11 @@ namespace GPPreviewCode
 
                 if (EColorModeState.eColorModeState_GPColor == gpPrinterInfo.eColorModeState)
                 {
-                    this._eColorMode = GPDevmode.EColorMode.eColorMode_Color;
+                    this._eColorMode = GPDevmode.EColorMode.eColor;
                 }
                 else
                 {
-                    this._eColorMode = GPDevmode.EColorMode.eColorMode_BlackAndWhite;
+                    this._eColorMode = GPDevmode.EColorMode.eGrayScale;
                 }
 
                 // A printer already configured in the dialog gets its cached DEVMODE back instead

@@ -1,8 +1,6 @@
 using System.IO.Compression;
-using System.Reflection.Emit;
 using TalriVo;
 using MIREVO;
-using GPUXMLSchema;
 
 namespace GPPreviewCode
 {

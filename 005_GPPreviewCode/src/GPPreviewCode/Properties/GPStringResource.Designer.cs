@@ -51,6 +51,60 @@ namespace GPPreviewCode.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Edition {0}.
+        /// </summary>
+        public static string IDS_ABOUTDIALOG_LABEL_EDITION {
+            get {
+                return ResourceManager.GetString("IDS_ABOUTDIALOG_LABEL_EDITION", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Visit us on the web.
+        /// </summary>
+        public static string IDS_ABOUTDIALOG_LABEL_VISITUS {
+            get {
+                return ResourceManager.GetString("IDS_ABOUTDIALOG_LABEL_VISITUS", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Driver version:.
+        /// </summary>
+        public static string IDS_ABOUTDIALOG_LABEL_DRIVERVERSION {
+            get {
+                return ResourceManager.GetString("IDS_ABOUTDIALOG_LABEL_DRIVERVERSION", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Preview version:.
+        /// </summary>
+        public static string IDS_ABOUTDIALOG_LABEL_PREVIEWVERSION {
+            get {
+                return ResourceManager.GetString("IDS_ABOUTDIALOG_LABEL_PREVIEWVERSION", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to XPS driver version:.
+        /// </summary>
+        public static string IDS_ABOUTDIALOG_LABEL_XPXDRVVERSION {
+            get {
+                return ResourceManager.GetString("IDS_ABOUTDIALOG_LABEL_XPXDRVVERSION", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Copyright. All rights reserved..
+        /// </summary>
+        public static string IDS_ABOUTDIALOG_LABEL_COPYRIGHT {
+            get {
+                return ResourceManager.GetString("IDS_ABOUTDIALOG_LABEL_COPYRIGHT", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Microsoft .NET Resources
         ///GP Preview
         ///Version: {0}(32/64bit)
@@ -510,7 +564,7 @@ namespace GPPreviewCode.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to \Data\System\splashskin300b.png\splashskin300b.png.
+        ///   Looks up a localized string similar to splashskin300b.png.
         /// </summary>
         public static string IDS_SPLASHSCREEN_PATH {
             get {
