@@ -157,14 +157,14 @@ namespace GPPreviewCode
                     {
                         String strUser = String.Empty;
                         
-                        if(Process.GetCurrentProcess().StartInfo.EnvironmentVariables.ContainsKey("userdomain"))
+                        if(gpPreviewProc.StartInfo.EnvironmentVariables.ContainsKey("userdomain"))
                         {
-                            strUser = Process.GetCurrentProcess().StartInfo.EnvironmentVariables["userdomain"];
+                            strUser = gpPreviewProc.StartInfo.EnvironmentVariables["userdomain"];
                         }
 
-                        if(Process.GetCurrentProcess().StartInfo.EnvironmentVariables.ContainsKey("username"))
+                        if(gpPreviewProc.StartInfo.EnvironmentVariables.ContainsKey("username"))
                         {
-                            strUser = strUser + @"\" + Process.GetCurrentProcess().StartInfo.EnvironmentVariables["username"];
+                            strUser = strUser + @"\" + gpPreviewProc.StartInfo.EnvironmentVariables["username"];
                         }
                         
                         if (strCurrentUser == strUser)  //compare users (if it is null means don't check)

@@ -281,9 +281,11 @@ namespace GPPreviewCode
                     gpResult.ErrorCode = GPResult.E_FAIL;
                     gpResult.ErrorMessage = "Failed to Set Preview Param Event.";
                 }
-
-                gpResult.ErrorCode = GPResult.E_EXCEPTION;
-                gpResult.ErrorMessage = "ProcessParam(.2.) :- " + ex.ToString();
+                else
+                {
+                    gpResult.ErrorCode = GPResult.E_EXCEPTION;
+                    gpResult.ErrorMessage = "ProcessParam(.2.) :- " + ex.ToString();
+                }
             }
         }
 
