@@ -773,7 +773,7 @@ namespace TalriVo
                         }
                     }
 
-                    if (FilterServiceType.ObjectRemovingService == _filterServiceType)
+                    if (FilterServiceType.ObjectIncludingService == _filterServiceType)
                     {
                         _filterServiceType = FilterServiceType.ObjectRemovingService;
                     }
@@ -870,7 +870,7 @@ namespace TalriVo
                         }
                     }
 
-                    if (FilterServiceType.ObjectRemovingService == _filterServiceType)
+                    if (FilterServiceType.ObjectIncludingService == _filterServiceType)
                     {
                         _filterServiceType = FilterServiceType.ObjectRemovingService;
 

@@ -123,9 +123,10 @@ namespace TalriVo
         {
             GPResult rs = new GPResult();
 
-            rs.ErrorCode = GPResult.E_NOTIMPL;
+            _bShutdownFilter = true;
+            rs.ErrorCode = GPResult.S_OK;
 
-            return rs;//Not implelented;
+            return rs;
         }
 
         /// <summary>
@@ -2107,7 +2108,7 @@ namespace TalriVo
                                 childOfChildNode.pBottomLeft = new Point(dTopLeftY, gpUTILStructChildren.Value.structPathFigureRect.pBottomLeft.Y);
 
                                 gpUTILStructildrenOfChildren.structPathFigureRect = childOfChildNode;
-                                gpUTILStructildrenOfChildren.strAddress = (j + 1).ToString();
+                                gpUTILStructildrenOfChildren.strAddress = (i + 1).ToString();
 
                                 dTopLeftY += dWidth;
                                 gpUTILStructChildren.Children.Add(gpUTILStructildrenOfChildren);
