@@ -26,7 +26,7 @@ namespace Tests
                 "<R><UN N=\"" + strUserSID + "\">" +
                 "<DT N=\"12/12/2026\"><PN N=\"@M1\"><TM N=\"09:00\"><JB T=\"GP\"><F>0</F><B>1</B><J>9;0;1;1;0;0</J><C>0.02;0.08;0.03</C><S>0;0;5;5</S></JB></TM></PN></DT>" +
                 "<DT N=\"13/12/2026\"><PN N=\"@M1\"><TM N=\"10:30\"><JB T=\"GP\"><F>0</F><B>2</B><J>9;0;1;1;0;0</J><C>0.02;0.08;0.03</C><S>0;0;3;2</S></JB></TM></PN></DT>" +
-                "</UN><MACRO Name=\"M1\">PMNO0002,\\\\printsrv\\Hall Mono,ColorQube 8570N PS</MACRO></R>");
+                "</UN><MACRO Name=\"M1\">HaMo,\\\\printsrv\\Hall Mono,ColorQube 8570N PS</MACRO></R>");
 
             GPReportXmlParser parser = GPReportXmlParser.Instance;
             Assert.False(GPResult.FAILED(parser.LoadXmlFile()));

@@ -236,13 +236,13 @@ namespace GPPreviewCode
 							{
 								if(File.Exists(_strTempPDFFilePath))
 									File.Delete(_strTempPDFFilePath);
+								gpr.ErrorCode = GPResult.S_OK;
 							}
 						catch(Exception ex)
 							{
 								gpr.ErrorCode = GPResult.E_FAIL;
 								gpr.ErrorMessage = "Temporary PDF File could not be deleted - " + _strTempPDFFilePath + ex.ToString();
 							}
-						gpr.ErrorCode = GPResult.S_OK;
 					}
 				catch(Exception ex)
 					{	
@@ -1052,7 +1052,7 @@ namespace GPPreviewCode
 
 				try
 					{
-						if(false == GPResult.FAILED(gpr = SaveAsPDF(_gpXPSDocument.XPSDocument, strTempPDFFilePath, false)))
+						if(false == GPResult.FAILED(gpr = SaveAsPDF(gpXPSDocument, strTempPDFFilePath, bIsPrintAll)))
 							{
 								if(_bPDFCreationCancelled == true)
 									{
@@ -1531,8 +1531,8 @@ namespace GPPreviewCode
 										_bWindowClosedByUser = false;
 										this.Close();//Close immediately, so that user cannot go back and forth and change the page which is being printed.
 										//Add Required Props
-										_propertyBag.Add("GPPBDUPLEX", gpPrinterInfo.eDuplexMode);
-										_propertyBag.Add("GPPBPRINTALL", bIsPrintAll);
+										_propertyBag["GPPBDUPLEX"] = gpPrinterInfo.eDuplexMode;
+										_propertyBag["GPPBPRINTALL"] = bIsPrintAll;
 										//
 										if(GPResult.FAILED(gpr = GPPipelineSource.SetPrinterDuplexInfo(gpPrinterInfo)))
 											{
