@@ -70,7 +70,7 @@ namespace Tests
 
             Assert.False(GPResult.FAILED(GPReport.SendGPReport(jobInfo, EJobType.eGPJob, new DateTime(2026, 12, 3, 9, 5, 7))));
 
-            using (RegistryKey queueKey = Registry.LocalMachine.OpenSubKey(strQueueKey))
+            using (RegistryKey queueKey = Registry.LocalMachine.OpenSubKey(strQueueKey, true))
             {
                 string strNew = queueKey.GetValueNames().Except(before).Single();
                 object objReport;
@@ -84,6 +84,7 @@ namespace Tests
                 Assert.Equal("Quarterly.docx(17)", report.TrgPrnJobInfo.strDocumentName);
                 Assert.Equal(3u, report.TrgPrnJobInfo.unColorSidesPrinted);
                 Assert.Equal(4u, report.TrgPrnJobInfo.undwBWSidesSaved);
+                queueKey.DeleteValue(strNew);
             }
 
             // A job without a printer is not reported.
