@@ -920,7 +920,9 @@ namespace GartaTec.GPView
                     m_PrintersGridList.Sort(new PrintCompare());
                 }
                 m_BindingSourceDGVPrinters.DataSource = m_PrintersGridList;
-                
+                // Mono drops generated columns on every re-bind and makes them again only while
+                // AutoGenerateColumns is set (.NET keeps them).
+                if (0 == m_dgPrinters.Columns.Count) m_dgPrinters.AutoGenerateColumns = true;
                 m_dgPrinters.DataSource = m_BindingSourceDGVPrinters;
 
                 // Column Alignment Can Be Set 
@@ -1239,6 +1241,9 @@ namespace GartaTec.GPView
                     gpcResult.ErrorCode = GPResult.S_OK;
                     return;
                 }
+                // Mono changes a check box cell without raising CurrentCellDirtyStateChanged,
+                // which marks the row on .NET.
+                m_PrintersGridList[e.RowIndex].bDirtyFlag = true;
                 if (2 == m_dgPrinters.CurrentCell.ColumnIndex)
                 {
                     // e.RowIndex is a grid row, so it indexes the sorted m_PrintersGridList.

@@ -2316,6 +2316,9 @@ namespace GartaTec.GPViewController
                 // The views and their data come from GetInstance, so selecting a tab again
                 // initialises the same instance with current data instead of building a new one.
                 SettingsTabs[(int)EGPViews.eGeneralView].m_SettingsView = GeneralView.GetInstance;
+                // Hosted before Init: Mono creates the handles, and so re-binds the grid and stacks
+                // the panels, when a view is added; .NET does not care about the order.
+                pn_Container.Controls.Add((Control)SettingsTabs[(int)EGPViews.eGeneralView].m_SettingsView);
                 SettingsTabs[(int)EGPViews.eGeneralView].m_ViewData = GeneralViewData.GetInstance;
                 SettingsTabs[(int)EGPViews.eGeneralView].m_ViewData.Init(this.m_ConfigDataRW);
                 // The data is initialised before the view, which receives the data and this
@@ -2338,6 +2341,8 @@ namespace GartaTec.GPViewController
             {
                 pn_Container.Controls.Clear();
                 SettingsTabs[(int)EGPViews.eLicenseView].m_SettingsView = LicenseView.GetInstance;
+                // Hosted before Init, as the general view (Mono keeps the z-order of creation).
+                pn_Container.Controls.Add((Control)SettingsTabs[(int)EGPViews.eLicenseView].m_SettingsView);
                 SettingsTabs[(int)EGPViews.eLicenseView].m_ViewData = LicenseViewData.GetInstance;
                 SettingsTabs[(int)EGPViews.eLicenseView].m_ViewData.Init(this.m_ConfigDataRW);
                 SettingsTabs[(int)EGPViews.eLicenseView].m_SettingsView.Init(SettingsTabs[(int)EGPViews.eLicenseView].m_ViewData, this);
