@@ -29,18 +29,23 @@ namespace Tests
             Assert.True(File.Exists(strAssembly), strAssembly);
             Assert.Equal("TalriVo.PreviewUI", strType);
 
-            int nFilters = 0;
+            var filterTypes = new System.Collections.Generic.List<string>();
             gpFilterXMLReader.ResetActionFilters();
             while (gpFilterXMLReader.NextActionFilter())
             {
                 Assert.False(GPResult.FAILED(gpFilterXMLReader.GetActionFilterDetails(out strAssembly, out strType)));
+                filterTypes.Add(strType);
                 Type filterType = Assembly.LoadFile(strAssembly).GetType(strType);
                 Assert.True(null != filterType, strType);
                 Assert.True(null != filterType.GetInterface(typeof(IGPPipelineFilter).FullName), strType);
                 Assert.True(null != filterType.GetInterface(typeof(IGPEscape).FullName), strType);
-                nFilters++;
             }
-            Assert.Equal(13, nFilters);
+            Assert.Equal(13, filterTypes.Count);
+            // N-up right after optimisation; remove pages is the first filter with an action
+            // button (the Delete key clicks the first one).
+            Assert.Equal("TalriVo.GPNupFilter", filterTypes[1]);
+            Assert.All(new[] { "GPRemoveAllImageFilter", "GPRemoveAllTextFilter", "GPBlackAndWhiteFilter" },
+                t => Assert.True(filterTypes.IndexOf("TalriVo.GPRemovePageFilter") < filterTypes.IndexOf("TalriVo." + t), t));
 
             Assert.Equal(GPResult.S_FALSE, gpFilterXMLReader.GetPrintingFilterDetails(out strAssembly, out strType).ErrorCode);
         }

@@ -581,9 +581,9 @@ namespace TalriVo
                                         break;
                                     }
                                     System.Windows.Documents.FixedPage fxPage = null;
-                                    // The first blank takes the size of the sheet's first page
-                                    // (numArray holds 1-based page numbers).
-                                    lstFp[(int)numArray[0] - 1].GetFixedPage(out fxPage);
+                                    // The first blank takes the size of the page at index
+                                    // numArray[0] (0-based), which is the second page in the list.
+                                    lstFp[numArray[0]].GetFixedPage(out fxPage);
                                     gPFPFixedPage.FixedPageWidth = fxPage.Width;
                                     gPFPFixedPage.FixedPageHeight = fxPage.Height;
                                     igpFiexxedPageExt.SetGPFPFixedPage(gPFPFixedPage);

@@ -102,7 +102,7 @@ namespace TalriVo.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Removed pages with % of content &lt; .
+        ///   Looks up a localized string similar to Removed pages with % of blank area &gt; .
         /// </summary>
         internal static string IDS_PERCENTAGE_REMOVED_DESCRIPTION {
             get {
