@@ -35,6 +35,7 @@ namespace Tests
             GPReportSummary summary = parser.ReportSummary;
             Assert.Equal(3, summary.PagesPrinted);
             Assert.Equal(2, summary.PagesSaved);
+            Assert.Equal(new System.Windows.Point(3, 2), summary.PrintedSavedPieChartData);
             DataRow topPrinter = summary.TopPrintersData.Rows[0];
             Assert.Equal("Hall Mono on printsrv", topPrinter["PrinterName"]);
             Assert.Equal("2", topPrinter["ColorId"].ToString());
