@@ -48,7 +48,8 @@ namespace TalriVo
         }
 
         /// <summary>
-        /// Lists the target printers (by printer name) and selects the default one.
+        /// Lists the target printers (by printer name) and selects the default one, whose entry
+        /// keeps the job's own settings (gpDefTargetPrinter).
         /// </summary>
         public GPResult SetTargetPrinterList(Dictionary<string, GPPrinterInfo> printersList, GPPrinterInfo gpDefTargetPrinter)
         {
@@ -58,9 +59,10 @@ namespace TalriVo
             {
                 PrinterInfoCol printerInfoCol = new PrinterInfoCol();
                 printerInfoCol.PrinterName = printer.Key;
-                printerInfoCol.PrinterInfo = printer.Value;
+                bool bIsDefault = null != gpDefTargetPrinter && printer.Value.strPrinterUniqueName == gpDefTargetPrinter.strPrinterUniqueName;
+                printerInfoCol.PrinterInfo = bIsDefault ? gpDefTargetPrinter : printer.Value;
                 ucCombocontrol.combo_Items.Items.Add(printerInfoCol);
-                if (null != gpDefTargetPrinter && printer.Value.strPrinterUniqueName == gpDefTargetPrinter.strPrinterUniqueName)
+                if (bIsDefault)
                 {
                     ucCombocontrol.combo_Items.SelectedItem = printerInfoCol;
                 }

@@ -337,7 +337,7 @@ namespace MIREVO
 			public uint dwImageHeight;
 		}
 
-		public const string PROPERTYBAG_GPDEVMODE = "ELMERIA DEVMODE PROPERTY";
+		public const string PROPERTYBAG_GPDEVMODE = "GP DEVMODE PROPERTY";
 
 		public const string PROPERTYBAG_GPJOBPRINTTICKET = "ELMERIA JOB PRINTTICKET";
 

@@ -229,7 +229,7 @@ namespace GPPreviewCode
                     {
                         // A missing or wrongly typed devmode entry fails the sequence before any
                         // duplex or collation setting is applied.
-                        GPDevmode gpDevmode = _igpPrintCommunicator.PropertyBag["ELMERIA DEVMODE PROPERTY"] as GPDevmode;
+                        GPDevmode gpDevmode = _igpPrintCommunicator.PropertyBag["GP DEVMODE PROPERTY"] as GPDevmode;
                         if (null == gpDevmode)
                         {
                             gpResult.ErrorCode = GPResult.E_FAIL;

@@ -77,6 +77,8 @@ namespace GPPreviewCode
         private IXpsFixedDocumentSequenceWriter _ixpsFDSWriter;
         private IXpsFixedDocumentWriter _ixpsFDWriter;
         private uint _unJobPaperSize = 1;
+        private uint _unCopies = 1;
+        private bool _bCollate;
         protected int _nTotalColorPageCount;
         protected int _nTotalBWPageCount;
         protected int _nPrintedColorPageCount;
@@ -145,14 +147,18 @@ namespace GPPreviewCode
             }
         }
 
+        /// <summary>
+        /// The copies the sequence's ticket asks the printer for: 1 when the print filter makes
+        /// the copies itself.
+        /// </summary>
         public uint Copies
         {
-            get { return _propertyBag.ContainsKey("GPPBCOPIES") ? Math.Max(1, Convert.ToUInt32(_propertyBag["GPPBCOPIES"], CultureInfo.InvariantCulture)) : 1; }
+            get { return _unCopies; }
         }
 
         public bool Collate
         {
-            get { return _propertyBag.ContainsKey("GPPBCOLLATE") && Convert.ToBoolean(_propertyBag["GPPBCOLLATE"], CultureInfo.InvariantCulture); }
+            get { return _bCollate; }
         }
 
         public uint JobPaperSize
@@ -171,8 +177,8 @@ namespace GPPreviewCode
         }
 
         /// <summary>
-        /// The part's ticket with the printer's settings for that scope on top: those the user
-        /// chose in the printer properties, or the queue's own for a queue without them.
+        /// The part's ticket, with the duplexing chosen in the preview, on top of the queue's
+        /// defaults; the settings the user chose in the printer properties go on top of both.
         /// </summary>
         public GPResult ResolvePrintTicket(PrintTicket ptSrc, PrintTicketScope eScope, out PrintTicket ptDest)
         {
@@ -180,16 +186,25 @@ namespace GPPreviewCode
             ptDest = null;
             try
             {
-                PrintTicket ptPrinter = _pqTarget.UserPrintTicket;
-                GPIntPtr gpDevMode = (null == _gpPrinterProperties) ? null : _gpPrinterProperties.UserDevMode;
+                PrintTicket ptJob = (null == ptSrc) ? new PrintTicket() : ptSrc.Clone();
+                if ((PrintTicketScope.JobScope == eScope) && (null != _gpPrinterProperties))
+                {
+                    switch (_gpPrinterProperties.PrinterDuplexMode)
+                    {
+                        case EDuplexMode.eDuplexMode_None: ptJob.Duplexing = Duplexing.OneSided; break;
+                        case EDuplexMode.eDuplexMode_LongEdge: ptJob.Duplexing = Duplexing.TwoSidedLongEdge; break;
+                        case EDuplexMode.eDuplexMode_ShortEdge: ptJob.Duplexing = Duplexing.TwoSidedShortEdge; break;
+                    }
+                }
+                ptDest = _pqTarget.MergeAndValidatePrintTicket(_pqTarget.UserPrintTicket ?? _pqTarget.DefaultPrintTicket, ptJob, eScope).ValidatedPrintTicket;
+                GPIntPtr gpDevMode = ((null != _gpPrinterProperties) && _gpPrinterProperties.HasUserDevMode) ? _gpPrinterProperties.UserDevMode : null;
                 if ((null != gpDevMode) && (IntPtr.Zero != gpDevMode.Ptr))
                 {
                     MSAPI.SafeNativeMethods.DEVMODE devMode = (MSAPI.SafeNativeMethods.DEVMODE)System.Runtime.InteropServices.Marshal.PtrToStructure(gpDevMode.Ptr, typeof(MSAPI.SafeNativeMethods.DEVMODE));
                     byte[] byDevMode = new byte[devMode.dmSize + devMode.dmDriverExtra];
                     System.Runtime.InteropServices.Marshal.Copy(gpDevMode.Ptr, byDevMode, 0, byDevMode.Length);
-                    ptPrinter = _printTicketConverter.ConvertDevModeToPrintTicket(byDevMode, eScope);
+                    ptDest = _pqTarget.MergeAndValidatePrintTicket(ptDest, _printTicketConverter.ConvertDevModeToPrintTicket(byDevMode, eScope), eScope).ValidatedPrintTicket;
                 }
-                ptDest = _pqTarget.MergeAndValidatePrintTicket(ptSrc ?? new PrintTicket(), ptPrinter, eScope).ValidatedPrintTicket;
                 gpResult.ErrorCode = GPResult.S_OK;
             }
             catch (Exception ex)
@@ -203,7 +218,13 @@ namespace GPPreviewCode
         public GPResult PrintFDS(IGPFixedDocumentSequence igpFDS)
         {
             _ixpsFDSWriter = _xpsDocument.AddFixedDocumentSequence();
-            _ixpsFDSWriter.PrintTicket = ((IGPXPSCommon)igpFDS).PartPrintTicket;
+            PrintTicket pt = ((IGPXPSCommon)igpFDS).PartPrintTicket;
+            _ixpsFDSWriter.PrintTicket = pt;
+            if (null != pt)
+            {
+                _unCopies = (uint)Math.Max(1, pt.CopyCount ?? 1);
+                _bCollate = Collation.Collated == pt.Collation;
+            }
             return new GPResult(string.Empty, GPResult.S_OK);
         }
 

@@ -77,7 +77,7 @@ namespace GPPreviewCode
                 {
                     // The GPDevmode is read from the property bag once and cached; a missing key
                     // throws and is reported as E_EXCEPTION.
-                    _gpDevmode = _propertyBag["ELMERIA DEVMODE PROPERTY"] as MIREVO.GPDevmode;
+                    _gpDevmode = _propertyBag["GP DEVMODE PROPERTY"] as MIREVO.GPDevmode;
                     if (null == _gpDevmode)
                     {
                         result.ErrorCode = GPResult.E_FAIL;
@@ -342,6 +342,14 @@ namespace GPPreviewCode
 
                 return gpPtr;
             }
+        }
+
+        /// <summary>
+        /// Whether the user chose settings for this printer in the properties dialog.
+        /// </summary>
+        public bool HasUserDevMode
+        {
+            get { return _bInitFlag && (null != _strPrinterUniqueName) && _dictDevModes.ContainsKey(_strPrinterUniqueName); }
         }
 
         public GPResult Init(Dictionary<string, object> propertyBag)
