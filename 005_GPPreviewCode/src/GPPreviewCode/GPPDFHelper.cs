@@ -35,9 +35,18 @@ namespace GPPreviewCode
             return Open(pqPDF, System.IO.Path.GetFileName(strPDFFileName), propertyBag, bIsPrintAll);
         }
 
+        /// <summary>
+        /// The PDF printer's unique name, as the job report holds printers (empty when it is not
+        /// one of the listed printers).
+        /// </summary>
         public string TargetPrinterUniqueName
         {
-            get { return _pqTarget.FullName; }
+            get
+            {
+                string strUniqueName;
+                GPResult.FAILED(SolviTec.GPPrinterCapReader.GetUniqueNameFromPrinterName(_pqTarget.FullName, out strUniqueName));
+                return strUniqueName;
+            }
         }
 
         /// <summary>
@@ -50,12 +59,15 @@ namespace GPPreviewCode
         }
 
         /// <summary>
-        /// Every page written counts as a page of the job (a PDF is a colour job).
+        /// The job's pages are the print filter's totals, and every page written counts as
+        /// printed, all of them colour pages (a PDF is a colour job).
         /// </summary>
-        public GPResult Close(Dispatcher uiDispatcher)
+        public GPResult Close(Dispatcher uiDispatcher, int nTotalColorPageCount, int nTotalBWPageCount)
         {
-            _nTotalColorPageCount = _nPrintedColorPageCount;
-            _nTotalBWPageCount = _nPrintedBWPageCount;
+            _nTotalColorPageCount = nTotalColorPageCount + nTotalBWPageCount;
+            _nTotalBWPageCount = 0;
+            _nPrintedColorPageCount += _nPrintedBWPageCount;
+            _nPrintedBWPageCount = 0;
             GPResult gpResult = Finish(!_bCancelled);
             EventHandler handler = SaveAsPDFCompleted;
             if (null != handler)

@@ -236,13 +236,13 @@ namespace GPPreviewCode
 							{
 								if(File.Exists(_strTempPDFFilePath))
 									File.Delete(_strTempPDFFilePath);
-								gpr.ErrorCode = GPResult.S_OK;
 							}
 						catch(Exception ex)
 							{
 								gpr.ErrorCode = GPResult.E_FAIL;
 								gpr.ErrorMessage = "Temporary PDF File could not be deleted - " + _strTempPDFFilePath + ex.ToString();
 							}
+						gpr.ErrorCode = GPResult.S_OK;
 					}
 				catch(Exception ex)
 					{	
@@ -1109,7 +1109,7 @@ namespace GPPreviewCode
 														//Start Execution
 														if(false == GPResult.FAILED(gpr = gpPrintFilter.StartPrinting(gpCommunicator)))
 															{
-																GPResult.FAILED(gpr = _gpPDFHelper.Close(this.UIDispatcher));
+																GPResult.FAILED(gpr = _gpPDFHelper.Close(this.UIDispatcher, gpPrintFilter.TotalColorPageCount, gpPrintFilter.TotalBWPageCount));
 															}
 													}
 											}

@@ -34,18 +34,27 @@ namespace GPPreviewCode
         public string FileName { get { return _saveFileDialog.FileName; } set { _saveFileDialog.FileName = value; } }
 
         /// <summary>
-        /// Shows the add-on window at FileDlgStartLocation of the work area, then the dialog.
+        /// Shows the add-on window at FileDlgStartLocation of the work area, then the dialog,
+        /// owned by the window that was active: the add-on is shown without activation, so the
+        /// dialog does not take it as its owner and disable it.
         /// </summary>
         public bool? ShowDialog()
         {
+            Window owner = null;
+            foreach (Window window in Application.Current.Windows)
+            {
+                if (window.IsActive)
+                    owner = window;
+            }
             Rect rectWorkArea = SystemParameters.WorkArea;
             _childWnd.WindowStartupLocation = WindowStartupLocation.Manual;
+            _childWnd.ShowActivated = false;
             _childWnd.Show();
             _childWnd.Left = (AddonWindowLocation.Bottom == FileDlgStartLocation) ? rectWorkArea.Left : rectWorkArea.Right - _childWnd.ActualWidth;
             _childWnd.Top = (AddonWindowLocation.Right == FileDlgStartLocation) ? rectWorkArea.Top : rectWorkArea.Bottom - _childWnd.ActualHeight;
             try
             {
-                return _saveFileDialog.ShowDialog();
+                return _saveFileDialog.ShowDialog(owner);
             }
             finally
             {
