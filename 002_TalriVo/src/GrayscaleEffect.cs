@@ -8,8 +8,8 @@ namespace TalriVo
 {
     /// <summary>
     /// Shows a page in grey (black-and-white preview). The pixel shader is Shaders/Grayscale.fx
-    /// compiled to Shaders/Grayscale.ps, which only fxc (Windows) makes; without it the page
-    /// keeps its colours.
+    /// compiled to Shaders/Grayscale.ps, which only fxc (Windows) makes; without it Create gives
+    /// no effect and the page keeps its colours.
     /// </summary>
     public class GrayscaleEffect : ShaderEffect
     {
@@ -29,6 +29,16 @@ namespace TalriVo
             {
             }
             UpdateShaderValue(InputProperty);
+        }
+
+        /// <summary>
+        /// The effect, or null when its shader did not load (WPF cannot render an effect without
+        /// one).
+        /// </summary>
+        public static GrayscaleEffect Create()
+        {
+            GrayscaleEffect effect = new GrayscaleEffect();
+            return (null == effect.PixelShader) ? null : effect;
         }
 
         public Brush Input

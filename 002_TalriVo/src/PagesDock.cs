@@ -625,7 +625,7 @@ namespace TalriVo
                 {
                     if (null == CurrentPageView.Effect)
                     {
-                        GrayscaleEffect effect = new GrayscaleEffect();
+                        GrayscaleEffect effect = GrayscaleEffect.Create();
                         CurrentPageView.Effect = effect;
                     }
                 }

@@ -99,7 +99,7 @@ namespace TalriVo
 		private SolidColorBrush _docPageViewBorderBrush =
 			new System.Windows.Media.SolidColorBrush(Color.FromArgb(_docPageViewBorderColor.A, _docPageViewBorderColor.R, _docPageViewBorderColor.G, _docPageViewBorderColor.B));
 
-		private GrayscaleEffect _docPageViewGrayScaleEffect = new GrayscaleEffect();
+		private GrayscaleEffect _docPageViewGrayScaleEffect = GrayscaleEffect.Create();
 		private Point _pClickPoint = new Point(0, 0);
 		private Point _pCurrPointOld = new Point(0, 0);
 		private int _nSelectedIndex = -1;
@@ -142,7 +142,7 @@ namespace TalriVo
 			docPageViewer.ContextMenu = _cmPopupForPageView;
 			canvasPageRemoved.ContextMenu = _cmPopupForPageView;
 			lblRemoved.ContextMenu = _cmPopupForPageView;
-			_cmPreviewDocView.ContextMenuOpening += _cmPreviewDocView_ContextMenuOpening;
+			_cmPreviewDocView.Opened += _cmPreviewDocView_ContextMenuOpening; // IsOpen raises Opened, not ContextMenuOpening
 			docPageViewer.IsVisibleChanged += new DependencyPropertyChangedEventHandler(docPageViewer_IsVisibleChanged);
 
 			m_RubberbandAdorner = new RubberbandAdorner(docPageViewer);
@@ -207,7 +207,7 @@ namespace TalriVo
 			}
 		}
 
-		private void _cmPreviewDocView_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+		private void _cmPreviewDocView_ContextMenuOpening(object sender, RoutedEventArgs e)
 		{
 			GPResult gpResult = new GPResult();
 			try

@@ -8,8 +8,9 @@ namespace TalriVo
 {
     /// <summary>
     /// Draws, over the page view, the rubber band the user drags (the tracker) and the outlines
-    /// of the page elements it selected. Element outlines come in fixed-page units and are
-    /// scaled to the page view's size; when the view is resized they are scaled along.
+    /// of the page elements it selected. Element outlines are kept in fixed-page units, as
+    /// PreviewUI hit-tests them, and drawn scaled to the page view's size with a transparent fill,
+    /// so a click anywhere inside one reaches the adorner.
     /// </summary>
     public class RubberbandAdorner : Adorner
     {
@@ -44,21 +45,12 @@ namespace TalriVo
         public Point PrevDocumentViewWidthHeight { get; set; }
 
         /// <summary>
-        /// The page view's new size: the outlines drawn for the previous size are scaled to it.
+        /// The page view's new size: the outlines are drawn at it.
         /// </summary>
         public Point DocumentViewWidthHeightChange
         {
             set
             {
-                if (0 < PrevDocumentViewWidthHeight.X && 0 < PrevDocumentViewWidthHeight.Y)
-                {
-                    double dScaleX = value.X / PrevDocumentViewWidthHeight.X;
-                    double dScaleY = value.Y / PrevDocumentViewWidthHeight.Y;
-                    for (int i = 0; i < lstRect.Count; i++)
-                    {
-                        lstRect[i] = Scale(lstRect[i], dScaleX, dScaleY);
-                    }
-                }
                 DocumentViewWidthHeight = value;
                 InvalidateVisual();
             }
@@ -71,12 +63,8 @@ namespace TalriVo
         {
             set
             {
-                if (0 < FixedpageWidthHeight.X && 0 < FixedpageWidthHeight.Y)
-                {
-                    lstRect.Add(Scale(value, DocumentViewWidthHeight.X / FixedpageWidthHeight.X,
-                                      DocumentViewWidthHeight.Y / FixedpageWidthHeight.Y));
-                    InvalidateVisual();
-                }
+                lstRect.Add(value);
+                InvalidateVisual();
             }
         }
 
@@ -104,15 +92,21 @@ namespace TalriVo
             {
                 drawingContext.DrawRectangle(TrackerBrush, OutlinePen, m_Tracker);
             }
-            foreach (StructPathFigureRect figureRect in lstRect)
+            if (0 >= FixedpageWidthHeight.X || 0 >= FixedpageWidthHeight.Y)
             {
+                return;
+            }
+            foreach (StructPathFigureRect pageRect in lstRect)
+            {
+                StructPathFigureRect figureRect = Scale(pageRect, DocumentViewWidthHeight.X / FixedpageWidthHeight.X,
+                                                        DocumentViewWidthHeight.Y / FixedpageWidthHeight.Y);
                 StreamGeometry outline = new StreamGeometry();
                 using (StreamGeometryContext context = outline.Open())
                 {
                     context.BeginFigure(figureRect.pTopLeft, false, true);
                     context.PolyLineTo(new[] { figureRect.pTopRight, figureRect.pBottomRight, figureRect.pBottomLeft }, true, false);
                 }
-                drawingContext.DrawGeometry(null, OutlinePen, outline);
+                drawingContext.DrawGeometry(Brushes.Transparent, OutlinePen, outline);
             }
         }
 

@@ -24,6 +24,14 @@ namespace TalriVo
         }
 
         /// <summary>
+        /// The home view button (the view label's target): the view-all button.
+        /// </summary>
+        public Button buttonHomeView
+        {
+            get { return ViewAllButton; }
+        }
+
+        /// <summary>
         /// The printer chosen in the list; null while none is.
         /// </summary>
         public GPPrinterInfo SelectedTargetPrinterInfo

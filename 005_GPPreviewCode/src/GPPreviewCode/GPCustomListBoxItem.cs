@@ -42,15 +42,32 @@ namespace GPPreviewCode
         }
 
         /// <summary>
-        /// Takes the page's new state; the views redraw the picture (PropertyChanged with no name).
+        /// Takes the page's new state: a changed removed or grey state is announced by name (the
+        /// window's page counts follow it), then the views redraw the picture (PropertyChanged
+        /// with no name). A page leaves the removed count of its old colour and joins that of its
+        /// new one.
         /// </summary>
         public GPResult UpdateItem(bool bIsPageRemoved, string strPageRemovedDescription, bool bIsPageGrayScale,
                                    bool bIsTextRemoved, bool bIsImagesRemoved, bool bIsGraphicsRemoved,
                                    double dWidth, double dHeight, uint unPageIndex)
         {
-            _bIsPageRemoved = bIsPageRemoved;
+            bool bRemovedChanged = _bIsPageRemoved != bIsPageRemoved;
+            if (bRemovedChanged && !bIsPageRemoved)
+            {
+                _bIsPageRemoved = false;
+                OnPropertyChanged("IsPageRemoved");
+            }
+            if (_bIsPageGrayScale != bIsPageGrayScale)
+            {
+                _bIsPageGrayScale = bIsPageGrayScale;
+                OnPropertyChanged("IsPageGrayScale");
+            }
+            if (bRemovedChanged && bIsPageRemoved)
+            {
+                _bIsPageRemoved = true;
+                OnPropertyChanged("IsPageRemoved");
+            }
             _strPageRemovedDescription = strPageRemovedDescription;
-            _bIsPageGrayScale = bIsPageGrayScale;
             _dFixedPageWidth = dWidth;
             _dFixedPageHeight = dHeight;
             _unPageIndex = unPageIndex;
@@ -112,8 +129,8 @@ namespace GPPreviewCode
         }
 
         /// <summary>
-        /// The page drawn at the view's zoom (96 DPI at 100 %) when the view shows it; null for the
-        /// placeholder and for pages out of view.
+        /// The page drawn at the size the view shows it (BitmapHeight against the page's height,
+        /// 96 DPI at the page's own size); null for the placeholder and for pages out of view.
         /// </summary>
         public GPResult GetPageBitmap(IGPVisibleViewRender igpVisibleViewRender, out BitmapImage image)
         {
@@ -127,7 +144,7 @@ namespace GPPreviewCode
                 {
                     return gpResult;
                 }
-                int nDPI = Math.Max(1, (int)(96 * igpVisibleViewRender.ZoomPercentage / 100));
+                int nDPI = Math.Max(1, (int)(96 * _dBitmapHeight / _dFixedPageHeight));
                 string strFPImage;
                 uint unDocNo;
                 if (!GPResult.FAILED(gpResult = _gpXPSDocumentData.ConvertIGPFP2Bitmap(_unPageIndex, nDPI, nDPI, out strFPImage, out unDocNo)))
