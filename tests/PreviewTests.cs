@@ -115,5 +115,17 @@ namespace Tests
 
             Assert.Equal(GPResult.E_ELEMENTNOTFOUND, GPCostSettings.GetPrinterCost("NoSu", ref strCurrency, out dSheet, out dColor, out dBW).ErrorCode);
         }
+
+        /// <summary>
+        /// P10 Help: the help item formats the string table's help address into the web page it
+        /// starts.
+        /// </summary>
+        [Fact]
+        public void HelpAddressIsAWebPage()
+        {
+            string strHelpURL;
+            Assert.False(GPResult.FAILED(GPInfo.GetFormattedGPURL(GPPreviewCode.Properties.GPStringResource.IDS_HELP_URL_OBREFEN, out strHelpURL)));
+            Assert.StartsWith("http://", strHelpURL);
+        }
     }
 }

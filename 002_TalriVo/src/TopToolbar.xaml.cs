@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Windows;
 using System.Windows.Controls;
 using MIREVO;
 
@@ -13,6 +14,36 @@ namespace TalriVo
         public TopToolbar()
         {
             InitializeComponent();
+            // The colour radios show the chosen printer's colour mode (colour for GPColor, else
+            // black and white; enabled only for a colour printer) and write the user's choice back
+            // to it, before PreviewUI's handlers and the print job read it.
+            ucCombocontrol.combo_Items.SelectionChanged += (sender, e) =>
+            {
+                GPPrinterInfo gpPrinterInfo = SelectedTargetPrinterInfo;
+                if (null != gpPrinterInfo)
+                {
+                    ucColorMode.rbBW.IsEnabled = ucColorMode.rbColor.IsEnabled = IsColorPrinter(gpPrinterInfo);
+                    (EColorModeState.eColorModeState_GPColor == gpPrinterInfo.eColorModeState ? ucColorMode.rbColor : ucColorMode.rbBW).IsChecked = true;
+                }
+            };
+            RoutedEventHandler colorModeChecked = (sender, e) =>
+            {
+                GPPrinterInfo gpPrinterInfo = SelectedTargetPrinterInfo;
+                if (null != gpPrinterInfo && IsColorPrinter(gpPrinterInfo))
+                    gpPrinterInfo.eColorModeState = (sender == ucColorMode.rbBW) ? EColorModeState.eColorModeState_GPBlackAndWhite
+                                                                                 : EColorModeState.eColorModeState_GPColor;
+            };
+            ucColorMode.rbBW.Checked += colorModeChecked;
+            ucColorMode.rbColor.Checked += colorModeChecked;
+        }
+
+        /// <summary>
+        /// A colour printer whose colour the user may choose: GPColor or GPBlackAndWhite.
+        /// </summary>
+        static bool IsColorPrinter(GPPrinterInfo gpPrinterInfo)
+        {
+            return EColorModeState.eColorModeState_GPColor == gpPrinterInfo.eColorModeState
+                || EColorModeState.eColorModeState_GPBlackAndWhite == gpPrinterInfo.eColorModeState;
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace MSAPI
             /// <summary>
             /// DocumentProperties modes.
             /// </summary>
-            public const int DM_UPDATE = 1;
+            public const int DM_UPDATE = 10; // DM_IN_BUFFER | DM_OUT_BUFFER: merge the input, write the output
             public const int DM_COPY = 2;
             public const int DM_PROMPT = 4;
 

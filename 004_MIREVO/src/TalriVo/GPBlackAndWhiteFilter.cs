@@ -380,10 +380,10 @@ namespace TalriVo
                 bool bDissableButton = false;
                 bool bDecodeSuccess = true;
 
-                // The controls are disabled when the colour mode is not grayscale or nothing is
-                // selected. The disable is posted to the UI dispatcher like the other control
-                // updates.
-                if (EColorModeState.eColorModeState_GPBlackAndWhite != _eTPColorModeState || null == selectedPagesList || 0 >= selectedPagesList.Count)
+                // The controls are disabled when the job is not in colour (grey pages change
+                // nothing there) or nothing is selected. The disable is posted to the UI
+                // dispatcher like the other control updates.
+                if (EColorModeState.eColorModeState_GPColor != _eTPColorModeState || null == selectedPagesList || 0 >= selectedPagesList.Count)
                 {
                     bDecodeSuccess = false;
                     _igpFilterCommunicator.UIDispatcher.BeginInvoke(
