@@ -183,7 +183,7 @@ namespace TalriVo
                 this.printMenuItem.IsEnabled = false;
                 this.pageViewMenuItem = new System.Windows.Controls.MenuItem();
                 this.pageViewMenuItem.Header = Properties.GPStringResource.IDS_CONTEXTMENU_OPENPAGEVIEW_HEADER;
-                this.homeViewContextMenu.ContextMenuOpening += new ContextMenuEventHandler(OncmHomeViewListBox_ContextMenuOpening);
+                this.homeViewContextMenu.Opened += OncmHomeViewListBox_ContextMenuOpening; // IsOpen raises Opened, not ContextMenuOpening
             }
             catch (Exception ex)
             {
@@ -227,7 +227,7 @@ namespace TalriVo
             }
         }
 
-        private void OncmHomeViewListBox_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        private void OncmHomeViewListBox_ContextMenuOpening(object sender, RoutedEventArgs e)
         {
             // Queued rather than run directly so the print-selected menu text and enabled state
             // are computed after the menu finishes opening and the current selection has settled.

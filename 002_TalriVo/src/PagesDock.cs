@@ -453,7 +453,7 @@ namespace TalriVo
         }
 
         /// <summary>
-        /// Zoom is read from tbItemsize as an invariant-culture number ("100" by default). The
+        /// Zoom is read from tbItemsize as an invariant-culture number ("150", the row height). The
         /// returned code is reset to S_OK afterwards, so failures from the extension calls do not
         /// reach the caller. Only exceptions do.
         /// </summary>

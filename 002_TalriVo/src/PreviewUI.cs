@@ -2413,9 +2413,9 @@ namespace TalriVo
 		{
 			try
 			{
-				// The minimum is lifted after the drag so hiding the dock can shrink it to 0. The
-				// zoom is then recomputed for the new space.
-				pagesdockWindow.MinWidth = 0;
+				// The minimum goes back to the handle's width after the drag, so hiding the dock
+				// shrinks it to its handle. The zoom is then recomputed for the new space.
+				pagesdockWindow.MinWidth = 12;
 				pagesdockWindow.Width = pageViewGrid.ColumnDefinitions[0].Width.Value;
 				pagesdockWindow.LastWidth = pagesdockWindow.Width;
 				System.Windows.Data.Binding b = new System.Windows.Data.Binding();
@@ -3391,7 +3391,7 @@ namespace TalriVo
 					{
 						homeViewControl.lstOfImages.Items.Refresh();
 					}
-					pagesdockWindow.MakeLoadingUnloading(PageState.eLoading);
+					pagesdockWindow.MakeLoadingUnloading(PageState.eUnloading);
 					if (pagesdockWindow.IsSizeChanged)
 					{
 						pagesdockWindow.IsSizeChanged = false;
@@ -3498,7 +3498,7 @@ namespace TalriVo
 					pagesdockWindow.HomeLastIndex = _homeEndIndex;
 					// Deferred to Input priority so the dock list has laid out before pages are
 					// loaded or compressed.
-					pagesdockWindow.Dispatcher.BeginInvoke(new DelegateLoadUnload(pagesdockWindow.MakeLoadingUnloading), DispatcherPriority.Input, PageState.eUnloading);
+					pagesdockWindow.Dispatcher.BeginInvoke(new DelegateLoadUnload(pagesdockWindow.MakeLoadingUnloading), DispatcherPriority.Input, PageState.eLoading);
 					if (!this._bIsDispatchPipeLineFinished)
 					{
 						pagesdockWindow.listboxPagesdock.Items.Refresh();

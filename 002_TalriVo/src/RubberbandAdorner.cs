@@ -45,7 +45,7 @@ namespace TalriVo
         public Point PrevDocumentViewWidthHeight { get; set; }
 
         /// <summary>
-        /// The page view's new size: the outlines are drawn at it.
+        /// The page view's new size: the outlines are drawn again.
         /// </summary>
         public Point DocumentViewWidthHeightChange
         {
@@ -98,8 +98,9 @@ namespace TalriVo
             }
             foreach (StructPathFigureRect pageRect in lstRect)
             {
-                StructPathFigureRect figureRect = Scale(pageRect, DocumentViewWidthHeight.X / FixedpageWidthHeight.X,
-                                                        DocumentViewWidthHeight.Y / FixedpageWidthHeight.Y);
+                // The page view's laid-out size: a zoom's new size is known only after layout.
+                StructPathFigureRect figureRect = Scale(pageRect, AdornedElement.RenderSize.Width / FixedpageWidthHeight.X,
+                                                        AdornedElement.RenderSize.Height / FixedpageWidthHeight.Y);
                 StreamGeometry outline = new StreamGeometry();
                 using (StreamGeometryContext context = outline.Open())
                 {
