@@ -8,8 +8,8 @@ namespace TalriVo
 {
     /// <summary>
     /// Shows a page in grey (black-and-white preview). The pixel shader is Shaders/Grayscale.fx
-    /// compiled to Shaders/Grayscale.ps, which only fxc (Windows) makes; without it Create gives
-    /// no effect and the page keeps its colours.
+    /// compiled to Shaders/Grayscale.ps; should it not load, Create gives no effect and the page
+    /// keeps its colours.
     /// </summary>
     public class GrayscaleEffect : ShaderEffect
     {

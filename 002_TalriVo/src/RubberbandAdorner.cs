@@ -27,7 +27,8 @@ namespace TalriVo
 
         public bool IsTracker
         {
-            get { return !m_Tracker.IsEmpty; }
+            // A tracker without area (a reset to new Rect()) is no rubber band.
+            get { return !m_Tracker.IsEmpty && m_Tracker.Width > 0 && m_Tracker.Height > 0; }
         }
 
         public Rect Tracker
