@@ -764,6 +764,8 @@ namespace GPUserControls
             // With a start of MinValue, subtracting a day would underflow.
             if (!this.m_StartDate.Equals(DateTime.MinValue))
             {
+                m_calendar.SelectedDates.Clear();
+                m_calendar.BlackoutDates.Clear();
                 m_calendar.BlackoutDates.Add(new CalendarDateRange(DateTime.MinValue, m_StartDate.Subtract(new TimeSpan(24, 0, 0))));
             }
             popup.IsOpen = true;
