@@ -52,8 +52,9 @@ namespace TalriVo {
 
         private void txtNumber_LostFocus(object sender, RoutedEventArgs e) {
 
-            // Discards whatever was typed and shows the last committed value. Text that GetCopies
-            // never read is lost on blur.
+            // Commits whatever was typed, clamped into range, and shows the resulting value.
+            uint copies;
+            GetCopies(out copies);
             txtNumber.Text = _Value.ToString(CultureInfo.InvariantCulture);
             
             _Viewer.Background = _BackgroundBrush;
