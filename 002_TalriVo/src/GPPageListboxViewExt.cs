@@ -221,9 +221,9 @@ namespace TalriVo
                 Synchronize(EActionType.push);
 
                 // The request is pushed before the thread exists, so its first WaitOne returns at
-                // once. One worker serves this object; once started it is never recreated, even
-                // after its loop ends.
-                if (_workerThread == null)
+                // once. One worker serves this object; it is started again only after an error
+                // has ended its loop.
+                if (_workerThread == null || !_workerThread.IsAlive)
                 {
                     _workerThread = new System.Threading.Thread(ViewChangedThreadproc);
                     // A background thread does not keep the process alive at exit.
@@ -264,6 +264,7 @@ namespace TalriVo
                         break;
                     case EActionType.pop:
                         _RequestStack.Pop();
+                        _RequestStack.Clear();
                         _StackRWLock.Reset();
                         // Marks a pass as running until the end of the loop body; pushes in that
                         // window set _bIsStopChangeRef.
@@ -295,7 +296,6 @@ namespace TalriVo
                     _StackRWLock.WaitOne();
                     Synchronize(EActionType.pop);
                     _bIsStopChangeRef = false;
-                    _RequestStack.Clear();
 
                     // A failed range ends the loop and with it the worker thread.
                     if (GPResult.FAILED(GetVisibleRange(out nFirstIndex, out nLastIndex)))
@@ -399,11 +399,12 @@ namespace TalriVo
                             this, viewItemsUnloadedEventArgs);
                     }
 
-                    // After an interrupted pass the old end index is kept, so the next pass still
-                    // measures against the previous end; the start index is always updated.
+                    // After an interrupted pass both indexes are updated to the range just
+                    // reported; the start index is always updated.
                     if (_isBreakLoop)
                     {
                         _isBreakLoop = false;
+                        nOldEndIndex = nLastIndex;
                     }
                     else if (!_bIsStopChangeRef)
                     {
