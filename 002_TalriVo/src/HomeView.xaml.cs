@@ -635,7 +635,7 @@ namespace TalriVo
                     if (itm != null)
                     {
                         MIREVO.IGPCustomListBoxItem data = itm.Content as IGPCustomListBoxItem;
-                        char chk = data.ContentControl.Name[0];
+                        char chk = (data == null || string.IsNullOrEmpty(data.ContentControl.Name)) ? '\0' : data.ContentControl.Name[0];
                         var strSelGrp = this._lSelectionGroup.ToString(CultureInfo.InvariantCulture);
                         if (data != null && itm != null)
                         {
@@ -1825,6 +1825,10 @@ namespace TalriVo
                                 && !this._bShowingActionPanel
                                 && (this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem).IsSelected)
                             {
+                                ListBoxItem pageItm = this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem;
+                                ContentPresenter pageCp = this.FindVisualChild<ContentPresenter>(pageItm);
+                                this._statusControlPanel = pageItm.ContentTemplate.FindName("StatusControlsPanel", pageCp) as WrapPanel;
+                                this._actionControlPanel = pageItm.ContentTemplate.FindName("ActionControlsPanel", pageCp) as WrapPanel;
                                 this._bShowingActionPanel = true;
                                 this._igpCustomListitem = this._igpUICommunicator.ListOfFixedPageData[pageIndex];
                                 if (GPResult.FAILED(gpResult = AddIndicatorPanel()))
@@ -1856,11 +1860,15 @@ namespace TalriVo
                         if (!GPResult.FAILED(gpResult = IndexForPageUp(nIndexOfCurrentItem, out pageIndex)))
                         {
                             (this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem).Focus();
-                            //if pointer is not over the item, action panel is not yet displayed and if item is not in selected mode then action panel will be displayed
-                            if (((this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem).IsMouseOver) == false &&
+                            //if pointer is over the item, action panel is not yet displayed and if item is in selected mode then action panel will be displayed
+                            if (((this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem).IsMouseOver) == true &&
                                 (this._bShowingActionPanel == false) &&
-                                ((this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem).IsSelected) == false)
+                                ((this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem).IsSelected) == true)
                             {
+                                ListBoxItem pageItm = this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem;
+                                ContentPresenter pageCp = this.FindVisualChild<ContentPresenter>(pageItm);
+                                this._statusControlPanel = pageItm.ContentTemplate.FindName("StatusControlsPanel", pageCp) as WrapPanel;
+                                this._actionControlPanel = pageItm.ContentTemplate.FindName("ActionControlsPanel", pageCp) as WrapPanel;
                                 this._bShowingActionPanel = true;
                                 this._igpCustomListitem = this._igpUICommunicator.ListOfFixedPageData[pageIndex];
                                 if (GPResult.FAILED(gpResult = AddIndicatorPanel()))
@@ -2247,18 +2255,20 @@ namespace TalriVo
                                     this._statusControlPanel.Visibility = Visibility.Visible;
                                 }
                             }
-                            // Plain Page Down clears the selection, jumps one screenful and
-                            // selects the page landed on when it exists.
-                            this.lstOfImages.SelectedIndex = -1;
+                            // Plain Page Down jumps one screenful; when a page exists there, the
+                            // selection moves to it.
                             //it will calculate the next page index and set's the focus for it
-                            if (GPResult.FAILED(gpResult = IndexForPageDown(this._indexOfFocusedItem, out this._indexOfFocusedItem)))
+                            int nextPageIndex = 0;
+                            if (GPResult.FAILED(gpResult = IndexForPageDown(this._indexOfFocusedItem, out nextPageIndex)))
                             {
                                 gpResult.ErrorCode = GPResult.E_FAIL;
                                 return gpResult;
                             }
 
-                            if (this._indexOfFocusedItem < this.lstOfImages.Items.Count)
+                            if (nextPageIndex < this.lstOfImages.Items.Count)
                             {
+                                this.lstOfImages.SelectedIndex = -1;
+                                this._indexOfFocusedItem = nextPageIndex;
                                 (this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(this._indexOfFocusedItem) as ListBoxItem).Focus();
                                 (this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(this._indexOfFocusedItem) as ListBoxItem).IsSelected = true;
                                 e.Handled = true;
@@ -2275,16 +2285,18 @@ namespace TalriVo
                                     return gpResult;
                                 }
                             }
-                            this.lstOfImages.SelectedIndex = -1;
                             //it will calculate the previous page index and set's the focus for it
-                            if (GPResult.FAILED(gpResult = IndexForPageUp(this._indexOfFocusedItem, out this._indexOfFocusedItem)))
+                            int prevPageIndex = 0;
+                            if (GPResult.FAILED(gpResult = IndexForPageUp(this._indexOfFocusedItem, out prevPageIndex)))
                             {
                                 gpResult.ErrorCode = GPResult.E_FAIL;
                                 return gpResult;
                             }
 
-                            if (this._indexOfFocusedItem < this.lstOfImages.Items.Count)
+                            if (prevPageIndex >= 0 && prevPageIndex < this.lstOfImages.Items.Count)
                             {
+                                this.lstOfImages.SelectedIndex = -1;
+                                this._indexOfFocusedItem = prevPageIndex;
                                 (this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(this._indexOfFocusedItem) as ListBoxItem).Focus();
                                 (this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(this._indexOfFocusedItem) as ListBoxItem).IsSelected = true;
                                 e.Handled = true;
