@@ -760,8 +760,7 @@ namespace TalriVo
                 {
                     CurrentPageView.PageNumber = ((Convert.ToInt32(item.PageIndex)) - 1);
 
-                    ((PreviewUI)((System.Windows.Controls.Grid)
-                          ((System.Windows.Controls.Grid)(this.Parent)).Parent).Parent).MakeLisBoxItemSettings();
+                    GetPreviewUI().MakeLisBoxItemSettings();
 
                     result.ErrorCode = GPResult.S_OK;
                 }
