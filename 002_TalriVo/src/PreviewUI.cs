@@ -1631,8 +1631,8 @@ namespace TalriVo
 					if (_bCanScroll && Mouse.LeftButton == MouseButtonState.Pressed)
 					{
 						Point collPt = e.GetPosition(docPageViewer);
-						double dHorizontalOffSet = docPageViewerScrollViewer.HorizontalOffset - collPt.X - this._pClickPoint.X;
-						double dVerticalOffSet = docPageViewerScrollViewer.VerticalOffset - collPt.Y - this._pClickPoint.Y;
+						double dHorizontalOffSet = docPageViewerScrollViewer.HorizontalOffset - collPt.X + this._pClickPoint.X;
+						double dVerticalOffSet = docPageViewerScrollViewer.VerticalOffset - collPt.Y + this._pClickPoint.Y;
 						docPageViewerScrollViewer.ScrollToHorizontalOffset(dHorizontalOffSet);
 						docPageViewerScrollViewer.ScrollToVerticalOffset(dVerticalOffSet);
 					}
@@ -1888,7 +1888,7 @@ namespace TalriVo
 				}
 				else
 				{
-					if (0 < result)
+					if (0 > result)
 					{
 						bIsfound = false;
 						gpResult.ErrorCode = GPResult.S_OK;
@@ -2605,10 +2605,10 @@ namespace TalriVo
 		{
 			HostVisual hostVisual = (HostVisual)hostVisualObject;
 			VisualTargetPresentationSource source = new VisualTargetPresentationSource(hostVisual);
-			// Signalled only after the presentation source exists, because that is the point
-			// StartAnimationOnThread waits for.
-			s_event.Set();
+			// Signalled only after the presentation source and the animation object exist:
+			// StartAnimationOnThread waits for the one, and StopAnimation reads the other.
 			this.animationObject = new ProcessingContentControl();
+			s_event.Set();
 			ResourceDictionary bcResDic = new ResourceDictionary();
 			bcResDic.Source = new Uri("Pack://application:,,,/GPPresentation;Component/ProcessingContentControlResources.xaml", System.UriKind.RelativeOrAbsolute);
 			this.animationObject.Resources.MergedDictionaries.Add(bcResDic);
