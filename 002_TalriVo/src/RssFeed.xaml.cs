@@ -289,15 +289,14 @@ namespace TalriVo
         }
 
         /// <summary>
-        /// Disposing here means a later Loaded finds rssTimer null. LoadFirstRSSFeed checks for
-        /// null, and MoveRssToNext or MoveRssToPrev would throw into their catch blocks.
+        /// Stopping here keeps rssTimer for a later Loaded, where LoadFirstRSSFeed switches it
+        /// back on after the first item is shown.
         /// </summary>
         private void RssFeed_Unloaded(object sender, RoutedEventArgs e)
         {
             if (rssTimer != null)
             {
-                rssTimer.Dispose();
-                rssTimer = null;
+                rssTimer.Enabled = false;
             }
         }
         #endregion
