@@ -216,10 +216,10 @@ namespace TalriVo
                 // re-queues when the zoom has moved since then.
                 _dPrevBtnClickZoomValue = _dZoomValue;
                 this.Synchronize(EActionType.push, ref viewChangeAction);
-                // The worker is created lazily on the first request and runs until an error ends
-                // its loop. It is a background thread, so it does not keep the process alive, and
-                // it runs in STA.
-                if (_workerThread == null)
+                // The worker is created lazily on the first request, and again if an error has
+                // ended its loop. It is a background thread, so it does not keep the process alive,
+                // and it runs in STA.
+                if (_workerThread == null || !_workerThread.IsAlive)
                 {
                     _workerThread = new Thread(new ThreadStart(ViewChangedThreadproc));
                     _workerThread.IsBackground = true;
@@ -257,6 +257,9 @@ namespace TalriVo
                         break;
                     case EActionType.pop:
                         eChangeAction = _RequestStack.Pop();
+                        // Only the most recent request is handled. Older requests that piled up while
+                        // the previous pass ran are dropped.
+                        _RequestStack.Clear();
                         _StackRWLock.Reset();
                         _bIsProcessing = true;
                         break;
@@ -277,9 +280,6 @@ namespace TalriVo
                     _StackRWLock.WaitOne();
                     EViewChangeAction eViewChangeAction = EViewChangeAction.None;
                     this.Synchronize(EActionType.pop, ref eViewChangeAction);
-                    // Only the most recent request is handled. Older requests that piled up while
-                    // the previous pass ran are dropped.
-                    _RequestStack.Clear();
 
                     int nFirstIndex = 0;
                     int nEndIndex = 0;
