@@ -227,6 +227,12 @@ namespace GartaTec.GPData
                     }
                 }
             }
+            catch (AbandonedMutexException ex)
+            {
+                DataMutexOwner = true;
+                _ErrorCode.ErrorCode = GPResult.E_EXCEPTION;
+                _ErrorCode.ErrorMessage = "ConfigDataRW_Set(.1.) :- " + ex.ToString();
+            }
             catch(Exception ex)
             {
                 _ErrorCode.ErrorCode = GPResult.E_EXCEPTION;
@@ -381,6 +387,12 @@ namespace GartaTec.GPData
                     }
                 }
             }
+            catch (AbandonedMutexException ex)
+            {
+                DataMutexOwner = true;
+                _ErrorCode.ErrorCode = MIREVO.GPResult.E_EXCEPTION;
+                _ErrorCode.ErrorMessage = "OnActivate(.0.) :- " + ex.ToString();
+            }
             catch (Exception ex)
             {
                 _ErrorCode.ErrorCode = MIREVO.GPResult.E_EXCEPTION;
@@ -448,6 +460,12 @@ namespace GartaTec.GPData
                         }
                     }
                 }
+            }
+            catch (AbandonedMutexException ex)
+            {
+                DataMutexOwner = true;
+                _ErrorCode.ErrorCode = GPResult.E_FAIL;
+                _ErrorCode.ErrorMessage = "PopulateData(.1.) :- " + ex.ToString();
             }
             catch (Exception ex)
             {
