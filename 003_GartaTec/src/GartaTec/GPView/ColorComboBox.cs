@@ -217,6 +217,16 @@ namespace GartaTec.GPView
                 this.ResumeLayout(false);
             }
 
+            protected override void Dispose(bool disposing)
+            {
+                if (disposing)
+                {
+                    this.timer.Stop();
+                    this.timer.Dispose();
+                }
+                base.Dispose(disposing);
+            }
+
             public void ColorCombo_Click(object sender, EventArgs e)
             {
                 GPResult result = new GPResult();
