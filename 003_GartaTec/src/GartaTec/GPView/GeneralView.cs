@@ -183,8 +183,8 @@ namespace GartaTec.GPView
                             m_imgArrowUp = Image.FromStream(imageStreamArrowUp);
 
                             System.IO.Stream imageStreamArrowDown = windowsFormsAssembly.GetManifestResourceStream("GartaTec.Resource.Images.arrow-down.png");
-                            m_btnAdvanced.Image = Image.FromStream(imageStreamArrowDown);
                             m_imgArrowDown = Image.FromStream(imageStreamArrowDown);
+                            m_btnAdvanced.Image = m_imgArrowDown;
                             m_panelAdvanced.Visible = false;
                             // The view counts as initialized only when binding succeeds as well,
                             // so a failed BindData lets a later Init retry.
