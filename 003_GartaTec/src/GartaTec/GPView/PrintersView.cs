@@ -254,6 +254,13 @@ namespace GartaTec.GPView
                         m_dgPrinters.Rows[e.RowIndex].Cells[2].Style.SelectionBackColor = Color.LightGray;
                         m_dgPrinters.Rows[e.RowIndex].Cells[2].Style.SelectionForeColor = SystemColors.WindowText;
                     }
+                    else if (((bool)m_dgPrinters.Rows[e.RowIndex].Cells[6].FormattedValue) == false)
+                    {
+                        m_dgPrinters.Rows[e.RowIndex].Cells[2].ReadOnly = false;
+                        m_dgPrinters.Rows[e.RowIndex].Cells[2].Style.BackColor = m_dgPrinters.Rows[e.RowIndex].Cells[0].Style.BackColor;
+                        m_dgPrinters.Rows[e.RowIndex].Cells[2].Style.SelectionBackColor = m_dgPrinters.Rows[e.RowIndex].Cells[0].Style.SelectionBackColor;
+                        m_dgPrinters.Rows[e.RowIndex].Cells[2].Style.SelectionForeColor = m_dgPrinters.Rows[e.RowIndex].Cells[0].Style.SelectionForeColor;
+                    }
                     bSortRequired = true;
                 }
 
