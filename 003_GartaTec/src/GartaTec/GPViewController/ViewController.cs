@@ -1123,7 +1123,10 @@ namespace GartaTec.GPViewController
                 {
                     hr = m_ConfigDataRW.Set();
                     if (GPResult.FAILED(hr))
+                    {
                         hr.ErrorMessage = "CGPConfigRW::Set() failed. :-";
+                        return hr;
+                    }
 
                     // The lock is released as soon as the data is written, before the notification
                     // is posted, so a notification handled on the same thread never finds it held.
