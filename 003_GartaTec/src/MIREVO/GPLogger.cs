@@ -90,9 +90,16 @@ namespace MIREVO
             bool bLockAcquired = false;
             try
             {
-                _gpLogMutex.WaitOne();
-                // The flag is set only after WaitOne returns, so finally releases only a mutex
-                // this thread owns. ReleaseMutex from a non-owner throws.
+                try
+                {
+                    _gpLogMutex.WaitOne();
+                }
+                catch (AbandonedMutexException)
+                {
+                    // The wait still completed and this thread now owns the mutex.
+                }
+                // The flag is set only once this thread owns the mutex, so finally releases only a
+                // mutex this thread owns. ReleaseMutex from a non-owner throws.
                 bLockAcquired = true;
 
                 // AppendText creates the file if it is missing.
@@ -147,7 +154,14 @@ namespace MIREVO
             bool bLockAcquired = false;
             try
             {
-                _gpLogMutex.WaitOne();
+                try
+                {
+                    _gpLogMutex.WaitOne();
+                }
+                catch (AbandonedMutexException)
+                {
+                    // The wait still completed and this thread now owns the mutex.
+                }
                 bLockAcquired = true;
                 tw = TextWriter.Synchronized(File.AppendText(_strErrorLogFileName));
 
