@@ -133,9 +133,8 @@ namespace MIREVO
             if (!string.IsNullOrEmpty(strFileName))
             {
                 // This keeps the text after the last backslash, so "C:\src\Foo.cs" becomes
-                // "\Foo.cs" and then "Foo.cs".
-                strFileName = strFileName.Substring(strFileName.LastIndexOf('\\'));
-                strFileName = strFileName.Remove(0, 1);
+                // "Foo.cs", and a name without one is kept whole.
+                strFileName = strFileName.Substring(strFileName.LastIndexOf('\\') + 1);
             }
             else
             {
@@ -161,8 +160,7 @@ namespace MIREVO
             string strFileName = stackFrame.GetFileName();
             if (!string.IsNullOrEmpty(strFileName))
             {
-                strFileName = strFileName.Substring(strFileName.LastIndexOf('\\'));
-                strFileName = strFileName.Remove(0, 1);
+                strFileName = strFileName.Substring(strFileName.LastIndexOf('\\') + 1);
             }
             else
             {
