@@ -40,7 +40,7 @@ namespace SolviTec
                 intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(obj));
 
                 // now copy the structure into the allocated memory
-                System.Runtime.InteropServices.Marshal.StructureToPtr(obj, intPtr, true);
+                System.Runtime.InteropServices.Marshal.StructureToPtr(obj, intPtr, false);
 
                 // All done
                 gpRes.ErrorCode = GPResult.S_OK;
@@ -212,7 +212,7 @@ namespace SolviTec
                     intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(size);
 
                     // Now get the Byte array from the structure
-                    System.Runtime.InteropServices.Marshal.StructureToPtr(obj, intPtr, true);
+                    System.Runtime.InteropServices.Marshal.StructureToPtr(obj, intPtr, false);
 
                     // Assign the Values
                     System.Runtime.InteropServices.Marshal.Copy(intPtr, byteArray, 0, size);
