@@ -33,8 +33,8 @@ namespace SolviTec
         /// </summary>
         private XmlDocument _xmlTPDC = null;
         /// <summary>
-        /// The one shared reader that CreateInstance hands out. It is set before Load runs, so a
-        /// later CreateInstance finds it non-null and does not call Load again.
+        /// The one shared reader that CreateInstance hands out. It is set before Load runs and
+        /// cleared again if Load fails, so a later CreateInstance calls Load again only after a failure.
         /// </summary>
         private static GPTPDCReader _gpTPDCReader = null;
         /// <summary>
@@ -65,7 +65,7 @@ namespace SolviTec
         /// <returns>Execution Status, <B>GPResult</B> instance</returns>
         public static GPResult CreateInstance(out GPTPDCReader gpTPDCReader)
         {
-            // Creates the shared reader and loads it on the first call only. Later calls return
+            // Creates the shared reader and loads it until a load succeeds. Later calls return
             // the existing reader with S_OK and do not reload it. Use Refresh to pick up a changed
             // registry path.
             GPResult retVal = new GPResult();
@@ -86,9 +86,14 @@ namespace SolviTec
                     // error code and message. On success it may be S_OK or S_FALSE until it is set
                     // to S_OK below.
                     bLoadFailed = GPResult.FAILED(retVal = _gpTPDCReader.Load());
+
+                    if (bLoadFailed)
+                    {
+                        _gpTPDCReader = null;
+                    }
                 }
 
-                // On a call after the first one, bLoadFailed is still false, so the stored
+                // On a call after a successful load, bLoadFailed is still false, so the stored
                 // instance is returned without any file access.
                 if (!bLoadFailed)
                 {

@@ -77,17 +77,19 @@ namespace SolviTec
 
             try
             {
-                // The singleton is created and loaded only on the first call. The instance is kept
-                // even when Load fails, so a later call returns it with S_OK without loading
-                // again; Refresh is the way to retry.
+                // The singleton is created and loaded on the first call. A failed load drops the
+                // instance, so a later call creates and loads it again.
                 if (null == _gpTPDCReader)
                 {
                     _gpTPDCReader = new GPTPDCReader();
 
-                    // When the first load fails, the out parameter stays null and Load's result is
+                    // When the load fails, the out parameter stays null and Load's result is
                     // returned.
                     if (GPResult.FAILED(gpRes = _gpTPDCReader.Load()))
+                    {
+                        _gpTPDCReader = null;
                         goto EXIT;
+                    }
                 }
             
                 gpTPDCReader = _gpTPDCReader;
