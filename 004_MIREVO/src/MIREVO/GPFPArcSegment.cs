@@ -218,10 +218,16 @@ namespace MIREVO
 						}
 						else if (char.IsLetter(strData[nIndex]))
 						{
-							// A letter ends the command; only when it completes the seventh
-							// parameter is a segment added, otherwise the data is rejected.
+							// A letter ends the command; when it completes the seventh
+							// parameter a segment is added, when a separator already added it
+							// the data is accepted, otherwise the data is rejected.
 							iData = nIndex;
 							byParamCount += 1;
+							if (8 == byParamCount && 0 == sbToken.Length)
+							{
+								gpresult.ErrorCode = GPResult.S_OK;
+								break;
+							}
 							if (7 == byParamCount)
 							{
 								double.TryParse(sbToken.ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out dPointY);
