@@ -124,8 +124,8 @@ namespace MIREVO
                                 break;
                             }
                         // XmlNode.LocalName never contains a prefix, so an attribute written as
-                        // x:Key has the local name "Key" and does not match this case.
-                        case "x:Key":
+                        // x:Key has the local name "Key" and matches this case.
+                        case "Key":
                             {
                                 m_xmlxKey = xmlAttribute;
                                 break;
@@ -396,9 +396,10 @@ namespace MIREVO
             {
                 if (null == m_xmlOpacity)
                 {
-                    // CreateAttribute only makes the attribute; nothing here attaches it to
-                    // GPXmlNode, so a newly created Opacity stays out of the markup.
+                    // CreateAttribute only makes the attribute, so it is attached to GPXmlNode
+                    // here to put a newly created Opacity into the markup.
                     m_xmlOpacity = GPXmlNode.OwnerDocument.CreateAttribute("Opacity");
+                    GPXmlNode.Attributes.Append((XmlAttribute)m_xmlOpacity);
                 }
 
                 m_dOpacity = opacityValue;
@@ -634,8 +635,8 @@ namespace MIREVO
                 {
                     if (null == m_gpFPOpacityMask)
                     {
-                        // The mask wrapper is built from m_xmlOpacity, not from m_xmlOpacityMask.
-                        m_gpFPOpacityMask = new GPFPOpacityMask(m_xmlOpacity, GPXamlParser);
+                        // The mask wrapper is built from m_xmlOpacityMask.
+                        m_gpFPOpacityMask = new GPFPOpacityMask(m_xmlOpacityMask, GPXamlParser);
                     }
                     gPFPOpacityMask = m_gpFPOpacityMask;
                     gpResult.ErrorCode = GPResult.S_OK;
