@@ -185,7 +185,12 @@ namespace MIREVO
 
                             // A letter ends the last number and starts the next command. It
                             // completes a curve only when exactly five numbers were read before
-                            // it.
+                            // it, and is accepted as is after a curve a separator completed.
+                            if (6 == bFlag && 0 == sbBuilder.Length)
+                            {
+                                gpResult.ErrorCode = GPResult.S_OK;
+                                break;
+                            }
                             bFlag++;
 
                             if (6 == bFlag)
@@ -275,6 +280,13 @@ namespace MIREVO
                     {
                         gpResult.ErrorCode = GPResult.S_FALSE;
                     }
+                }
+                else if ((strData.Length == iIndex) && (6 == bFlag))
+                {
+                    // The curve was completed before trailing spaces, so the whole string is consumed.
+                    iData = iIndex + 1;
+
+                    gpResult.ErrorCode = GPResult.S_OK;
                 }
 
             }
