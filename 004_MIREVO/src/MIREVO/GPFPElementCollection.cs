@@ -142,16 +142,16 @@ namespace MIREVO
                     }
                     else
                     {
+                        // Unlike Add, the new node is not imported here, so it must already belong
+                        // to this page's document or XmlNode.InsertAfter throws before the list is
+                        // changed.
+                        GPXmlNode.InsertAfter(GPFPProperties.GetXmlNode(gpFPElementNew), GPFPProperties.GetXmlNode(gpFPElement));
+
                         // Inserting at iIndex + 1 keeps the list order the same as the XML order,
                         // where the new node follows the anchor node. For example, with [A, B] and
                         // anchor A at index 0, the new element goes to index 1, giving [A, New,
                         // B].
                         m_ltElementCollection.Insert(iIndex + 1, gpFPElementNew);
-
-                        // Unlike Add, the new node is not imported here, so it must already belong
-                        // to this page's document or XmlNode.InsertAfter throws after the list has
-                        // already changed.
-                        GPXmlNode.InsertAfter(GPFPProperties.GetXmlNode(gpFPElementNew), GPFPProperties.GetXmlNode(gpFPElement));
 
                         gpResult.ErrorCode = GPResult.S_OK;
                     }
@@ -309,14 +309,14 @@ namespace MIREVO
                     }
                     else
                     {
-                        // The old element's slot is overwritten, so its position is kept and the
-                        // list length does not change.
-                        m_ltElementCollection[iIndex] = gpFPElementNew;
-
                         // XmlNode.ReplaceChild takes the new node first and the old node second;
                         // the new node must belong to the same document.
                         GPXmlNode.ReplaceChild(GPFPProperties.GetXmlNode(gpFPElementNew),
                                                 GPFPProperties.GetXmlNode(gpFPElementOld));
+
+                        // The old element's slot is overwritten, so its position is kept and the
+                        // list length does not change.
+                        m_ltElementCollection[iIndex] = gpFPElementNew;
 
                         gpResult.ErrorCode = GPResult.S_OK;
                     }
@@ -396,11 +396,14 @@ namespace MIREVO
                             }
                     }
 
-                    // The result of InvokeInit is overwritten with S_OK on the next line, so a
-                    // failed initialisation is not reported to the caller.
+                    // A failed initialisation is reported to the caller through the result of
+                    // InvokeInit.
                     gpResult = GPFPProperties.InvokeInit(gpFPElement);
 
-                    gpResult.ErrorCode = GPResult.S_OK;
+                    if (!GPResult.FAILED(gpResult))
+                    {
+                        gpResult.ErrorCode = GPResult.S_OK;
+                    }
                 }
             }
             catch (Exception ex)
