@@ -143,11 +143,21 @@ namespace MIREVO
                         // leaves the element without its old attribute brush.
                         this.GPXmlNode.Attributes.Remove(this.m_xmlBrushNode as XmlAttribute);
                     }
+                    else if (this.m_xmlBrushNode != null && this.m_xmlBrushNode.ParentNode != null)
+                    {
+                        this.m_xmlBrushNode.ParentNode.RemoveChild(this.m_xmlBrushNode);
+                    }
                     
-                    // The new node is not attached to GPXmlNode here.
+                    // The new node is attached to GPXmlNode once it has been created.
                     if (GPResult.FAILED(gpResult = GPXamlParser.CreateXmlNodeForBrush(igpFPBrush, out tempBrushNode)))
                     {
                         goto Done;
+                    }
+
+                    // The node is made in a document of its own, so it is imported first.
+                    if (tempBrushNode != null)
+                    {
+                        tempBrushNode = this.GPXmlNode.AppendChild(this.GPXmlNode.OwnerDocument.ImportNode(tempBrushNode, true));
                     }
 
                     this.m_xmlBrushNode = tempBrushNode;
