@@ -132,8 +132,9 @@ namespace MIREVO
                             m_xmlName = GPXmlNode.Attributes[att];
                             break;
 
-                        case "x:Key":
-                            m_xmlXmlKey = GPXmlNode.Attributes[att];
+                        case "Key":
+                            if ("x:Key" == GPXmlNode.Attributes[att].Name)
+                                m_xmlXmlKey = GPXmlNode.Attributes[att];
                             break;
                         case "Fill":
                             m_xmlFill = GPXmlNode.Attributes[att];
