@@ -117,6 +117,8 @@ namespace MIREVO
                             // past it.
                             iData = j;
                             byCommaCount++;
+                            if (byCommaCount == 2 && sbTemp.Length > 0)
+                                byCommaCount = 1;
                             if (byCommaCount == 1)
                             {
                                 Double.TryParse(sbTemp.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out dTemp);
@@ -146,6 +148,8 @@ namespace MIREVO
                 if ((j == strData.Length) && (' ' != strData[j - 1]))
                 {
                     byCommaCount++;
+                    if (byCommaCount == 2 && sbTemp.Length > 0)
+                        byCommaCount = 1;
                     if (byCommaCount == 1)
                     {
                         Double.TryParse(sbTemp.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out dTemp);
