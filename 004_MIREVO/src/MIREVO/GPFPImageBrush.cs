@@ -75,7 +75,7 @@ namespace MIREVO
                                 m_xmlOpacity = GPXmlNode.Attributes[i];
                                 continue;
 
-                            case "x:Key":
+                            case "Key":
                                 m_xmlXKey = GPXmlNode.Attributes[i];
                                 continue;
 
@@ -143,14 +143,13 @@ namespace MIREVO
                                         strImageSourceData.Remove(nIndexOfSpace, strImageSourceData.Length - nIndexOfSpace);
                                     }
 
-                                    // A failure here or at the second resolve skips to the next
-                                    // attribute without resetting the result; the loop end then
-                                    // sets S_OK, so the earlier error code is overwritten.
+                                    // A failure here or at the second resolve ends Init at once
+                                    // and returns the error code.
                                     if (GPResult.FAILED(gpResult = GPXamlParser.ResolvePath(strImageSourceData, string.Empty, out strImage1)))
                                     {
                                         gpResult.ErrorCode = GPResult.E_FAIL;
                                         gpResult.ErrorMessage = "Could not resolve imagebrush";
-                                        continue;
+                                        return gpResult;
                                     }
 
                                     if (0 <= nIndexOfSpace)
@@ -162,7 +161,7 @@ namespace MIREVO
                                     {
                                         gpResult.ErrorCode = GPResult.E_FAIL;
                                         gpResult.ErrorMessage = "Could not resolve imagebrush";
-                                        continue;
+                                        return gpResult;
                                     }
 
                                     strImageSourceData.Length = 0;
