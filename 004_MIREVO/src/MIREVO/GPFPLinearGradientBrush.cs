@@ -84,7 +84,7 @@ namespace MIREVO
                                 break;
                             }
 
-                        case "x:Key":
+                        case "Key":
                             {
                                 m_xmlXKey = GPXmlNode.Attributes[index];
                                 break;
@@ -122,7 +122,7 @@ namespace MIREVO
 
                         case "Transform":
                             {
-                                m_xmlEndPoint = GPXmlNode.Attributes[index];
+                                m_xmlRenderTransform = GPXmlNode.Attributes[index];
                                 break;
                             }
                     }
@@ -205,12 +205,12 @@ namespace MIREVO
             GPResult gpResult = new GPResult();
 
             // Opacity defaults to 1 and the code is S_FALSE when the element has no Opacity
-            // attribute, even if SetOpacity was called.
+            // attribute and no value set through SetOpacity is used.
             opacity = 1;
 
             try
             {
-                if (null == m_xmlOpacity)
+                if (null == m_xmlOpacity && (readFromSource || double.IsNaN(m_dOpacity)))
                 {
                     gpResult.ErrorCode = GPResult.S_FALSE;
                 }
