@@ -28,10 +28,11 @@ namespace MIREVO
         /// </summary>
         private Rect m_rect = Rect.Empty; 
         /// <summary>
-        /// Filled by both GetAllPathRects and GetNonOverlappedPathRects, so each can return the
-        /// other's cached list when readFromSource is false.
+        /// Filled by GetAllPathRects; GetNonOverlappedPathRects keeps its own list in
+        /// m_lstNonOverlappedRect.
         /// </summary>
         private List<Rect> m_lstRect = null;
+        private List<Rect> m_lstNonOverlappedRect = null;
 
         /// <summary>
         /// Expected to be the path data attribute; the string setters cast it to XmlAttribute and
@@ -189,9 +190,13 @@ namespace MIREVO
             try
             {
                 // Cache and attribute are updated together so cached and source reads agree;
-                // m_geometry is not refreshed and may no longer match.
+                // the geometry and rect caches are cleared so they are rebuilt from the new data.
                 this.m_strData = pathData;
                 (this.m_xmlNode as XmlAttribute).Value = pathData;
+                this.m_geometry = null;
+                this.m_rect = Rect.Empty;
+                this.m_lstRect = null;
+                this.m_lstNonOverlappedRect = null;
                 gpResult.ErrorCode = GPResult.S_OK;
             }
             catch (System.Exception Ex)
@@ -228,9 +233,9 @@ namespace MIREVO
                 }
                 else
                 {
-                    // The geometry is only built when none is cached, so dPathExtraSize is used
-                    // only on the first build.
-                    if ((null == m_geometry) &&
+                    // The geometry is rebuilt with dPathExtraSize when reading from source or when
+                    // none is cached.
+                    if ((readFromSource || (null == m_geometry)) &&
                         GPResult.FAILED(m_gpFPXmlParser.GetPathgeometry(m_xmlNode, dPathExtraSize, out m_geometry)))
                     {
                         goto Label_End;
@@ -279,9 +284,9 @@ namespace MIREVO
                 }
                 else
                 {
-                    // An already cached geometry is reused even when readFromSource is true; only
-                    // the rect list is recomputed.
-                    if ((null == m_geometry) &&
+                    // The geometry is rebuilt when readFromSource is true or none is cached; the
+                    // rect list is then recomputed.
+                    if ((readFromSource || (null == m_geometry)) &&
                         GPResult.FAILED(m_gpFPXmlParser.GetPathgeometry(m_xmlNode, 0 , out m_geometry)))
                     {
                         goto Label_End;
@@ -324,9 +329,9 @@ namespace MIREVO
             try
             {
                 if ((false == readFromSource) &&
-                    (null != m_lstRect))
+                    (null != m_lstNonOverlappedRect))
                 {
-                    pathRectArray = m_lstRect;
+                    pathRectArray = m_lstNonOverlappedRect;
                 }
                 else
                 {
@@ -337,13 +342,13 @@ namespace MIREVO
                         goto Label_End;
                     }
 
-                    // Overwrites the same list and rect caches as GetAllPathRects.
-                    if (GPResult.FAILED(m_gpFPXmlParser.GetNonOverlappedRectList(m_xmlStrokeThicknessNode, m_geometry, m_xmlStroke, out m_lstRect, out m_rect)))
+                    // Overwrites the same rect cache as GetAllPathRects.
+                    if (GPResult.FAILED(m_gpFPXmlParser.GetNonOverlappedRectList(m_xmlStrokeThicknessNode, m_geometry, m_xmlStroke, out m_lstNonOverlappedRect, out m_rect)))
                     {
                         goto Label_End;
                     }
 
-                    pathRectArray = m_lstRect;
+                    pathRectArray = m_lstNonOverlappedRect;
                 }
                 gpResult.ErrorCode = GPResult.S_OK;
             }
@@ -376,6 +381,10 @@ namespace MIREVO
                 if (GPResult.SUCCEEDED(gpResult = m_gpFPXmlParser.GetDataFromRect(pathRect, out strData)))
                 {
                     (this.m_xmlNode as XmlAttribute).Value = strData.ToString();
+                    this.m_strData = strData.ToString();
+                    this.m_geometry = null;
+                    this.m_lstRect = null;
+                    this.m_lstNonOverlappedRect = null;
                     gpResult.ErrorCode = GPResult.S_OK;
                 }
             }
