@@ -109,6 +109,7 @@ namespace MIREVO
                     // Invariant culture keeps the decimal separator a point in the markup on every
                     // locale.
                     m_xmlOpacity.Value = opacity.ToString(CultureInfo.InvariantCulture);
+                    m_dOpacity = opacity;
                     gpResult.ErrorCode = GPResult.S_OK;
                     return gpResult;
                 }
@@ -884,7 +885,7 @@ namespace MIREVO
                     return gpResult;
                 }
                 if (null == m_gpFPOpacityMask)
-                    m_gpFPstroke = new GPFPStroke(m_xmlStroke, GPXamlParser);
+                    m_gpFPOpacityMask = new GPFPOpacityMask(m_xmlOpacityMask, GPXamlParser);
                 gpFPOpacityMask = m_gpFPOpacityMask;
                 gpResult.ErrorCode = GPResult.S_OK;
             }
@@ -1040,7 +1041,7 @@ namespace MIREVO
                 {
                     switch (GPXmlNode.Attributes[j].LocalName)
                     {
-                        case "x:Key":
+                        case "Key":
                             m_xmlXKey = GPXmlNode.Attributes[j];
                             break;
                         case "RenderTransform":
