@@ -210,10 +210,19 @@ namespace MIREVO
                             // A letter starts the next command, so iData is left on it for the
                             // caller, and the pending buffer counts as the fourth value.
                             iData = i;
+
+                            // When four separators came before the letter and nothing is
+                            // buffered, the curve was already added at the fourth separator.
+                            if (nSCount == 4 && strData1.Length == 0)
+                            {
+                                gpResult.ErrorCode = GPResult.S_OK;
+                                break;
+                            }
+
                             nSCount += 1;
 
-                            // The letter is accepted only if exactly three separators came before
-                            // it. Otherwise the curve is incomplete and the result is S_FALSE.
+                            // Otherwise the letter is accepted only if exactly three separators came
+                            // before it, or else the curve is incomplete and the result is S_FALSE.
                             if (nSCount == 4)
                             {
                                 double.TryParse(strData1.ToString(),
