@@ -141,9 +141,9 @@ namespace MIREVO
             opacity = 1.0;
             try
             {
-                // Opacity is reported only when the Opacity attribute exists, even if a value was
-                // already stored through SetOpacity.
-                if (m_xmlOpacity == null)
+                // Opacity is reported when the Opacity attribute exists, or from memory when a
+                // value was already stored through SetOpacity.
+                if (m_xmlOpacity == null && (readFromSource || double.IsNaN(m_dOpacity)))
                     gpResult.ErrorCode = GPResult.S_FALSE;
                 else
                 {
@@ -524,11 +524,14 @@ namespace MIREVO
             try
             {
                 // A null list leaves the result at its default code. When the brush has no
-                // GradientStops node, the call reports S_OK but nothing is stored.
+                // GradientStops node, the list is kept in memory only.
                 if (gradientStopList != null)
                 {
                     if (m_xmlGradientStops == null)
+                    {
+                        m_ltGradientStop = gradientStopList;
                         gpResult.ErrorCode = GPResult.S_OK;
+                    }
                     else if (!GPResult.FAILED(GPXamlParser.SetGradientStops(m_xmlGradientStops, gradientStopList)))
                     {
                         m_ltGradientStop = gradientStopList;
@@ -818,9 +821,9 @@ namespace MIREVO
                         case "Opacity":
                             m_xmlOpacity = GPXmlNode.Attributes[j];
                             break;
-                        // LocalName never contains a prefix, so the "x:Key" case never matches an
-                        // attribute.
-                        case "x:Key":
+                        // LocalName never contains a prefix, so the x:Key attribute is matched by
+                        // its local name.
+                        case "Key":
                             m_xmlXKey = GPXmlNode.Attributes[j];
                             break;
                         case "ColorInterpolationMode":
