@@ -154,9 +154,10 @@ namespace MIREVO
                             }
                         }
 
-                        // Only digits, '.' and '-' build a number. Other characters, such as 'e'
-                        // in exponents or '+', end up in the letter branch or are dropped.
-                        if (Char.IsDigit(strData[jStart]) || '.' == strData[jStart] || '-' == strData[jStart])
+                        // Digits, '.', '-' and an exponent 'e' or 'E' build a number, as in the
+                        // other segment readers. Other characters, such as '+', end up in the letter
+                        // branch or are dropped.
+                        if (Char.IsDigit(strData[jStart]) || '.' == strData[jStart] || '-' == strData[jStart] || 'e' == strData[jStart] || 'E' == strData[jStart])
                         {
                             strTempData.Append(strData[jStart]);
                         }
@@ -165,10 +166,19 @@ namespace MIREVO
                             // iData points at the letter so the caller can dispatch the next
                             // command from there.
                             iData = jStart;
+
+                            // A letter right after a group that a separator already completed is
+                            // accepted as is.
+                            if (4 == byFlag && 0 == strTempData.Length)
+                            {
+                                gpResult.ErrorCode = GPResult.S_OK;
+                                break;
+                            }
+
                             byFlag++;
 
-                            // A letter is accepted only when it ends the fourth number of a group.
-                            // Any other count returns S_FALSE.
+                            // A letter is accepted only when it ends the fourth number of a group
+                            // or follows a completed group. Any other count returns S_FALSE.
                             if (4 == byFlag)
                             {
                                 double.TryParse(strTempData.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out dYDataPt2);
@@ -247,6 +257,16 @@ namespace MIREVO
                         {
                             gpResult.ErrorCode = GPResult.S_FALSE;
                         }
+                    }
+                    else if (4 == byFlag)
+                    {
+                        // A trailing space already completed the last group.
+                        iData = jStart + 1;
+                        gpResult.ErrorCode = GPResult.S_OK;
+                    }
+                    else
+                    {
+                        gpResult.ErrorCode = GPResult.S_FALSE;
                     }
                 }
             }
