@@ -65,7 +65,7 @@ namespace MIREVO
                             m_xmlOpacity = this.GPXmlNode.Attributes[index];
                             continue;
                         }
-                        else if (GPXmlNode.Attributes[index].LocalName == "X:Key")
+                        else if (GPXmlNode.Attributes[index].LocalName == "Key")
                         {
                             m_xmlXKey = this.GPXmlNode.Attributes[index];
                             continue;
@@ -94,7 +94,7 @@ namespace MIREVO
                                     if (GPResult.FAILED(gpResult = GPXamlParser.ProcessContextColor(StrBuilder, out stringOut)))
                                     {
                                         gpResult.ErrorCode = GPResult.E_FAIL;
-                                        break;
+                                        goto END;
                                     }
 
                                     m_xmlColor.Value = stringOut.ToString();
