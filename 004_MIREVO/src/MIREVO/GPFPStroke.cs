@@ -83,13 +83,16 @@ namespace MIREVO
                     NewSolidBrush = new GPFPSolidColorBrush(NewSolidBrushNode, m_gpFPXmlParser);
                 }
                 gpResult = InvokeInit(NewSolidBrush);
+                if (!GPResult.FAILED(gpResult))
+                {
+                    gpResult.ErrorCode = GPResult.S_OK;
+                }
             }
             catch (Exception exp)
             {
                 gpResult.ErrorCode = GPResult.E_EXCEPTION;
                 gpResult.ErrorMessage = exp.ToString();
             }
-            gpResult.ErrorCode = GPResult.S_OK;
             return gpResult;
         }
         
