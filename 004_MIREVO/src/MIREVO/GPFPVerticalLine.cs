@@ -138,7 +138,7 @@ namespace MIREVO
                             // caller resumes parsing there.
                             iData = i;
                             Step++;
-                            if (1 == Step)
+                            if (1 == Step || 0 < sBld.Length)
                             {
                                 if (false == double.TryParse(sBld.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out dData))
                                 {
@@ -154,7 +154,7 @@ namespace MIREVO
                                 {
                                     dData += dyEndPoint;
                                 }
-                                if (0 < dPathExtraSize && dyEndPoint > dData)
+                                if (1 == Step && 0 < dPathExtraSize && dyEndPoint > dData)
                                 {
                                     dData = dyEndPoint + dPathExtraSize;
                                 }
@@ -177,7 +177,7 @@ namespace MIREVO
                 if (i == strData.Length && ' ' != strData[i - 1])
                 {
                     Step++;
-                    if (1 == Step)
+                    if (1 == Step || 0 < sBld.Length)
                     {
                         if (false == double.TryParse(sBld.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out dData))
                         {
@@ -192,7 +192,7 @@ namespace MIREVO
                             {
                                 dData += dyEndPoint;
                             }
-                            if (0 < dPathExtraSize && dyEndPoint > dData)
+                            if (1 == Step && 0 < dPathExtraSize && dyEndPoint > dData)
                             {
                                 dData = dyEndPoint + dPathExtraSize;
                             }
