@@ -80,7 +80,7 @@ namespace MIREVO
 
                             // LocalName holds no prefix, so this label is compared against the
                             // unprefixed attribute name and only matches when the two are equal.
-                            case "x:Key":
+                            case "Key":
                                 m_xmlXKeyRefNode = m_xmlChildBrush.Attributes[iIndex];
                                 break;
 
@@ -98,17 +98,17 @@ namespace MIREVO
 
                             // Labels are compared case-sensitively, so this matches only this
                             // exact spelling of the attribute name.
-                            case "ViewPortUnits":
+                            case "ViewportUnits":
                                 m_xmlViewPortUnits = m_xmlChildBrush.Attributes[iIndex];
                                 break;
 
-                            case "Tile":
+                            case "TileMode":
                                 m_xmlTile = m_xmlChildBrush.Attributes[iIndex];
                                 break;
 
                             // A property-element child found by the loop below replaces any
                             // attribute matched here, because that loop runs after this one.
-                            case "Tranform":
+                            case "Transform":
                                 m_xmlRenderTransform = m_xmlChildBrush.Attributes[iIndex];
                                 break;
 
@@ -120,7 +120,7 @@ namespace MIREVO
                     int iChildNodes = m_xmlChildBrush.ChildNodes.Count;
                     for (int iIndex = 0; iIndex < iChildNodes; iIndex++)
                     {
-                        if (m_xmlChildBrush.ChildNodes[iIndex].LocalName == "VisualBrush.Tranform")
+                        if (m_xmlChildBrush.ChildNodes[iIndex].LocalName == "VisualBrush.Transform")
                         {
                             m_xmlRenderTransform = m_xmlChildBrush.ChildNodes[iIndex];
                             // Only the first matching child is kept.
