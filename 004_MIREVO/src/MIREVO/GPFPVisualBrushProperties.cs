@@ -58,7 +58,7 @@ namespace MIREVO
                             case "Opacity":
                                 m_xmlOpacity = GPXmlNode.Attributes[i];
                                 break;
-                            case "x:Key":
+                            case "Key":
                                 m_xmlXKeyRefNode = GPXmlNode.Attributes[i];
                                 break;
                             case "Viewbox":
@@ -70,7 +70,7 @@ namespace MIREVO
                             case "ViewboxUnits":
                                 m_xmlViewBoxUnits = GPXmlNode.Attributes[i];
                                 break;
-                            case "ViewPortUnits":
+                            case "ViewportUnits":
                                 m_xmlViewPortUnits = GPXmlNode.Attributes[i];
                                 break;
                             case "TileMode":
@@ -353,7 +353,7 @@ namespace MIREVO
             return gpRes;
         }
         /// <summary>
-        /// The same cache-or-source rule, applied to the node matched as ViewPortUnits.
+        /// The same cache-or-source rule, applied to the node matched as ViewportUnits.
         /// </summary>
         public GPResult GetViewPortUnits(Boolean readFromSource, out String viewPortUnits)
         {
