@@ -92,7 +92,8 @@ namespace MIREVO
                         }
                     }
                 }
-                gpRes.ErrorCode = GPResult.S_OK;
+                if (!GPResult.FAILED(gpRes))
+                    gpRes.ErrorCode = GPResult.S_OK;
             }
             catch (Exception ex)
             {
