@@ -993,12 +993,11 @@ namespace MIREVO
                                 gpfpVisualBrushVisual = new GPFPVisualBrushVisualElement( childNode,
                                                                                           this, null);
                                 gpResult = InvokeInit( gpfpVisualBrushVisual);
-                                // Both branches break, so a failed init of the child visual is not
-                                // returned here. bVisualElementFound is already true, so the code
-                                // goes on to GetProperties with that object.
+                                // A failed init of the child visual is returned here, so
+                                // GetProperties is never called on that object.
                                 if( GPResult.FAILED( gpResult) )
                                 {                                    
-                                    break;
+                                    return gpResult;
                                 }
                                 break;
                             }
@@ -1310,12 +1309,11 @@ namespace MIREVO
                             return gpResult;
                         }
                         
-                        // On the element paths ErrorCode is never set to S_OK after a successful
-                        // write, so the result keeps the default code of a new GPResult; callers
-                        // should not judge success by S_OK here.
+                        // After a successful write on this path ErrorCode is set to S_OK.
                         matrixTransformNode.Attributes["Matrix"].Value = matrixCnv.ConvertToString(null, 
                                                                                                    System.Globalization.CultureInfo.InvariantCulture, 
                                                                                                    transformValue);                            
+                        gpResult.ErrorCode = GPResult.S_OK;
                     }
                     else
                     {
