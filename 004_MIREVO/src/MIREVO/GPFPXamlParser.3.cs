@@ -39,11 +39,11 @@ namespace MIREVO
                 }
                 Matrix rt;
                 // The matrix is read with the same false flag whatever the caller wants; an
-                // identity result writes nothing and leaves any existing attribute untouched.
+                // identity result with no existing attribute writes nothing.
                 renderTransform.GetMatrix(false, out rt);
-                // An identity transform counts as success without creating an attribute, so the
-                // markup stays free of no-op transforms.
-                if (Matrix.Identity == rt)
+                // An identity transform with no existing attribute counts as success without
+                // creating one, so the markup stays free of no-op transforms.
+                if (Matrix.Identity == rt && RenderTransformNode == null)
                 {
                     gpResult.ErrorCode = GPResult.S_OK;
                     return gpResult;
@@ -457,6 +457,7 @@ namespace MIREVO
                         return gpResult;
                     }
 
+                    int iStop = 0;
                     for (int i = 0; i < xmlnodeObj.ChildNodes.Count; i++)
                     {
                         if (xmlnodeObj.LocalName == "LinearGradientBrush.GradientStops" ||
@@ -468,10 +469,10 @@ namespace MIREVO
                                 break;
                             }
 
-                            // lstgpfpGradientStop is indexed by the child position i, not by a
-                            // stop counter. With comments or whitespace among the children, the
-                            // indices drift, and a list shorter than the child count throws.
-                            xmlnodeGradObj.Attributes["Color"].Value = lstgpfpGradientStop[i].Color;
+                            // lstgpfpGradientStop is indexed by a stop counter, not by the child
+                            // position i, so comments or whitespace among the children do not
+                            // shift the indices.
+                            xmlnodeGradObj.Attributes["Color"].Value = lstgpfpGradientStop[iStop++].Color;
                         }
                     }
                 }
@@ -607,7 +608,7 @@ namespace MIREVO
                                 gpfpBrushObj = new GPFPVisualBrushVisualElement(childNode, this, null);  
                                 if (GPResult.FAILED(gpResult = InvokeInit(gpfpBrushObj)))
                                 {
-                                    break;
+                                    return gpResult;
                                 }
                                 break;
                             }
@@ -626,8 +627,8 @@ namespace MIREVO
                     }
                     brushObj = gpfpBrushObj;
                 }
-                // A node that is not a VisualBrush returns S_OK with a null brushObj. The success
-                // code also hides a failed InvokeInit from the loop above.
+                // A node that is not a VisualBrush returns S_OK with a null brushObj. A failed
+                // InvokeInit in the loop above returns before reaching this point.
                 gpResult.ErrorCode = GPResult.S_OK;
             }
             catch (System.Exception ex)
