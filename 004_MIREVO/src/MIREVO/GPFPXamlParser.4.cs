@@ -402,17 +402,17 @@ namespace MIREVO
                                                                 (glyphAdavnce * renderEmToUnit);
                                         }
 
-                                        // Inside a cluster, clusterCharCount (the first number in
+                                        // Inside a cluster, clusterGlyphCount (the second number in
                                         // the brackets) is counted down once per glyph entry; when
                                         // it reaches zero the Unicode index jumps ahead by
-                                        // clusterGlyphCount (the second number). Outside a
+                                        // clusterCharCount (the first number). Outside a
                                         // cluster, each glyph consumes one character.
                                         if (wasInCluster)
                                         {
-                                            --clusterCharCount;
-                                            if (0 == clusterCharCount)
+                                            --clusterGlyphCount;
+                                            if (0 == clusterGlyphCount)
                                             {
-                                                clusterMapIndex += clusterGlyphCount;
+                                                clusterMapIndex += clusterCharCount;
                                                 wasInCluster = false;
                                             }
                                         }
@@ -476,10 +476,10 @@ namespace MIREVO
 
                                         if (wasInCluster)
                                         {
-                                            --clusterCharCount;
-                                            if (0 == clusterCharCount)
+                                            --clusterGlyphCount;
+                                            if (0 == clusterGlyphCount)
                                             {
-                                                clusterMapIndex += clusterGlyphCount;
+                                                clusterMapIndex += clusterCharCount;
                                                 wasInCluster = false;
                                             }
                                         }
@@ -549,10 +549,10 @@ namespace MIREVO
 
                                         if (wasInCluster)
                                         {
-                                            --clusterCharCount;
-                                            if (0 == clusterCharCount)
+                                            --clusterGlyphCount;
+                                            if (0 == clusterGlyphCount)
                                             {
-                                                clusterMapIndex += clusterGlyphCount;
+                                                clusterMapIndex += clusterCharCount;
                                                 wasInCluster = false;
                                             }
                                         }
@@ -630,10 +630,10 @@ namespace MIREVO
 
                                         if (wasInCluster)
                                         {
-                                            --clusterCharCount;
-                                            if (0 == clusterCharCount)
+                                            --clusterGlyphCount;
+                                            if (0 == clusterGlyphCount)
                                             {
-                                                clusterMapIndex += clusterGlyphCount;
+                                                clusterMapIndex += clusterCharCount;
                                                 wasInCluster = false;
                                             }
                                         }
@@ -668,10 +668,10 @@ namespace MIREVO
                                 dTotalAdvanceWidth = dTotalAdvanceWidth + (glyphAdavnce * renderEmToUnit);
                                 if (wasInCluster)
                                 {
-                                    --clusterCharCount;
-                                    if (0 == clusterCharCount)
+                                    --clusterGlyphCount;
+                                    if (0 == clusterGlyphCount)
                                     {
-                                        clusterMapIndex += clusterGlyphCount;
+                                        clusterMapIndex += clusterCharCount;
                                         wasInCluster = false;
                                     }
                                 }
