@@ -1057,10 +1057,10 @@ namespace MIREVO
                             }
 
                             bool blnVAl = true;
-                            // Only the exact text "False" turns stroking off. Any other text,
-                            // including "false", leaves the segment stroked, and the figure
+                            // Only the text "False", in any letter case, turns stroking off. Any
+                            // other text leaves the segment stroked, and the figure
                             // resolver then drops segments that are not stroked.
-                            if ((null != XmlPolyLS.Attributes["IsStroked"]) && XmlPolyLS.Attributes["IsStroked"].Value.Equals(Boolean.FalseString))
+                            if ((null != XmlPolyLS.Attributes["IsStroked"]) && XmlPolyLS.Attributes["IsStroked"].Value.Equals(Boolean.FalseString, StringComparison.OrdinalIgnoreCase))
                             {
                                 blnVAl = false;
                             }
