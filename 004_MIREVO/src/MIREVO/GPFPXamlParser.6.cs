@@ -193,9 +193,8 @@ namespace MIREVO
                 bool fIsStroked = true;
                 if (XmlArcSeg.Attributes["IsStroked"] != null)
                 {
-                    // Only the exact lowercase text "false" turns stroking off. "False" leaves it
-                    // on, unlike the Bezier readers, which compare ignoring case.
-                    if (XmlArcSeg.Attributes["IsStroked"].Value.Equals("false"))
+                    // The text "false" in any case turns stroking off, as in the Bezier readers.
+                    if (String.Compare(XmlArcSeg.Attributes["IsStroked"].Value, "false", StringComparison.OrdinalIgnoreCase) == 0)
                         fIsStroked = false;
                 }
                 ArcSegment.IsStroked = fIsStroked;
@@ -485,12 +484,12 @@ namespace MIREVO
                             // separate index, so that j can be moved past them when the start
                             // point is done.
                             i = j + 1;
+                            fIsInValidSpace = false;
                             for (; i < strdata.Length; i++)
                             {
-                                // This flag is cleared at the top of every pass, so leading spaces
-                                // are always skipped. A space can therefore end a number only
-                                // through the branch below after a number has begun.
-                                fIsInValidSpace = false;
+                                // This flag is cleared before the scan and after each separator,
+                                // so leading spaces are skipped. A space can therefore end a number
+                                // only through the branch below after a number has begun.
                                 if (' ' == strdata[i] && !fIsInValidSpace)
                                 {
                                     continue;
@@ -958,9 +957,9 @@ namespace MIREVO
                                 GeometryConverter myGeometry = new GeometryConverter();
                                 GPFPArcSegment gpfpArcObj = (GPFPArcSegment)IGPFPSegObj;
                                 sbArcLine.Append("M");
-                                sbArcLine.Append(pointA.ToString());
+                                sbArcLine.Append(pointA.ToString(CultureInfo.InvariantCulture));
                                 sbArcLine.Append("A");
-                                sbArcLine.Append(gpfpArcObj.Size.ToString());
+                                sbArcLine.Append(gpfpArcObj.Size.ToString(CultureInfo.InvariantCulture));
                                 sbArcLine.Append(' ');
                                 sbArcLine.Append(gpfpArcObj.XRotation.ToString(CultureInfo.InvariantCulture));
                                 sbArcLine.Append(' ');
@@ -968,7 +967,7 @@ namespace MIREVO
                                 else sbArcLine.Append("0  ");
                                 if (EfSweep.Clockwise == gpfpArcObj.EfSweep) sbArcLine.Append("1  ");
                                 else sbArcLine.Append("0  ");
-                                sbArcLine.Append(gpfpArcObj.Point.ToString());
+                                sbArcLine.Append(gpfpArcObj.Point.ToString(CultureInfo.InvariantCulture));
                                 // After the arc, the current point moves to the arc's end point,
                                 // ready for the next segment.
                                 pointA = gpfpArcObj.Point;
