@@ -252,6 +252,7 @@ namespace MIREVO
 							// zero-size rect at its start point.
 							rectBounds = new Rect(new Point(MinX, MinY), new Point(MaxX, MaxY));
 							rectBounds.Union(rectLinesBounds);
+							rectLinesBounds = Rect.Empty;
 							if(Matrix.Identity != matrixObj)
 							{
 								// The bounds of the transformed rectangle give the axis-aligned
@@ -729,6 +730,7 @@ namespace MIREVO
 							}
 							rectBounds = new Rect(new Point(MinX, MinY), new Point(MaxX, MaxY));
 							rectBounds.Union(rectLinesBounds);
+							rectLinesBounds = Rect.Empty;
 							if(Matrix.Identity != matrixObj)
 							{
 								MatrixTransform resultMT = new MatrixTransform(matrixObj);
