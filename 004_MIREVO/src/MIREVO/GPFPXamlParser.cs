@@ -415,7 +415,7 @@ namespace MIREVO
                                             strParentSource.Remove(isecSpacePos,
                                                 strParentSource.Length - isecSpacePos);
                                         }
-                                        if (GPResult.FAILED(gp = ResolvePath(strParentSource, string.Empty, out strParentImageSource))) // Resolve the RP
+                                        if (GPResult.FAILED(gp = ResolvePath(strParentSource, strResPath, out strParentImageSource))) // Resolve the RP
                                         {
                                             gp.ErrorCode = GPResult.E_FAIL;
                                             gp.ErrorMessage = "Could not resolve imagebrush";
@@ -427,7 +427,7 @@ namespace MIREVO
                                             // context holds the profile path alone.
                                             strParentImageContext.Remove(0, isecSpacePos + 1);
                                         }
-                                        if (GPResult.FAILED(gp = ResolvePath(strParentImageContext, string.Empty, out strParentImageContext))) // Resolve the RP
+                                        if (GPResult.FAILED(gp = ResolvePath(strParentImageContext, strResPath, out strParentImageContext))) // Resolve the RP
                                         {
                                             gp.ErrorCode = GPResult.E_FAIL;
                                             gp.ErrorMessage = "Could not resolve imagebrush";
@@ -573,9 +573,10 @@ namespace MIREVO
                                     string cConvertedBitmapChild = strColor.ToString().Substring(0, strColor.ToString().LastIndexOf(' '));
                                     Uri strColorProfile = new Uri(cConvertedBitmapChild);
                                     Color cColor = Color.FromValues(profileComponents, strColorProfile);
-                                    // Keeps only the sRGB channels of the profiled colour. The
-                                    // alpha is dropped, so FromRgb makes the result fully opaque.
-                                    Color cDestProfile = Color.FromRgb(cColor.R, cColor.G, cColor.B);
+                                    cColor.ScA = (float)double.Parse(colorProfileComp[0], NumberStyles.Any, CultureInfo.InvariantCulture);
+                                    // Keeps the sRGB channels of the profiled colour, with the
+                                    // alpha taken from the first item of the list.
+                                    Color cDestProfile = Color.FromArgb(cColor.A, cColor.R, cColor.G, cColor.B);
                                     // Invariant formatting writes the colour back as a "#AARRGGBB"
                                     // hex string. The '#' check above then skips this node on any
                                     // later pass.
@@ -595,9 +596,8 @@ namespace MIREVO
                                     // past the last element found.
                                     for (int j = 0; j < xmlNode.ChildNodes.Count; j++)
                                     {
-                                        // When no element remains, the helper reads past the list
-                                        // end and throws. That exception is caught in this method
-                                        // and reported as E_EXCEPTION.
+                                        // When no element remains, the helper returns no node and
+                                        // the child loop stops.
                                         if (GPResult.FAILED(gp = GetNextElement(xmlNode.ChildNodes, ref j, out childNode)))
                                         {
                                             gp.ErrorCode = GPResult.E_FAIL;
@@ -606,6 +606,8 @@ namespace MIREVO
                                             // still goes on and may overwrite gp.
                                             break;
                                         }
+                                        if (null == childNode)
+                                            break;
                                         // Get Visual
                                         if ("VisualBrush.Visual" == childNode.LocalName)
                                         {
