@@ -82,9 +82,10 @@ namespace MIREVO
             {
                 m_strResourceDictionary = strResource;
 
-                // An empty node is treated as a reference, so the new text replaces the Source
-                // attribute; a node with children has its inner markup replaced instead.
-                if (m_xmlResorceDictionary.ChildNodes.Count == 0)
+                // An empty node whose only attribute is Source is treated as a reference, so the new
+                // text replaces the Source attribute; any other node has its inner markup replaced instead.
+                if (m_xmlResorceDictionary.ChildNodes.Count == 0 && 1 == m_xmlResorceDictionary.Attributes.Count
+                    && "Source" == m_xmlResorceDictionary.Attributes[0].LocalName)
                 {
                     for (int i = 0; i < m_xmlResorceDictionary.Attributes.Count; i++)
                     {
