@@ -1093,15 +1093,18 @@ namespace TalriVo
                     {
                         bIsMonochromePage = true;
                     }
-                    if (true == bIsMonochromePage)
+                    lock (_LockObject)
                     {
-                        // Add this page to the Blackand White page list
-                        _BlackandWhitePages.Add(queueData.unPageNumber);
-                    }
-                    else
-                    {
-                        // Add this page to the color page list
-                        _ColorPages.Add(queueData.unPageNumber);
+                        if (true == bIsMonochromePage)
+                        {
+                            // Add this page to the Blackand White page list
+                            _BlackandWhitePages.Add(queueData.unPageNumber);
+                        }
+                        else
+                        {
+                            // Add this page to the color page list
+                            _ColorPages.Add(queueData.unPageNumber);
+                        }
                     }
 
                     gpResult.ErrorCode = GPResult.S_OK;
