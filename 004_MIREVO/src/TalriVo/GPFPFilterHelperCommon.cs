@@ -241,7 +241,7 @@ namespace TalriVo
                         gpResult = CheckForWhiteColor(lstGradientStop[iloop].Color, out bIsWhite, out bTransparent);
                         if (MIREVO.GPResult.FAILED(gpResult))
                         {
-                            break;
+                            goto OUT_OF_FUNCTION;
                         }
 
                         if (true == bTransparent)
@@ -309,7 +309,7 @@ namespace TalriVo
                         gpResult = CheckForWhiteColor(lstGradientStop[iloop].Color, out bIsWhite, out bTransparent);
                         if (MIREVO.GPResult.FAILED(gpResult))
                         {
-                            break;
+                            goto OUT_OF_FUNCTION;
                         }
 
                         if (true == bTransparent)
