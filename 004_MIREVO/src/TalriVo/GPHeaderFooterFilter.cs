@@ -592,9 +592,10 @@ namespace TalriVo
                         MIREVO.GPFPGlyphElement gpGlyph2 = gpGlyphList2[0];
                         MIREVO.GPFPProperties gpGlyphProperties2;
                         gpGlyph2.GetProperties(out gpGlyphProperties2);
+                        MIREVO.GPFPGlyphsProperties gpTemp2 = gpGlyphProperties2 as MIREVO.GPFPGlyphsProperties;
                         string sFilePath2 = string.Empty;
-                        gpTemp1.GetFontUri(false, out sFilePath2);
-                        gpTemp1.GetFontRenderingEMSize(false, out dFontSize2);
+                        gpTemp2.GetFontUri(false, out sFilePath2);
+                        gpTemp2.GetFontRenderingEMSize(false, out dFontSize2);
 
                         // A change in size ends the block when the next line sits close, under one
                         // line height below. The next branch also ends it when the gap is wide or
@@ -743,9 +744,10 @@ namespace TalriVo
                         MIREVO.GPFPGlyphElement gpCurrentGlyph = gpGlyphList2[0];
                         MIREVO.GPFPProperties gpCurrentProperties;
                         gpCurrentGlyph.GetProperties(out gpCurrentProperties);
+                        MIREVO.GPFPGlyphsProperties gpTemp2 = gpCurrentProperties as MIREVO.GPFPGlyphsProperties;
                         string sFilePath2 = string.Empty;
-                        gpTemp.GetFontUri(false, out sFilePath2);
-                        gpTemp.GetFontRenderingEMSize(false, out dNextFontsize);
+                        gpTemp2.GetFontUri(false, out sFilePath2);
+                        gpTemp2.GetFontRenderingEMSize(false, out dNextFontsize);
 
                         if (sFilePath != sFilePath2
                                 || dCurrentFontsize != dNextFontsize || dCurrentTopvalue - dNextBottomvalue > dHeight)
