@@ -271,14 +271,14 @@ namespace TalriVo
                             {
                                 // In landscape, media width and height are swapped so the page
                                 // root matches the rotated sheet.
-                                objXMLDoc.DocumentElement.Attributes["Width"].Value = ptFp.PageMediaSize.Height.ToString();
-                                objXMLDoc.DocumentElement.Attributes["Height"].Value = ptFp.PageMediaSize.Width.ToString();
+                                objXMLDoc.DocumentElement.Attributes["Width"].Value = Convert.ToString(ptFp.PageMediaSize.Height, CultureInfo.InvariantCulture);
+                                objXMLDoc.DocumentElement.Attributes["Height"].Value = Convert.ToString(ptFp.PageMediaSize.Width, CultureInfo.InvariantCulture);
                                 ptFp.PageOrientation = PageOrientation.Landscape;
                             }
                             else
                             {
-                                objXMLDoc.DocumentElement.Attributes["Width"].Value = ptFp.PageMediaSize.Width.ToString();
-                                objXMLDoc.DocumentElement.Attributes["Height"].Value = ptFp.PageMediaSize.Height.ToString();
+                                objXMLDoc.DocumentElement.Attributes["Width"].Value = Convert.ToString(ptFp.PageMediaSize.Width, CultureInfo.InvariantCulture);
+                                objXMLDoc.DocumentElement.Attributes["Height"].Value = Convert.ToString(ptFp.PageMediaSize.Height, CultureInfo.InvariantCulture);
                                 ptFp.PageOrientation = PageOrientation.Portrait;
                             }
                             if (GPResult.SUCCEEDED(gpResult=ApplyTransform(lstCanvasNode,ref objXMLDoc)))
@@ -312,9 +312,9 @@ namespace TalriVo
                 //multiple a number of canvases. This limitation can be overcome by 
                 //an imaging filter which creates a big canvas for rendering all the pages on one canvas as done by LibreOffice 
                 //or OpenOffice. This in turn leads to very large xps page sizes which might not be useful for scaling purposes.
-                if (!double.TryParse(xmldoc.DocumentElement.Attributes["Width"].Value.ToString(), out dblFPWitdth))
+                if (!double.TryParse(xmldoc.DocumentElement.Attributes["Width"].Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out dblFPWitdth))
                     gpResult.ErrorMessage = "GPNupFilter_ApplyTransform---- The value of fixed page Width is not a\"" + xmldoc.DocumentElement.Attributes["Width"].Value.ToString() + "\" is not a valid double value.";
-                else if (!double.TryParse(xmldoc.DocumentElement.Attributes["Height"].Value.ToString(), out dblFPHeight))
+                else if (!double.TryParse(xmldoc.DocumentElement.Attributes["Height"].Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out dblFPHeight))
                      gpResult.ErrorMessage = "GPNupFilter_ApplyTransform---- The value of fixed page Height is not a\"" + xmldoc.DocumentElement.Attributes["Height"].Value.ToString() + "\" is not a valid double value.";
                 else
                 {
@@ -338,12 +338,12 @@ namespace TalriVo
                                 // A parse failure breaks only the inner column loop. The row loop
                                 // keeps going, and ErrorCode is still set to S_OK at the end, so
                                 // only ErrorMessage carries the problem.
-                                if (!double.TryParse(lstCanvasNodes[_objCount].Attributes["Width"].Value, out dblObjWidth))
+                                if (!double.TryParse(lstCanvasNodes[_objCount].Attributes["Width"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out dblObjWidth))
                                 {
                                     gpResult.ErrorMessage = "GPNupFilter_ApplyTransform---- The value of fixed page width is not a\"" + lstCanvasNodes[_objCount].Attributes["Width"].Value + "\" is not a valid double value.";
                                     break;
                                 }
-                                else if (!double.TryParse(lstCanvasNodes[_objCount].Attributes["Height"].Value, out dblObjHeight))
+                                else if (!double.TryParse(lstCanvasNodes[_objCount].Attributes["Height"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out dblObjHeight))
                                 {
                                     gpResult.ErrorMessage = "GPNupFilter_ApplyTransform---- The value of fixed page Height is not a\"" + lstCanvasNodes[_objCount].Attributes["Height"].Value + "\" is not a valid double value.";
                                     break;
