@@ -142,8 +142,8 @@ namespace TalriVo
             gpResult = MarkImagePage(fixedPageElement, ref isMisMatch);
             // False here means the scan found at least one non-white image path and then reached
             // the end without meeting live text or a non-image fill. A page holding only removed
-            // glyphs and image paths is therefore removed.
-            if (false == isMisMatch)
+            // glyphs and image paths is therefore removed. A failed scan never removes the page.
+            if (false == isMisMatch && false == GPResult.FAILED(gpResult))
             {
               GPPageUIDStruct gpPageUIDStruct;
               gpResult = GPPageDecoderEncoder.DecodePageUid(fixedPageElement.Uid, out gpPageUIDStruct);
