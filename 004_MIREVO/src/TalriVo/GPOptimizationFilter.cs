@@ -595,10 +595,10 @@ namespace TalriVo
 
                         if (DidGlyphWidthExceeds(CurrentWidth + dCurrentWidth, dCurrentHeight, fontRenderingEMSize))
                         {
-                            CurUCString.Append(strUnicodeString.Substring((CurCharStartIndex + StartCharCount), index - CurCharStartIndex));
+                            CurUCString.Append(strUnicodeString.Substring((CurCharStartIndex + StartCharCount), index - StartCharCount - CurCharStartIndex));
                             gpResult = ModifyGlyphs(OldGlyph, gpFPGlyphProperties, BreakedGlyphsCount, string.Empty, CurUCString.ToString(), dGlyphOriginX, dGlyphOriginY, oldGlyphElemntName, ref ltBreakedGlyphs);
                             if (GPResult.FAILED(gpResult)) { break; }
-                            CurCharStartIndex = index;
+                            CurCharStartIndex = index - StartCharCount;
                             BreakedGlyphsCount++;
                             if (nBidiLevel % 2 != 0)
                                 dGlyphOriginX -= CurrentWidth;
