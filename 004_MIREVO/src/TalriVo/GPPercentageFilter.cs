@@ -221,26 +221,32 @@ namespace TalriVo
                 // A page with exactly 100% waste, meaning nothing was counted, is not marked
                 // removed. Only pages strictly above the user's percentage and below 100 are
                 // marked.
-                if (dPercentWastearea > nUserEnteredPercentage && dPercentWastearea < 100)
+                if (!GPResult.FAILED(theResult) && dPercentWastearea > nUserEnteredPercentage && dPercentWastearea < 100)
                 {
                     GPUTIL.GPPageUIDStruct stUid;
                     // The removed state is written back into the page Uid. A "GPRM_" prefix is
                     // what this filter uses elsewhere to skip removed items.
-                    theResult = GPUTIL.GPPageDecoderEncoder.DecodePageUid(FixedPageObject.Uid, out stUid);
+                    if (!GPResult.FAILED(theResult = GPUTIL.GPPageDecoderEncoder.DecodePageUid(FixedPageObject.Uid, out stUid)))
+                    {
+                        stUid.PageState = GPUTIL.EPageState.eGPRemovedPage;
+                        string szUid = null;
 
-                    stUid.PageState = GPUTIL.EPageState.eGPRemovedPage;
-                    string szUid = null;
-
-                    theResult = GPUTIL.GPPageDecoderEncoder.EncodePageUid(stUid, out szUid);
-                    FixedPageObject.Uid = szUid;
-                    _bisFixedPageChanged = true;
+                        if (!GPResult.FAILED(theResult = GPUTIL.GPPageDecoderEncoder.EncodePageUid(stUid, out szUid)))
+                        {
+                            FixedPageObject.Uid = szUid;
+                            _bisFixedPageChanged = true;
+                        }
+                    }
                    
                 }
                 // The path rectangles gathered for this page must not carry over to the next page.
                 lstRects.Clear();
-                // Errors from the decode or encode steps above are overwritten, so this method
-                // reports success unless an exception is thrown.
-                theResult.ErrorCode = GPResult.S_OK;
+                // An error from the steps above is returned; otherwise this method reports
+                // success.
+                if (!GPResult.FAILED(theResult))
+                {
+                    theResult.ErrorCode = GPResult.S_OK;
+                }
             }
             catch (Exception ex)
             {
