@@ -188,7 +188,10 @@ namespace TalriVo
                     // Check if GP removed the pages
                     if (oFP.Uid.StartsWith("GPRM_", StringComparison.OrdinalIgnoreCase))
                     {
-                        this._RemovedPages.Add(data.unPageNumber);
+                        lock (this._LockObject)
+                        {
+                            this._RemovedPages.Add(data.unPageNumber);
+                        }
                     }
 
                     GPFPGlyphElement pageGlyph = null;
@@ -214,13 +217,16 @@ namespace TalriVo
                         }
                     }
 
-                    if (FilterServiceType.ObjectIncludingService == fType)
+                    lock (this._LockObject)
                     {
-                        this._RemovedText.Add(data.unPageNumber);
-                    }
-                    else if (FilterServiceType.ObjectRemovingService == fType)
-                    {
-                        this._IncludedText.Add(data.unPageNumber);
+                        if (FilterServiceType.ObjectIncludingService == fType)
+                        {
+                            this._RemovedText.Add(data.unPageNumber);
+                        }
+                        else if (FilterServiceType.ObjectRemovingService == fType)
+                        {
+                            this._IncludedText.Add(data.unPageNumber);
+                        }
                     }
 
                     // The scan thread owns the page copy taken in ProcessFP and disposes it once
