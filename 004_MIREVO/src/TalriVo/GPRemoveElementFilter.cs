@@ -435,8 +435,8 @@ namespace TalriVo
         /// <summary>
         /// Body of the remove worker thread. Each pass waits for the event, takes one request and
         /// applies it. While more requests are queued the event stays set, so WaitOne returns at
-        /// once, and requests run one at a time in click order. The loop ends at the first failed
-        /// result, including one produced inside RemoveElement's own catch.
+        /// once, and requests run one at a time in click order. A failed result ends only that
+        /// request; the loop goes on with the next one until the filter shuts down.
         /// </summary>
         private void RemoveElementOnThread()
         {
@@ -460,7 +460,7 @@ namespace TalriVo
 
                     gpResult = gpActionResult;
 
-                } while (!GPResult.FAILED(gpResult));//until error occurs
+                } while (!_bShutdownFilter);//until the filter shuts down
             }
             catch (Exception ex)
             {
@@ -493,7 +493,7 @@ namespace TalriVo
 
                     gpResult = gpActionResult;
 
-                } while (!GPResult.FAILED(gpResult));//until error occurs
+                } while (!_bShutdownFilter);//until the filter shuts down
             }
             catch (Exception ex)
             {
