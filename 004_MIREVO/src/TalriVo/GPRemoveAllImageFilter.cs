@@ -1019,7 +1019,7 @@ namespace TalriVo
 
         /// <summary>
         /// Long-lived worker for remove requests; each pass serves one queued selection. The first
-        /// failed result ends the loop and the thread.
+        /// failed result ends the loop and the thread, and the next request starts a new one.
         /// </summary>
         private void RemoveImageOnThread()
         {
@@ -1130,6 +1130,11 @@ namespace TalriVo
             {
                 gpOperationResult.ErrorCode = GPResult.E_EXCEPTION;
                 gpOperationResult.ErrorMessage = "RemoveImageOnThread(...) :- " + ex.ToString();
+            }
+            finally
+            {
+                // Lets the next remove request start a new worker.
+                _threadRemove = null;
             }
         }
 
@@ -1276,6 +1281,11 @@ namespace TalriVo
             {
                 gpOperationResult.ErrorCode = GPResult.E_EXCEPTION;
                 gpOperationResult.ErrorMessage = "IncludeImageOnThread(...) :- " + ex.ToString();
+            }
+            finally
+            {
+                // Lets the next include request start a new worker.
+                _threadInclude = null;
             }
         }
         /// <summary>

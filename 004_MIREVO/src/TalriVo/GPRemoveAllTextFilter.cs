@@ -1268,8 +1268,8 @@ namespace TalriVo
                     this._btnActionableControlText.IsEnabled = false;
                     this._miPageFilter.IsEnabled = false;
 
-                    // The worker thread is created on the first click and reused after that. Later
-                    // clicks only queue their page list.
+                    // The worker thread is created on the first click and reused after that, until
+                    // a failure ends it. Later clicks only queue their page list.
                     if (null == this._threadInclude)
                     {
                         this._threadInclude = new Thread(this.IncludeTextOnThread);
@@ -1315,7 +1315,8 @@ namespace TalriVo
                     this._btnActionableControlText.IsEnabled = false;
                     this._miPageFilter.IsEnabled = false;
 
-                    // Started on the first click only. Later clicks only queue pages for it.
+                    // Started on the first click, and again after a failure ended it. Later clicks
+                    // only queue pages for it.
                     if (null == this._threadRemove)
                     {
                         this._threadRemove = new Thread(this.RemoveTextOnThread);
@@ -1410,8 +1411,8 @@ namespace TalriVo
                         if (GPResult.FAILED(gpResult = this._igpFilterCommunicator.GetEscape(
                             "TalriVo.GPRemoveAllImageFilter", out this._igpRemoveImageEsc)))
                         {
-                            // break here ends the do loop and with it the worker thread.
-                            // _threadRemove stays set.
+                            // break here ends the do loop and with it the worker thread, which
+                            // clears _threadRemove on its way out.
                             break;
                         }
                     }
@@ -1462,6 +1463,11 @@ namespace TalriVo
             {
                 gpResult.ErrorCode = GPResult.E_EXCEPTION;
                 gpResult.ErrorMessage = "RemovePageOnThread(...) :- " + ex.ToString();
+            }
+            finally
+            {
+                // Lets the next remove click start a new worker.
+                this._threadRemove = null;
             }
         }
 
@@ -1638,6 +1644,11 @@ namespace TalriVo
             {
                 gpResult.ErrorCode = GPResult.E_EXCEPTION;
                 gpResult.ErrorMessage = "IncludePageOnThread(...) :- " + ex.ToString();
+            }
+            finally
+            {
+                // Lets the next include click start a new worker.
+                this._threadInclude = null;
             }
         }
 

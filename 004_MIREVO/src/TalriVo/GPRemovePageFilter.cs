@@ -146,13 +146,16 @@ namespace TalriVo
                     }
 
                     // Now Create a cache list to speed up the operation for the next time
-                    if (bRemovedPage)
+                    lock (_LockObject)
                     {
-                        _RemovedPages.Add((uint)queueData.unPageNumber);
-                    }
-                    else
-                    {
-                        _IncludedPages.Add((uint)queueData.unPageNumber);
+                        if (bRemovedPage)
+                        {
+                            _RemovedPages.Add((uint)queueData.unPageNumber);
+                        }
+                        else
+                        {
+                            _IncludedPages.Add((uint)queueData.unPageNumber);
+                        }
                     }
 
                     gpResult.ErrorCode = GPResult.S_OK;
@@ -463,7 +466,7 @@ namespace TalriVo
                 // From here the button stays disabled until UpdateFilterControlState runs on the
                 // UI thread. That happens from the worker after its pass, or from UpdatePagesUI on
                 // a new selection. The thread is created on the first include request and then
-                // reused.
+                // reused, until a failure ends it.
                 if (_threadInclude == null)
                 {
                     _threadInclude = new Thread(new ThreadStart(IncludePageOnThread));
@@ -533,8 +536,8 @@ namespace TalriVo
                     return;
                 }
                 
-                // Same single lazy start as _threadInclude; the remove worker has its own queue
-                // and event.
+                // Same lazy start as _threadInclude; the remove worker has its own queue and
+                // event.
                 if (_threadRemove == null)
                 {
                     _threadRemove = new Thread(new ThreadStart(RemovePageOnThread));
@@ -700,6 +703,11 @@ namespace TalriVo
             {
                 gpResult.ErrorCode = GPResult.E_EXCEPTION;
                 gpResult.ErrorMessage = "RemovePageOnThread(...) :- " + except.ToString();
+            }
+            finally
+            {
+                // Lets the next remove request start a new worker.
+                _threadRemove = null;
             }
         }
 
@@ -868,6 +876,11 @@ namespace TalriVo
             {
                 gpResult.ErrorCode = GPResult.E_EXCEPTION;
                 gpResult.ErrorMessage = "IncludePageOnThread(...) :- " + except.ToString();
+            }
+            finally
+            {
+                // Lets the next include request start a new worker.
+                _threadInclude = null;
             }
         }
         #endregion
