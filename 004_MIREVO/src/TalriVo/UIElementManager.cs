@@ -134,9 +134,11 @@ namespace TalriVo
 
                 if (GPFPElementType.GPFPCanvas == gpFPParent.GetElementType())
                 {
-                    // The list starts empty, and ResolveTransformAndClip only rewrites entries
-                    // that are already in it.
-                    List<Rect> rectList = new List<Rect>();
+                    // The list starts with the path's own rects, and ResolveTransformAndClip only
+                    // rewrites entries that are already in it.
+                    List<Rect> rectList;
+                    if (GPResult.FAILED(u32gpResult = GetGPFPPathRects(gpFPPath, out rectList)))
+                        goto Cleanup;
 
 
                     if (GPResult.FAILED(u32gpResult = ResolveTransformAndClip((GPFPCanvasElement)gpFPParent, ref rectList)))
@@ -302,10 +304,10 @@ namespace TalriVo
                         if (RectRefSwap.Y < RectRefPath.Y)
                             IndexPos = j;
 
-                        SwapPath = SortedList[nindex];
-                        SortedList[nindex] = SortedList[IndexPos];
-                        SortedList[IndexPos] = SwapPath;
                     }
+                    SwapPath = SortedList[nindex];
+                    SortedList[nindex] = SortedList[IndexPos];
+                    SortedList[IndexPos] = SwapPath;
                     if (GPResult.FAILED(u32gpResult))
                         goto Cleanup;
                 }
@@ -380,10 +382,10 @@ namespace TalriVo
                         if (RectRefSwap.Y < RectRefPath.Y)
                             IndexPos = j;
 
-                        gpSwapPath = SortedList[nindex];
-                        SortedList[nindex] = SortedList[IndexPos];
-                        SortedList[IndexPos] = gpSwapPath;
                     }
+                    gpSwapPath = SortedList[nindex];
+                    SortedList[nindex] = SortedList[IndexPos];
+                    SortedList[IndexPos] = gpSwapPath;
                     if (GPResult.FAILED(u32gpResult))
                         goto Cleanup;
                 }
