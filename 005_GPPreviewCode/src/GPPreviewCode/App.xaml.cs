@@ -254,7 +254,7 @@ namespace GPPreviewCode
         }
 
         /// <summary>
-        /// Target for BeginInvoke when the message box has to be shown from the preview window's
+        /// Target for Invoke when the message box has to be shown from the preview window's
         /// own thread.
         /// </summary>
         private static void PreviewWindowMessageBox(Window ownerWindow, string strMessage, string strTitle)
@@ -310,9 +310,9 @@ namespace GPPreviewCode
                                         else // Switch to the preview thread
                                         {
                                             // A window can serve as a message box owner only on
-                                            // its own dispatcher thread, so the call is queued
-                                            // there.
-                                            _gpPreviewWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
+                                            // its own dispatcher thread, so the call runs there
+                                            // and is waited on.
+                                            _gpPreviewWindow.Dispatcher.Invoke(DispatcherPriority.Normal,
                                                                                     new PreviewWindowMessageBoxDel(PreviewWindowMessageBox),
                                                                                     _gpPreviewWindow,
                                                                                     strErrorMsg,
