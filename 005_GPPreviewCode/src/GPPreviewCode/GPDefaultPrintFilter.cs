@@ -348,10 +348,9 @@ namespace GPPreviewCode
                                 }
                                 else
                                 {
-                                    // This line reads PartPrintTicket without a null check, so a
-                                    // sequence with no ticket throws here. The exception is caught
-                                    // below and reported as E_EXCEPTION.
-                                    _nCopies = (igpFDS.PartPrintTicket.CopyCount.HasValue) ?
+                                    // A sequence with no ticket, or a ticket with no copy count,
+                                    // keeps the current copy count.
+                                    _nCopies = ((null != igpFDS.PartPrintTicket) && igpFDS.PartPrintTicket.CopyCount.HasValue) ?
                                                 igpFDS.PartPrintTicket.CopyCount.Value : 
                                                 _nCopies;
                                 }
@@ -385,7 +384,7 @@ namespace GPPreviewCode
                                 }
                                 else
                                 {
-                                    _nCopies = (igpFDS.PartPrintTicket.CopyCount.HasValue) ? 
+                                    _nCopies = ((null != igpFDS.PartPrintTicket) && igpFDS.PartPrintTicket.CopyCount.HasValue) ? 
                                                 igpFDS.PartPrintTicket.CopyCount.Value : 
                                                 _nCopies;
                                 }
