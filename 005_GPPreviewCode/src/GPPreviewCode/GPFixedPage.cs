@@ -534,8 +534,8 @@ namespace GPPreviewCode
 
         /// <summary>
         /// Writes the markup to the file, creating or overwriting it. When the page holds only a
-        /// XAML string or FixedPage object and no stream, neither branch runs and no file is
-        /// written.
+        /// XAML string or FixedPage object, the stream is built from it first; if no form holds
+        /// content, no file is written and the failure is returned.
         /// </summary>
         public GPResult SaveToFile(string strFileName)
         {
@@ -549,7 +549,7 @@ namespace GPPreviewCode
                         _xmlDocument.Save(strFileName);
                         gpResult.ErrorCode = GPResult.S_OK;
                     }
-                    else if (null != _dataStream)
+                    else if (!GPResult.FAILED(gpResult = ReFetchDataStream()))
                     {
                         // FileMode.Create truncates an existing file, so no old bytes remain after
                         // shorter new content.
