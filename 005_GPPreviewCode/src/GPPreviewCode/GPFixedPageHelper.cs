@@ -55,6 +55,7 @@ namespace GPPreviewCode
                         // the next line turns into 1, so there is no scaling on that side.
                         double dMin1 = Math.Min( PrinterMargin.Width / rcContent.Width, PrinterMargin.Height / rcContent.Height);
                         dMin1 = dMin1 < 1d ? dMin1 : 1d;
+                        rcContent.Scale(dMin1, dMin1);
 
                         // If rocontent outside Printable area.
                         if (rcContent.Left < PrinterMargin.Left || rcContent.Top < PrinterMargin.Top)
@@ -62,10 +63,10 @@ namespace GPPreviewCode
                             dTranslateX = ((PrinterMargin.Left - rcContent.Left) > 0d) ? (PrinterMargin.Left - rcContent.Left) : 0d;
                             dTranslateY = ((PrinterMargin.Top - rcContent.Top) > 0d) ? (PrinterMargin.Top - rcContent.Top) :0d;
                         }
-                        else if(rcContent.Right > PrinterMargin.Right || rcContent.Bottom > PrinterMargin.Bottom)
+                        if(rcContent.Right > PrinterMargin.Right || rcContent.Bottom > PrinterMargin.Bottom)
                         {
-                            dTranslateX = ((PrinterMargin.Right - rcContent.Right) < 0d) ? (PrinterMargin.Right - rcContent.Right) : 0d;
-                            dTranslateY = ((PrinterMargin.Bottom - rcContent.Bottom) < 0d) ? (PrinterMargin.Bottom - rcContent.Bottom) : 0d; 
+                            dTranslateX = ((PrinterMargin.Right - rcContent.Right) < 0d) ? (PrinterMargin.Right - rcContent.Right) : dTranslateX;
+                            dTranslateY = ((PrinterMargin.Bottom - rcContent.Bottom) < 0d) ? (PrinterMargin.Bottom - rcContent.Bottom) : dTranslateY; 
                         }
 
                         Matrix matrix = new Matrix( dMin1, 0d, 0d, dMin1, dTranslateX, dTranslateY);
