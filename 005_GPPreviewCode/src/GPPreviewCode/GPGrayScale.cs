@@ -504,7 +504,8 @@ namespace GPPreviewCode
                             BitmapEncoder bitmapEncoder = null;
 
                             // Create a filestream to open the image.
-                            Stream stImageStream = new FileStream(uri.LocalPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                            using (Stream stImageStream = new FileStream(uri.LocalPath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                            {
 
                             // The image format is chosen from the path text, not from the file
                             // content. An extension that matches none of these returns below with
@@ -577,6 +578,7 @@ namespace GPPreviewCode
                                     GPResult.FAILED(gpResult = gpFPimageBrush.SetImageSource(sImageName));
 
                                 }
+                            }
                             }
 
                         }
