@@ -935,6 +935,11 @@ namespace GPPreviewCode
                         igpD.PartPrintTicket = validity.ValidatedPrintTicket;
                         _ptDocPrev = igpD.PartPrintTicket;
                     }
+                    else
+                    {
+                        // Use previously computed PT
+                        igpD.PartPrintTicket = _ptDocPrev;
+                    }
                 }
                 
                 _ptPagePrev = igpD.PartPrintTicket;
