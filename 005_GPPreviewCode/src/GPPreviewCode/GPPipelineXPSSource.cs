@@ -76,10 +76,12 @@ namespace GPPreviewCode
             {
                 using (FileStream fsWrite = new FileStream(path, FileMode.Create))
                 {
-                    // Reads the whole part in one call, which assumes Read fills the buffer in a
-                    // single pass.
+                    // Reads the whole part, calling Read until the buffer is full or the stream
+                    // ends.
                     byte[] bytes = new byte[fs1.Length];
-                    fs1.Read(bytes, 0, bytes.Length);
+                    int nRead = 0, nChunk;
+                    while (nRead < bytes.Length && (nChunk = fs1.Read(bytes, nRead, bytes.Length - nRead)) > 0)
+                        nRead += nChunk;
                     // Check if the file is obfuscaed
                     if (xpsFont.IsObfuscated)
                     {
@@ -117,7 +119,9 @@ namespace GPPreviewCode
                 using (FileStream fsWrite = new FileStream(path, FileMode.Create))
                 {
                     byte[] bytes = new byte[fs1.Length];
-                    fs1.Read(bytes, 0, bytes.Length);
+                    int nRead = 0, nChunk;
+                    while (nRead < bytes.Length && (nChunk = fs1.Read(bytes, nRead, bytes.Length - nRead)) > 0)
+                        nRead += nChunk;
                     fsWrite.Write(bytes, 0, bytes.Length);
                 }
             }
@@ -299,7 +303,7 @@ namespace GPPreviewCode
 
                     if (null == uriFixedDocPT)
                     {
-                        igpFD.PartPrintTicket = valDocResult;
+                        igpFD.PartPrintTicket = igpFDS.PartPrintTicket;
                     }
                     else
                     {
