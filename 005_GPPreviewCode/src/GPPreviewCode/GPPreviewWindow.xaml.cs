@@ -16,6 +16,7 @@ namespace GPPreviewCode
 	using System.ComponentModel;
 	using System.Runtime.InteropServices;
 	using System.Security.AccessControl;
+	using System.Security.Principal;
 	using System.Threading;
 	using System.Globalization;
 	using System.Text.RegularExpressions;
@@ -1969,7 +1970,7 @@ namespace GPPreviewCode
 					{
 						string strPipeName = string.Empty;
 						strPipeName = string.Format(CultureInfo.InvariantCulture, "{0}_Pipe", strSID);
-						string strSecurity = "D:(A;OICI;GA;;;WD)";
+						string strSecurity = string.Format(CultureInfo.InvariantCulture, "D:(A;OICI;GA;;;SY)(A;OICI;GA;;;{0})", WindowsIdentity.GetCurrent().User.Value);
 						PipeSecurity pipeSecurity = new PipeSecurity();
 						pipeSecurity.SetSecurityDescriptorSddlForm(strSecurity, AccessControlSections.Access);
 						pipeSecurity.SetAccessRuleProtection(true, false);
