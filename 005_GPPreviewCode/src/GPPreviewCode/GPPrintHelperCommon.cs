@@ -187,9 +187,9 @@ namespace GPPreviewCode
                     {
                         if (MIREVO.GPResult.FAILED(gpResult = AddFontResource(ref strResource, ref ixpsFPWriter)))
                         {
-                            // On a failed add the loop stops, but gpResult is still overwritten
-                            // with S_OK below and the text built so far is kept.
-                            break;
+                            // On a failed add the error is returned and the ref string is left
+                            // as it was.
+                            return gpResult;
                         }
                         sbUpdatedResourceDictionary.Append(strResource);
                     }
@@ -201,7 +201,7 @@ namespace GPPreviewCode
                     {
                         if (MIREVO.GPResult.FAILED(gpResult = AddImageResource(ref strResource, ref ixpsFPWriter)))
                         {
-                            break;
+                            return gpResult;
                         }
                         sbUpdatedResourceDictionary.Append(strResource);
                     }
@@ -214,7 +214,7 @@ namespace GPPreviewCode
                         // elsewhere keeps its first content.
                         if (MIREVO.GPResult.FAILED(gpResult = AddResourceDictionaryResource(ref strResource, ref ixpsFPWriter, strJobRootFolder)))
                         {
-                            break;
+                            return gpResult;
                         }
                         sbUpdatedResourceDictionary.Append(strResource);
                     }
