@@ -191,6 +191,8 @@ namespace GPPreviewCode
 							
 							while (true)
 							{
+								if (gpXPSFD.Children.Count <= _nPageIndex)
+									break;
 								// _unTotalPageIndex is a 1-based page number running across all
 								// documents, matched against the selection. For example, with the
 								// selection {2,3} the counter reaches 2 after one skipped page and
@@ -233,10 +235,9 @@ namespace GPPreviewCode
 									break;
 								_nPageIndex = 0;
 								_nDocRefIndex++;
-								// The break leaves xpsPart null for this call, so the caller sees
-								// a call with no part between the last page and the next document
-								// start.
-								break;
+								// Go on in this call to the next document start, so the caller
+								// gets no call without a part between the last page and it.
+								continue;
 							}
 							else
 							{
