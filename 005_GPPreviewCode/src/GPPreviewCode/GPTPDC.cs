@@ -148,7 +148,10 @@ namespace GPPreviewCode
                     // If Load fails, its result is returned as is and the out parameter stays
                     // null.
                     if (MIREVO.GPResult.FAILED(gpReport = _gpTPDCReader.Load()))
+                    {
+                        _gpTPDCReader = null;
                         return gpReport;
+                    }
                 }
 
                 gpTPDCReader = _gpTPDCReader;
