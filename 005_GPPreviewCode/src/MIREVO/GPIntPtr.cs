@@ -103,23 +103,15 @@ namespace MIREVO
         }
 
         /// <summary>
-        /// When bShallowCopy is false, the pointer is shared with gpIntPtr, so both finalizers will
-        /// free it. When it is true, a new block is allocated and the bytes are copied one at a
-        /// time.
+        /// Whatever the value of bShallowCopy, a new block is allocated and the bytes are copied
+        /// one at a time, so each object frees only its own block.
         /// </summary>
         public GPResult Copy(GPIntPtr gpIntPtr, bool bShallowCopy)
         {
             GPResult gpResult = new GPResult(string.Empty, GPResult.S_OK);
             try
             {
-                if (!bShallowCopy)
-                {
-                    // Whatever block this object held before is overwritten here without being
-                    // freed.
-                    _nPtr = gpIntPtr.Ptr;
-                    _unSize = gpIntPtr.Size;
-                }
-                else if (!GPResult.FAILED(gpResult = Alloc(gpIntPtr.Size)))
+                if (!GPResult.FAILED(gpResult = Alloc(gpIntPtr.Size)))
                 {
                     byte buff = 0x00;
 
