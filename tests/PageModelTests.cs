@@ -72,6 +72,22 @@ namespace Tests
         }
 
         [Fact]
+        public void PathDataKeepsEveryPointOfEachCommand()
+        {
+            // A start point written with a space, a vertical line with two values that runs into
+            // the next letter, and a cubic curve ended by a space before that letter.
+            GPFPPathGeometry geometry;
+            Assert.False(GPResult.FAILED(GPFPXamlParser.GetGeometryFromData("M 10 20 V 30 40L 50,60 C 1,2 3,4 5,6 L 7,8", 0, out geometry)));
+            GPFPPathFigure figure = Assert.Single(geometry.PathFigureCollection);
+            Assert.Equal(new System.Windows.Point(10, 20), figure.StartPoint);
+            Assert.Equal(5, figure.GPFPSegmentCollection.Count);
+            Assert.Equal(30, ((GPFPVerticalLine)figure.GPFPSegmentCollection[0]).Y);
+            Assert.Equal(40, ((GPFPVerticalLine)figure.GPFPSegmentCollection[1]).Y);
+            Assert.Equal(new System.Windows.Point(5, 6), ((GPFPCubicBezierCurve)figure.GPFPSegmentCollection[3]).Points[2]);
+            Assert.Equal(new System.Windows.Point(7, 8), ((GPFPLineSegment)figure.GPFPSegmentCollection[4]).LinePoint[0]);
+        }
+
+        [Fact]
         public void PageUidCarriesRemovedStateAndCounts()
         {
             GPPageUIDStruct pageUid = new GPPageUIDStruct();
