@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// M1: the page model parses a FixedPage, iterates and edits its elements, and the Uid codec
+    /// The page model parses a FixedPage, iterates and edits its elements, and the Uid codec
     /// reads back what was written.
     /// </summary>
     public class PageModelTests

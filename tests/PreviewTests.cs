@@ -51,7 +51,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// P6/P8 completion: the job report goes to the user's report queue (HKLM ...\XRQ) for
+        /// When printing or saving completes, the job report goes to the user's report queue (HKLM ...\XRQ) for
         /// the report service, which reads back what was written.
         /// </summary>
         [Fact]
@@ -97,7 +97,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// P9: the savings are counted with the costs the settings keep in TPIL: a printer's own
+        /// The savings are counted with the costs the settings keep in TPIL: a printer's own
         /// record, the defaults for new printers without a name, and none for an unknown printer.
         /// </summary>
         [Fact]
@@ -117,7 +117,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// P10 Help: the help item formats the string table's help address into the web page it
+        /// The help item formats the string table's help address into the web page it
         /// starts.
         /// </summary>
         [Fact]

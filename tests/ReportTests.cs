@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// gprpdg01.exe's report (R1–R3) as its window gets it: LoadXmlFile, then GetReportData for the
+    /// gprpdg01.exe's report as its window gets it: LoadXmlFile, then GetReportData for the
     /// chosen dates, read from ReportSummary.
     /// </summary>
     public class ReportTests

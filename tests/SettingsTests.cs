@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// gpcnfg01.exe: what its window loads at the start (C1, C8) and the command-line forms.
+    /// gpcnfg01.exe: what its window loads at the start and the command-line forms.
     /// </summary>
     public class SettingsTests
     {
@@ -50,7 +50,7 @@ namespace Tests
             ConfigDataRW configDataRW;
             GPConfigData configData = LoadSettings(out configDataRW);
 
-            // C2, C3: another target printer; the colour printer overridden to black and white.
+            // Another target printer; the colour printer overridden to black and white.
             PrinterInfoExt colour = configData.PrinterData.PrinterInfoList.Single(p => "Office Colour" == p.FormattedPrinterName);
             PrinterInfoExt mono = configData.PrinterData.PrinterInfoList.Single(p => p != colour);
             configData.PrinterData.strDefaultPUN = mono.strPUN;
@@ -58,7 +58,7 @@ namespace Tests
             colour.ColorCapable = false;
             colour.SetColorMaskBit(true);
             colour.bDirtyFlag = true;
-            // C4, C5, C6
+            // Black-and-white default, welcome screen and advanced options.
             configData.GPSettings.DefaultBlackWhiteJob = EPreviewColorState.eDefaultBlackAndWhite;
             configData.GPSettings.DefaultBWPrintingDirtyFlag = true;
             configData.GPSettings.DisplayWCScreenOption = EDisplayWelcomeScreenOption.Always;
@@ -82,7 +82,7 @@ namespace Tests
             Assert.Equal(EPreviewColorState.eDefaultBlackAndWhite, previewReader.PreviewColorState);
             Assert.True(previewReader.IsHWAccelerationDisabled);
 
-            // C7: the hidden warnings come back.
+            // The hidden warnings come back.
             using (RegistryKey userKey = Registry.CurrentUser.CreateSubKey(@"Software\ZalviDor"))
             {
                 userKey.SetValue("SuppressClosePreview", 1, RegistryValueKind.DWord);
@@ -125,7 +125,7 @@ namespace Tests
         [Fact]
         public void LicenceCheckRefusesWithoutLicenceData()
         {
-            // As the licence view (C9) reads it: GPLicenseRW.Get, through the settings' load.
+            // As the licence view reads it: GPLicenseRW.Get, through the settings' load.
             ConfigDataRW configDataRW;
             GPConfigData configData = LoadSettings(out configDataRW);
             Assert.True(GPLicenseRW.LicenseKeyAbsent);
