@@ -111,7 +111,7 @@ namespace MIREVO
                         // same way.
                         if (strData[i] == ',' || strData[i] == ' ')
                         {
-                            // starting with a space and the IGPFPSegment recieves a failure,Hence increasing the scount when it is ' ', fix for bug 3252383 
+                            // starting with a space and the IGPFPSegment recieves a failure,Hence increasing the scount when it is ' '.
                             // Increase seperation count.
                             bIgnore = false;
                             nSCount += 1;
@@ -201,7 +201,7 @@ namespace MIREVO
                             }
                         }
                         else if (char.IsDigit(strData[i]) || strData[i] == '.' || 
-                                    strData[i] == '-' || strData[i] == 'e' || strData[i] == 'E') //fix for bug3062157
+                                    strData[i] == '-' || strData[i] == 'e' || strData[i] == 'E')
                         {
                             strData1.Append(strData[i]);
                         }

@@ -857,7 +857,6 @@ namespace MIREVO
 
                  for (int i = 0, nCount = GPXmlNode.ChildNodes.Count; i < nCount; ++i)
                  {
-                    // fix for bug 3384803,we selected Icon with Gradient brush one value is not assigning
                      switch (GPXmlNode.ChildNodes[i].LocalName)
                     {
                         // The property-element form of the transform replaces any attribute match
@@ -878,7 +877,6 @@ namespace MIREVO
                                     if (GPResult.FAILED(gpResult = GPXamlParser.GetNextElement(m_xmlGradientStops.ChildNodes, ref j, out gpXmlNode)))
                                         break;
 
-                                    // fix for bug 3263732
                                     // Here we process 'Color' attributes in GradientStop here
                                     if (gpXmlNode.Attributes["Color"].Value.Length != 0)
                                     {
@@ -901,7 +899,7 @@ namespace MIREVO
                             }
                             break;
                         default :
-                            break; // fix for bug 3384803,we selected Icon with Gradient brush one value is not assigning
+                            break;
                     }
                  }
                 // Init reports S_OK even when GetNextElement failed and the stop loop ended early,

@@ -40,11 +40,11 @@ namespace GartaTec.GPView
         /// </summary>
         private List<PrinterInfoExt> m_PrintersGridList = new List<PrinterInfoExt>();
         
-        ///< Member variable for maintaining the Row Index which was earlier when the user left the DataGridViewCell (Fix for "JWI ID: 35046 The rows are highlighted in the printer table when user leaves the selection in the grid")
+        ///< Member variable for maintaining the Row Index which was earlier when the user left the DataGridViewCell, so the rows are not highlighted in the printer table when the user leaves the selection in the grid
         private int iRowIndex = -1;
        
         ///< Member variable to store the small segoeui font which is used in the drawitem function of the "Target Printer Combobox" to draw each item
-        private Font m_smallFont = new Font("Segoe UI Semibold", 9, FontStyle.Regular); //Fix for JWI ID: 35563
+        private Font m_smallFont = new Font("Segoe UI Semibold", 9, FontStyle.Regular);
 
         /// <summary>
         /// Member variables for Redeem display and Currency symbol
@@ -969,7 +969,7 @@ namespace GartaTec.GPView
             {
                 m_bUpdatingUIData = true;
                 
-                //Rebind the combobox to make the printer highlighted. Fix for the Defect ID: 37116
+                //Rebind the combobox to make the printer highlighted.
                 GPResult.FAILED(gpcResult = PrinterOnRefresh(false));
 
                 gpcResult.ErrorCode = MIREVO.GPResult.S_OK;
@@ -1276,7 +1276,7 @@ namespace GartaTec.GPView
                 m_dgPrinters.Columns[0].HeaderText = GPStringResource.IDS_PRINTER_HEADERTEXT;
                 m_dgPrinters.Columns[0].DataPropertyName = "FormattedPrinterName";
                 m_dgPrinters.Columns[0].DisplayIndex = 0;
-                m_dgPrinters.Columns[0].ReadOnly = true; // Fix for the issue when printer name is clicked in the table., checkboxes are seen to be in focused state
+                m_dgPrinters.Columns[0].ReadOnly = true; // So the checkboxes do not look focused when a printer name is clicked in the table
                 
 
                 //Used to handle the Color column in the Printer Table.
@@ -1457,7 +1457,7 @@ namespace GartaTec.GPView
                         StringFormat stringFormat = new StringFormat();
                         stringFormat.Trimming = StringTrimming.EllipsisCharacter;
                         g.DrawString(itemText, m_smallFont, new SolidBrush(textColor), drawBounds, stringFormat);
-                        stringFormat.Alignment = StringAlignment.Center;//bug 35563
+                        stringFormat.Alignment = StringAlignment.Center;
                         stringFormat.LineAlignment = StringAlignment.Center;
 
                         //if no drop down just hide the hover tool tip 
