@@ -70,18 +70,23 @@ namespace GPPreviewCode
             return gpResult;
         }
 
+        private static byte[] ReadWholePart(Stream stream)
+        {
+            // Reads the whole part, calling Read until the buffer is full or the stream ends.
+            byte[] bytes = new byte[stream.Length];
+            int nRead = 0, nChunk;
+            while (nRead < bytes.Length && (nChunk = stream.Read(bytes, nRead, bytes.Length - nRead)) > 0)
+                nRead += nChunk;
+            return bytes;
+        }
+
         private static void SaveFontToDisk(XpsFont xpsFont, string path)
         {
             using (Stream fs1 = xpsFont.GetStream())
             {
                 using (FileStream fsWrite = new FileStream(path, FileMode.Create))
                 {
-                    // Reads the whole part, calling Read until the buffer is full or the stream
-                    // ends.
-                    byte[] bytes = new byte[fs1.Length];
-                    int nRead = 0, nChunk;
-                    while (nRead < bytes.Length && (nChunk = fs1.Read(bytes, nRead, bytes.Length - nRead)) > 0)
-                        nRead += nChunk;
+                    byte[] bytes = ReadWholePart(fs1);
                     // Check if the file is obfuscaed
                     if (xpsFont.IsObfuscated)
                     {
@@ -118,10 +123,7 @@ namespace GPPreviewCode
             {
                 using (FileStream fsWrite = new FileStream(path, FileMode.Create))
                 {
-                    byte[] bytes = new byte[fs1.Length];
-                    int nRead = 0, nChunk;
-                    while (nRead < bytes.Length && (nChunk = fs1.Read(bytes, nRead, bytes.Length - nRead)) > 0)
-                        nRead += nChunk;
+                    byte[] bytes = ReadWholePart(fs1);
                     fsWrite.Write(bytes, 0, bytes.Length);
                 }
             }
