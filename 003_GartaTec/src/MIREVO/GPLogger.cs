@@ -83,6 +83,18 @@ namespace MIREVO
             _gpLogMutex = new Mutex(false, strMutexName);
         }
 
+        private void WaitForLogMutex()
+        {
+            try
+            {
+                _gpLogMutex.WaitOne();
+            }
+            catch (AbandonedMutexException)
+            {
+                // The wait still completed and this thread now owns the mutex.
+            }
+        }
+
         public void LogError(string strStackReport, string strErrorMessage)
         {
             TextWriter tw = null;
@@ -90,14 +102,7 @@ namespace MIREVO
             bool bLockAcquired = false;
             try
             {
-                try
-                {
-                    _gpLogMutex.WaitOne();
-                }
-                catch (AbandonedMutexException)
-                {
-                    // The wait still completed and this thread now owns the mutex.
-                }
+                WaitForLogMutex();
                 // The flag is set only once this thread owns the mutex, so finally releases only a
                 // mutex this thread owns. ReleaseMutex from a non-owner throws.
                 bLockAcquired = true;
@@ -154,14 +159,7 @@ namespace MIREVO
             bool bLockAcquired = false;
             try
             {
-                try
-                {
-                    _gpLogMutex.WaitOne();
-                }
-                catch (AbandonedMutexException)
-                {
-                    // The wait still completed and this thread now owns the mutex.
-                }
+                WaitForLogMutex();
                 bLockAcquired = true;
                 tw = TextWriter.Synchronized(File.AppendText(_strErrorLogFileName));
 
