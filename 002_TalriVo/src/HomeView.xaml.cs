@@ -1684,6 +1684,17 @@ namespace TalriVo
             return gpResult;
         }
 
+        /// <summary>
+        /// Points the status and action panels at those of the given item, so the indicator panel
+        /// is shown on that item.
+        /// </summary>
+        private void TakeIndicatorPanelsOf(ListBoxItem itm)
+        {
+            ContentPresenter cp = this.FindVisualChild<ContentPresenter>(itm);
+            this._statusControlPanel = itm.ContentTemplate.FindName("StatusControlsPanel", cp) as WrapPanel;
+            this._actionControlPanel = itm.ContentTemplate.FindName("ActionControlsPanel", cp) as WrapPanel;
+        }
+
         private GPResult KeyDownForLBItem(object sender, KeyEventArgs e)
         {
             var gpResult = new GPResult();
@@ -1825,10 +1836,7 @@ namespace TalriVo
                                 && !this._bShowingActionPanel
                                 && (this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem).IsSelected)
                             {
-                                ListBoxItem pageItm = this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem;
-                                ContentPresenter pageCp = this.FindVisualChild<ContentPresenter>(pageItm);
-                                this._statusControlPanel = pageItm.ContentTemplate.FindName("StatusControlsPanel", pageCp) as WrapPanel;
-                                this._actionControlPanel = pageItm.ContentTemplate.FindName("ActionControlsPanel", pageCp) as WrapPanel;
+                                TakeIndicatorPanelsOf(this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem);
                                 this._bShowingActionPanel = true;
                                 this._igpCustomListitem = this._igpUICommunicator.ListOfFixedPageData[pageIndex];
                                 if (GPResult.FAILED(gpResult = AddIndicatorPanel()))
@@ -1865,10 +1873,7 @@ namespace TalriVo
                                 (this._bShowingActionPanel == false) &&
                                 ((this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem).IsSelected) == true)
                             {
-                                ListBoxItem pageItm = this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem;
-                                ContentPresenter pageCp = this.FindVisualChild<ContentPresenter>(pageItm);
-                                this._statusControlPanel = pageItm.ContentTemplate.FindName("StatusControlsPanel", pageCp) as WrapPanel;
-                                this._actionControlPanel = pageItm.ContentTemplate.FindName("ActionControlsPanel", pageCp) as WrapPanel;
+                                TakeIndicatorPanelsOf(this.lstOfImages.ItemContainerGenerator.ContainerFromIndex(pageIndex) as ListBoxItem);
                                 this._bShowingActionPanel = true;
                                 this._igpCustomListitem = this._igpUICommunicator.ListOfFixedPageData[pageIndex];
                                 if (GPResult.FAILED(gpResult = AddIndicatorPanel()))
