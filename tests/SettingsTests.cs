@@ -7,6 +7,7 @@ using GPPreviewCode;
 using Microsoft.Win32;
 using GartaTec;
 using GartaTec.GPData;
+using GartaTec.GPViewData;
 using MIREVO;
 using SolviTec;
 using Xunit;
@@ -97,6 +98,32 @@ namespace Tests
             colourAgain.SetColorMaskBit(false);
             colourAgain.bDirtyFlag = true;
             Assert.False(GPResult.FAILED(configDataRW.Set()));
+        }
+
+        [Fact]
+        public void PrinterEditsReachTheSettingsOnlyOnOk()
+        {
+            ConfigDataRW configDataRW;
+            GPConfigData configData = LoadSettings(out configDataRW);
+            PrintersViewData.ReleaseInstance();
+            PrintersViewData printersViewData = PrintersViewData.GetInstance;
+            Assert.False(GPResult.FAILED(printersViewData.Init(configDataRW)));
+
+            // The colour printer ticked off in the grid, then a printer change refreshes the list.
+            PrinterInfoExt colour = printersViewData.PrinterList.Single(p => "Office Colour" == p.FormattedPrinterName);
+            colour.ColorCapable = false;
+            colour.SetColorMaskBit(true);
+            colour.bDirtyFlag = true;
+            Assert.False(GPResult.FAILED(printersViewData.Refresh(true)));
+            Assert.True(configData.PrinterData.PrinterInfoList.Single(p => p.strPUN == colour.strPUN).ColorCapable);
+            PrinterInfoExt colourRefreshed = printersViewData.PrinterList.Single(p => p.strPUN == colour.strPUN);
+            Assert.False(colourRefreshed.ColorCapable);
+            Assert.True(colourRefreshed.bDirtyFlag);
+
+            // Cancel: the window reloads what the settings hold.
+            Assert.False(GPResult.FAILED(printersViewData.ReLoad()));
+            Assert.True(printersViewData.PrinterList.Single(p => p.strPUN == colour.strPUN).ColorCapable);
+            PrintersViewData.ReleaseInstance();
         }
 
         [Fact]

@@ -82,7 +82,7 @@ namespace GartaTec.GPData
         public object Clone()
         {
             PRINTERDATA printerData = (PRINTERDATA)MemberwiseClone();
-            printerData.PrinterInfoList = new List<PrinterInfoExt>(PrinterInfoList);
+            printerData.PrinterInfoList = PrinterInfoList.ConvertAll(printerInfo => (PrinterInfoExt)printerInfo.Clone());
             return printerData;
         }
     }
@@ -101,7 +101,7 @@ namespace GartaTec.GPData
     /// A printer row of the General view's grid. The grid makes its columns from the public
     /// properties in this order: name, colour, duplex, unique printer name.
     /// </summary>
-    public class PrinterInfoExt : PrinterInfo
+    public class PrinterInfoExt : PrinterInfo, ICloneable
     {
         public const byte USE_COLORINFO = 0x01;
         public const byte USE_DUPLEXINFO = 0x02;
@@ -156,6 +156,14 @@ namespace GartaTec.GPData
         public void SetDuplexMaskBit(bool bSet)
         {
             byMask = bSet ? (byte)(byMask | USE_DUPLEXINFO) : (byte)(byMask & ~USE_DUPLEXINFO);
+        }
+
+        /// <summary>
+        /// Every field is a value or a string, so a member-wise copy is a separate entry.
+        /// </summary>
+        public object Clone()
+        {
+            return MemberwiseClone();
         }
     }
 

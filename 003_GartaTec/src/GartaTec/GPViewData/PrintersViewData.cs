@@ -257,9 +257,9 @@ namespace GartaTec.GPViewData
                 string oldPUN = DefaultPrinterUniqueName;
 
                 PrinterList.Clear();
-                // These are config's own entry objects, so the capability values copied below also
-                // change them.
-                PrinterList.AddRange(gpConfigData.PrinterData.PrinterInfoList);
+                // Copies of config's entries, so the capability values copied below stay out of
+                // config until OK.
+                PrinterList.AddRange(((GartaTec.GPData.PRINTERDATA)gpConfigData.PrinterData.Clone()).PrinterInfoList);
 
                 for (int i = 0; i < oldPrinterInfoList.Count; ++i)
                 {
@@ -273,6 +273,9 @@ namespace GartaTec.GPViewData
                              {
                                  PrinterList[j].ColorCapable = oldPrinterInfoList[i].ColorCapable;
                                  PrinterList[j].DuplexCapable = oldPrinterInfoList[i].DuplexCapable;
+                                 // The edit is still unsaved, so OK has to find it marked.
+                                 PrinterList[j].byMask = oldPrinterInfoList[i].byMask;
+                                 PrinterList[j].bDirtyFlag = true;
                              }
                          }
                     }
