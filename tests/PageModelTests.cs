@@ -71,6 +71,52 @@ namespace Tests
             Assert.Equal(EElementState.eGPEnabledElement, decoded.ElementState);
         }
 
+        static IGPFPBrush FillBrush(GPFPElement path)
+        {
+            GPFPProperties properties;
+            Assert.False(GPResult.FAILED(path.GetProperties(out properties)));
+            GPFPFill fill;
+            Assert.False(GPResult.FAILED(((GPFPPathProperties)properties).GetFill(out fill)));
+            IGPFPBrush brush;
+            Assert.False(GPResult.FAILED(fill.GetBrush(false, out brush)));
+            return brush;
+        }
+
+        [Fact]
+        public void BrushAndStrokeValuesComeFromTheMarkupOrTheSetter()
+        {
+            const string xps = "xmlns=\"http://schemas.microsoft.com/xps/2005/06\"";
+            XmlDocument xmlDocument = new XmlDocument() { XmlResolver = null };
+            xmlDocument.LoadXml("<FixedPage " + xps + " Width=\"816\" Height=\"1056\">" +
+                "<Path Data=\"M 0,0 L 5,5\" StrokeDashArray=\"2  3 4 5\"><Path.Fill><LinearGradientBrush StartPoint=\"0,0\" EndPoint=\"1,1\" /></Path.Fill></Path>" +
+                "</FixedPage>");
+            GPFPFixedPage page = new GPFPFixedPage(xmlDocument.FirstChild, new GPFPXamlParser());
+            IGPFPIterator iterator;
+            Assert.False(GPResult.FAILED(page.GetIterartor(out iterator)));
+            GPFPElement gradientPath;
+            Assert.Equal(GPResult.S_OK, iterator.GetNextElement(out gradientPath).ErrorCode);
+
+            // A dash list with a doubled separator stays as written.
+            IGPFPBrush brush = FillBrush(gradientPath);
+            Assert.Equal("2  3 4 5", xmlDocument.DocumentElement.FirstChild.Attributes["StrokeDashArray"].Value);
+
+            // Values set on brushes whose markup lacks them.
+            GPFPLinearGradientBrush gradientBrush = Assert.IsType<GPFPLinearGradientBrush>(brush);
+            var stops = new System.Collections.Generic.List<GPFPGradientStop>();
+            Assert.False(GPResult.FAILED(gradientBrush.SetGradientStop(stops)));
+            System.Collections.Generic.List<GPFPGradientStop> stopsRead;
+            Assert.False(GPResult.FAILED(gradientBrush.GetGradientStop(false, out stopsRead)));
+            Assert.Same(stops, stopsRead);
+
+            XmlElement visualBrushHolder = xmlDocument.CreateElement("Path.Fill");
+            visualBrushHolder.AppendChild(xmlDocument.CreateElement("VisualBrush"));
+            GPFPVisualBrush visualBrush = new GPFPVisualBrush(visualBrushHolder, new GPFPXamlParser());
+            double dOpacity;
+            Assert.False(GPResult.FAILED(visualBrush.SetOpacity(0.1)));
+            Assert.Equal(GPResult.S_OK, visualBrush.GetOpacity(false, out dOpacity).ErrorCode);
+            Assert.Equal(0.1, dOpacity);
+        }
+
         [Fact]
         public void PathDataKeepsEveryPointOfEachCommand()
         {

@@ -99,6 +99,10 @@ namespace MIREVO
                                 m_xmlTile = GPXmlNode.Attributes[i];
                                 continue;
 
+                            case "Transform":
+                                m_xmlRenderTransform = GPXmlNode.Attributes[i];
+                                continue;
+
                             case "ImageSource":
                                 m_xmlImageSource = GPXmlNode.Attributes[i];
                                 StringBuilder strImageSourceData1;
@@ -248,6 +252,13 @@ namespace MIREVO
                                 continue;
                         }
                     }
+                    // An ImageBrush.Transform child element is read after the attributes, so it
+                    // wins over a Transform attribute when both are present.
+                    for (int i = 0; i < GPXmlNode.ChildNodes.Count; i++)
+                    {
+                        if (GPXmlNode.ChildNodes[i].LocalName == "ImageBrush.Transform")
+                            m_xmlRenderTransform = GPXmlNode.ChildNodes[i];
+                    }
                     gpResult.ErrorCode = GPResult.S_OK;
                 }
             }
@@ -270,7 +281,7 @@ namespace MIREVO
 
             try
             {
-                if (null == m_xmlOpacity)
+                if (null == m_xmlOpacity && (readFromSource || double.IsNaN(m_dOpacity)))
                 {
                     gpResult.ErrorCode = GPResult.S_FALSE;
                 }
@@ -695,8 +706,8 @@ namespace MIREVO
 
             try
             {
-                // The transform is created lazily on first call, from a node that this class never
-                // assigns, and then reused.
+                // The transform is created lazily on first call, from the Transform node Init
+                // found (null when the markup has none), and then reused.
                 if (null == m_gpFPRenderTransform)
                 {
                     m_gpFPRenderTransform = new GPFPMatrixTransform(m_xmlRenderTransform, GPXamlParser);

@@ -763,7 +763,8 @@ namespace MIREVO
             {
 
                 // A null list leaves the default error code. Stops are written to the markup first
-                // and cached only if that write succeeds.
+                // and cached only if that write succeeds. With no GradientStops element the list
+                // is kept in memory only.
                 if (null != gradientStopList)
                 {
                     if (null != m_xmlGradientStops)
@@ -772,12 +773,9 @@ namespace MIREVO
                         {
                             goto END;
                         }
-
-                        m_ltGradientStop = gradientStopList;
                     }
 
-                    // With no GradientStops element this still reports S_OK, although nothing was
-                    // written or cached.
+                    m_ltGradientStop = gradientStopList;
                     gpResult.ErrorCode = GPResult.S_OK;
                 }
 

@@ -1155,8 +1155,11 @@ namespace MIREVO
 
                             m_strStrokeDashArray = string.Empty;
                             // After merging, a single pair with a zero gap is a solid line. The
-                            // attribute is removed from the element rather than written back.
-                            if ((2 == listDashArray.Count) && (0.0 == listDashArray[1]))
+                            // attribute is removed from the element rather than written back. A
+                            // value that does not parse, such as an empty one between two
+                            // separators, stops the loop with next still on a separator; the
+                            // markup is then left as written, not replaced by the pairs read so far.
+                            if ((-1 == next) && (2 == listDashArray.Count) && (0.0 == listDashArray[1]))
                             {
                                 GPXmlNode.Attributes.Remove(GPXmlNode.Attributes[j]);
                                 // Removing the attribute shifts the later ones down by one slot.
@@ -1165,7 +1168,7 @@ namespace MIREVO
                                 i--;
                                 j--;
                             }
-                            else
+                            else if (-1 == next)
                             {
                                 // Rebuilds the attribute text from the merged list with invariant
                                 // culture, so a decimal point is written whatever the current

@@ -64,6 +64,25 @@ namespace MIREVO
             return gpResult;
         }
 
+        /// <summary>
+        /// Gets the visual inside the brush, from the brush node GetBrush recorded.
+        /// </summary>
+        public GPResult GetVisual(out GPFPVisualBrushVisualElement visualelement)
+        {
+            GPResult gpResult = new GPResult();
+            visualelement = null;
+            try
+            {
+                gpResult = m_gpFPXmlParser.GetBrushElement(m_xmlBrush, out visualelement);
+            }
+            catch (System.Exception e)
+            {
+                gpResult.ErrorCode = GPResult.E_EXCEPTION;
+                gpResult.ErrorMessage = "GetVisual(...) :- " + e.ToString();
+            }
+            return gpResult;
+        }
+
         public GPResult GetNewSolidColorBrush(out GPFPSolidColorBrush NewSolidBrush)
         {
             GPResult gpResult = new GPResult();

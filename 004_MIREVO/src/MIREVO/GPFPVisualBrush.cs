@@ -145,9 +145,9 @@ namespace MIREVO
 
             try
             {
-                // A missing Opacity attribute gives S_FALSE even when an override has been set, so
-                // SetOpacity has no effect unless the markup carries the attribute.
-                if (m_xmlOpacity == null)
+                // A missing Opacity attribute gives S_FALSE unless an override set through
+                // SetOpacity is read.
+                if (m_xmlOpacity == null && (readFromSource || double.IsNaN(m_dOpacity)))
                 {
                     gpResult.ErrorCode = GPResult.S_FALSE;
                     return gpResult;

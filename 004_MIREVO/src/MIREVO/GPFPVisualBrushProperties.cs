@@ -112,7 +112,8 @@ namespace MIREVO
             opacity = 1;
             try
             {
-                if (null != m_xmlOpacity)
+                // Without an Opacity attribute only a value set in code can be read.
+                if (null != m_xmlOpacity || (!readFromSource && !Double.IsNaN(m_dOpacity)))
                 {
                     // readFromSource forces a reread of the markup and bypasses the value set in
                     // code.
