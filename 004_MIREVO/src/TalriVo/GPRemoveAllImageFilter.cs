@@ -177,9 +177,11 @@ namespace TalriVo
                         break;
                     }
 
-                    //Cache already removed pages.
+                    //Cache already removed pages. The lists are shared with the worker threads,
+                    // the escape handler and the UI thread, so they change only under _LockObject.
                     if (fixedPageObject.Uid.StartsWith("GPRM_", StringComparison.OrdinalIgnoreCase))
-                        _RemovedPages.Add(queueData.unPageNumber);
+                        lock (_LockObject)
+                            _RemovedPages.Add(queueData.unPageNumber);
 
                     GPFPPathElement pageImage = null;
                     bool bIsImagePresent = false;
@@ -199,10 +201,13 @@ namespace TalriVo
                     }
 
                     //Cache Image pages.
-                    if (FilterServiceType.ObjectIncludingService == serviceType)
-                        _RemovedImage.Add(queueData.unPageNumber);
-                    else if (FilterServiceType.ObjectRemovingService == serviceType)
-                        _IncludedImage.Add(queueData.unPageNumber);
+                    lock (_LockObject)
+                    {
+                        if (FilterServiceType.ObjectIncludingService == serviceType)
+                            _RemovedImage.Add(queueData.unPageNumber);
+                        else if (FilterServiceType.ObjectRemovingService == serviceType)
+                            _IncludedImage.Add(queueData.unPageNumber);
+                    }
 
                     // The page object is disposed once classified; only its page number is kept.
                     fixedPageObject.Dispose();
@@ -733,7 +738,7 @@ namespace TalriVo
         }
 
         /// <summary>
-        /// Restores image paths on one page. Paths whose decoded Uid reports eGPOriginalElement and
+        /// Restores image paths on one page. Paths whose decoded Uid reports eGPRemovedElement and
         /// eImage get their stored opacity back and an empty Uid. Like RemoveImage, it returns
         /// S_FALSE with no changes when the page Uid starts with GPRM_.
         /// </summary>
@@ -1714,13 +1719,15 @@ namespace TalriVo
                             else if (!_IsIncludeOperation)
                             {
                                 // _UpdatedPages entries are appended without a duplicate check.
-                                _RemovedPages.AddRange(_UpdatedPages);
+                                lock (_LockObject)
+                                    _RemovedPages.AddRange(_UpdatedPages);
                             }
                             else
                             {
                                 //For IncludeImage all Update pages are not removed from _RemovedPages List.
-                                for (int nIndex = 0; nIndex < _UpdatedPages.Count; nIndex++)
-                                    _RemovedPages.Remove(_UpdatedPages[nIndex]);
+                                lock (_LockObject)
+                                    for (int nIndex = 0; nIndex < _UpdatedPages.Count; nIndex++)
+                                        _RemovedPages.Remove(_UpdatedPages[nIndex]);
                             }
                         }
                         // The list passed in is replaced by the communicator's current selection.
