@@ -1059,9 +1059,10 @@ namespace GPPreviewCode
         }
 
         /// <summary>
-        /// Adopts the caller's instance and drops the stream and XAML string. The FixedPage object,
-        /// XmlDocument and parser are kept. Other members treat this instance as the content only
-        /// while _xmlDocument is non-null. A null argument returns E_FAIL.
+        /// Adopts the caller's instance and drops the stream, XAML string and FixedPage object, so
+        /// GetFixedPage builds the page again from this instance. The XmlDocument and parser are
+        /// kept. Other members treat this instance as the content only while _xmlDocument is
+        /// non-null. A null argument returns E_FAIL.
         /// </summary>
         public GPResult SetGPFPFixedPage(GPFPFixedPage gpFPFixedPage)
         {
@@ -1086,6 +1087,7 @@ namespace GPPreviewCode
                     }
 
                     _strFixedPageXAML = string.Empty;
+                    _fixedPage = null;
 
                     GPPageUIDStruct gpPageUidStruct;
                     if (GPResult.FAILED(gpResult = GPPageDecoderEncoder.DecodePageUid(_gpFPFixedPage.Uid, out gpPageUidStruct)))

@@ -113,10 +113,7 @@ namespace GPPreviewCode
                                         {
                                             GPFPVisualBrushVisualElement gpFPVisualBrushVisualElement;
 
-                                            // The visual is taken from the fill object, not the
-                                            // stroke, so when the fill is null this call throws
-                                            // and the exception is caught below.
-                                            if (!GPResult.FAILED(gpResult = gpFPFill.GetVisual(out gpFPVisualBrushVisualElement)))
+                                            if (!GPResult.FAILED(gpResult = gpFPStroke.GetVisual(out gpFPVisualBrushVisualElement)))
                                             {
                                                 if (GPResult.FAILED(gpResult = ConvertToGrayScale(gpFPVisualBrushVisualElement)))
                                                 {

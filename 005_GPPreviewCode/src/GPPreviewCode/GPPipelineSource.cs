@@ -161,16 +161,16 @@ namespace GPPreviewCode
                 strParamPipeName = string.Format(CultureInfo.InvariantCulture, "{0}_Pipe", strParamEventName);
                                 
                 // Security descriptor from SDDL using Windows SDK's convertstringsdtodf.exe (http://www.microsoft.com/downloads/en/details.aspx?FamilyID=6d792888-9fcf-4894-a2f7-6a3aad8e6523)
-                // Everyone - D:(A;OICI;GA;;;WD)
+                // System and this user - D:(A;OICI;GA;;;SY)(A;OICI;GA;;;<user SID>)
                 // D: Specifies DACL
                 // (Type describing policy; A - allow, D - deny)
                 // (Integer flags to control various aspects of propagation; In this case OICI - object inherit and contianer inherit)
                 // (Other than D_C_L; GA - generic all) 
                 // (String of characters indicating the resource rights to set; null for generic access or object inheritance)
                 // (String containing the globally unique identifier of the schema class of the objects that inherit this ACE; null since all this information is inherited from parent)
-                // (Security identifiers; In this case WD - Everyone; sddl.h has all such info and is used by convertstringsdtodf.exe)
+                // (Security identifiers; In this case SY - Local System and the SID of the user running the preview; sddl.h has all such info and is used by convertstringsdtodf.exe)
 
-                string strSDDLString = "D:(A;OICI;GA;;;WD)";
+                string strSDDLString = string.Format(CultureInfo.InvariantCulture, "D:(A;OICI;GA;;;SY)(A;OICI;GA;;;{0})", System.Security.Principal.WindowsIdentity.GetCurrent().User.Value);
                 PipeSecurity pipeSecurity = new PipeSecurity();
                 pipeSecurity.SetSecurityDescriptorSddlForm(strSDDLString, System.Security.AccessControl.AccessControlSections.Access);
                 pipeSecurity.SetAccessRuleProtection(true, false);
@@ -394,16 +394,16 @@ namespace GPPreviewCode
                 strXPSPRPipeName = string.Format(CultureInfo.InvariantCulture, "{0}_Pipe", strXPSPREventName);
 
                 // Security descriptor from SDDL using Windows SDK's convertstringsdtodf.exe (http://www.microsoft.com/downloads/en/details.aspx?FamilyID=6d792888-9fcf-4894-a2f7-6a3aad8e6523)
-                // Everyone - D:(A;OICI;GA;;;WD)
+                // System and this user - D:(A;OICI;GA;;;SY)(A;OICI;GA;;;<user SID>)
                 // D: Specifies DACL
                 // (Type describing policy; A - allow, D - deny)
                 // (Integer flags to control various aspects of propagation; In this case OICI - object inherit and contianer inherit)
                 // (Other than D_C_L; GA - generic all) 
                 // (String of characters indicating the resource rights to set; null for generic access or object inheritance)
                 // (String containing the globally unique identifier of the schema class of the objects that inherit this ACE; null since all this information is inherited from parent)
-                // (Security identifiers; In this case WD - Everyone; sddl.h has all such info and is used by convertstringsdtodf.exe)
+                // (Security identifiers; In this case SY - Local System and the SID of the user running the preview; sddl.h has all such info and is used by convertstringsdtodf.exe)
 
-                string strSDDLString = "D:(A;OICI;GA;;;WD)";
+                string strSDDLString = string.Format(CultureInfo.InvariantCulture, "D:(A;OICI;GA;;;SY)(A;OICI;GA;;;{0})", System.Security.Principal.WindowsIdentity.GetCurrent().User.Value);
                 PipeSecurity pipeSecurity = new PipeSecurity();
                 pipeSecurity.SetSecurityDescriptorSddlForm(strSDDLString, System.Security.AccessControl.AccessControlSections.Access);
                 pipeSecurity.SetAccessRuleProtection(true, false);
